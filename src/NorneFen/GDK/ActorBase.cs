@@ -1,0 +1,9 @@
+namespace NorneFen.GDK
+{
+	/// <summary>
+	/// DataContainer base with no members.
+	/// </summary>
+	public class ActorBase : DataContainer
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace NorneFen.UI
+{
+	/// <summary>
+	/// UIWidget cannot be created directly, workaround using UIDummyWidget
+	/// </summary>
+	public class UIDummyWidget : UIWidget 
+	{
+		
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace PopStarArcade {
+public enum ItemType {
+	None,
+	
+	Game,
+	Retry,
+	Save,
+	Coin,
+	Heart,
+	Resurrect,
+	
+	Max
+};
+}

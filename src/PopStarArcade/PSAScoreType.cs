@@ -1,0 +1,11 @@
+namespace PopStarArcade {
+public enum PSAScoreType {
+	Pop,
+
+	Mission,
+	Weather,
+	ClearBonus,
+
+	Max
+};
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace PopStarArcade {
+public enum RankEffectLogicStatus {
+	None,
+	
+	Wait,
+	ChangeInGame,
+	ChangeInResult,
+	
+	Max
+};
+}
