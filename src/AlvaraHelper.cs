@@ -7,7 +7,7 @@ using NorneFen.FX;
 using NorneFen.SNS;
 using NorneFen.Billing;
 using PopStarArcade;
-using NorneFen.Config;
+using UIManager = PopStarArcade.UIManager;
 
 public class AlvaraHelper : MonoBehaviour
 {

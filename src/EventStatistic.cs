@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public delegate void WWWCallBack(WWW www);
 
 /// <summary>
 /// Queues statistic packets and posts one per frame to the game server; Get is set in Start, so it

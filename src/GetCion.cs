@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using NorneFen;
 using PopStarArcade;
+using ItemManager = PopStarArcade.ItemManager;
+using ItemTemplate = NorneFen.ItemTemplate;
 
 public class GetCion : MonoBehaviour {
 

@@ -22,4 +22,21 @@ public enum EnableCondition {
 	DoNothing      = 0,
 	EnableThenPlay = 1,
 }
+
+public enum Trigger {
+	OnClick,
+	OnHover,
+	OnPress,
+	OnHoverTrue,
+	OnHoverFalse,
+	OnPressTrue,
+	OnPressFalse,
+	OnActivate,
+	OnActivateTrue,
+	OnActivateFalse,
+	OnDoubleClick,
+	OnSelect,
+	OnSelectTrue,
+	OnSelectFalse,
+}
 }

@@ -124,17 +124,17 @@ namespace NorneFen
 			var isLoggedIn = false;
 			// A missing or false isLoggedIn flag means the last session ended logged out, so
 			// nothing is restored.
-			if ( !Util.ParseBool( data, "isLoggedIn", ref isLoggedIn ) ||
+			if ( !MiniJSON.Util.ParseBool( data, "isLoggedIn", ref isLoggedIn ) ||
 				 !isLoggedIn )
 			{
 				return;
 			}
 			var strValue = string.Empty;
-			if ( Util.ParseString( data, "snsType", ref strValue ) )
+			if ( MiniJSON.Util.ParseString( data, "snsType", ref strValue ) )
 			{
 				snsType = strValue;
 			}
-			if ( Util.ParseString( data, "clientType", ref strValue ) )
+			if ( MiniJSON.Util.ParseString( data, "clientType", ref strValue ) )
 			{
 				clientType = strValue;
 			}

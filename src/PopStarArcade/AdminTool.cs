@@ -38,7 +38,7 @@ namespace PopStarArcade {
 					
 					// Only weather cells in the default state toggle; anything other than Rain
 					// becomes Rain.
-					if (cellInfo.cellStatus == GameCellStatus.Default && cellInfo.cellType == GameCellType.Weather) {
+					if (cellInfo.cellStatus == GameCellStatus.Normal && cellInfo.cellType == GameCellType.Weather) {
 						if (cellInfo.weather == WeatherEffect.Rain) cellInfo.weather = WeatherEffect.Snow;
 						else cellInfo.weather = WeatherEffect.Rain;
 						

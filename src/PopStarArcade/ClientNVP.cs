@@ -10,30 +10,15 @@ namespace PopStarArcade
 {
     public class ClientNVP : NorneFen.Network.ClientNVP
     {
-        string mStaticKeySrc = "STATIC_KEY_PLACEHOLDER";
         string mStaticKey = string.Empty;
 
         static readonly RandomNumberGenerator mRandom = RandomNumberGenerator.Create();
-
-        public string GetMD5Hash(string input)
-        {
-            MD5CryptoServiceProvider x = new System.Security.Cryptography.MD5CryptoServiceProvider();
-            byte[] bs = System.Text.Encoding.UTF8.GetBytes(input);
-            bs = x.ComputeHash(bs);
-            System.Text.StringBuilder s = new System.Text.StringBuilder();
-            foreach (byte b in bs)
-            {
-                s.Append(b.ToString("x2"));
-            }
-
-            return s.ToString();
-        }
 
         string GetStaticKey()
         {
             if (string.IsNullOrEmpty(mStaticKey) == true)
             {
-                mStaticKey = GetMD5Hash(mStaticKeySrc);
+                mStaticKey = GameConfig.GetMD5Hash(GameConfig.mStaticKeySrc);
             }
 
             return mStaticKey;
@@ -42,7 +27,7 @@ namespace PopStarArcade
         string MakeSignature(Dictionary<string, object> json, int timeStamp)
         {
             string valuesString = GatherValues(json);
-            return GetMD5Hash(valuesString + timeStamp.ToString() + GetStaticKey());
+            return GameConfig.GetMD5Hash(valuesString + timeStamp.ToString() + GetStaticKey());
         }
 
         string GatherValues(Dictionary<string, object> json)

@@ -183,7 +183,7 @@ namespace PopStarArcade {
 				bool willLefted = true;
 				for (int j = 0; j < gameLogic.gameGrid.rows; ++j) {
 					PSACellInfo c = gameLogic.GetCellInfo(j, cell.cellInfo.column);
-					if (c.cellStatus != GameCellStatus.Default || !c.isStar) continue;
+					if (c.cellStatus != GameCellStatus.Normal || !c.isStar) continue;
 					
 					if (!cellInfos.Contains(c)) {
 						willLefted = false;
@@ -395,7 +395,7 @@ namespace PopStarArcade {
 				Cell cell = cells[c];
 				for (int r = 1 ; r <= cell.lastRow ; ++r) {
 					PSACellInfo cellInfo = gameLogic.GetCellInfo(r, cell.lastColumn);
-					if (cellInfo.cellStatus != GameCellStatus.Default || !cellInfo.isStar) continue;
+					if (cellInfo.cellStatus != GameCellStatus.Normal || !cellInfo.isStar) continue;
 					
 					// A cell already shifted by an earlier popped cell moves one more row instead
 					// of being recorded again.

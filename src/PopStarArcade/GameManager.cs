@@ -10,7 +10,7 @@ namespace PopStarArcade
 {
 	public class GameManager : ManagerBase<GameManager>
 	{
-		[DataObservableAttribute]
+		[DataObservable]
 		public GameType gameType;
 
 		[NonSerialized]
@@ -51,7 +51,7 @@ namespace PopStarArcade
 			UIDialogButton.onStaticClick.Remove(OnClickDialogButton);
 		}
 		
-		[DataObservableAttribute]
+		[DataObservable]
 		public GameMode gameMode = GameMode.Normal;
 		
 		[NonSerialized]

@@ -223,7 +223,7 @@ namespace PopStarArcade{
 			mRequestingDiamondCount = false;
 			this.UpdateData("processingDiamondCount", processingDiamondCount);
 			
-			if (response.errorCode == DiamondCountErrorCode.Success) {
+			if (response.errorCode == NorneFen.Network.ErrorCode.OK) {
 				// Subtracts only the amount that was sent, so coins queued while the request was
 				// in flight stay pending, e.g. 5 pending, 5 sent, 3 added meanwhile leaves 3.
 				unprocessedDiamondCount -= request.DiffCount;
@@ -239,7 +239,7 @@ namespace PopStarArcade{
 				// A failure is retried after one second, a success that still leaves a remainder
 				// is followed by a request straight away, and this repeats until the pending count
 				// reaches zero.
-				if (response.errorCode != DiamondCountErrorCode.Success) {
+				if (response.errorCode != NorneFen.Network.ErrorCode.OK) {
 					StartCoroutine( ProcessRequestUnprocessedDiamondCount(1) );
 				}
 				else {
@@ -320,7 +320,7 @@ namespace PopStarArcade{
 			
 			if (saleData != null) {
 				count = saleData.count;
-				itemTemplate = saleData.itemTemplate;
+				itemTemplate = saleData.itemTemplate as ItemTemplate;
 			}
 			
 			if (itemTemplate == null) {

@@ -40,14 +40,14 @@ public class PHWorldRank : PacketHandler<WorldRankRequest, WorldRankResponse>
 	/// 요청 패킷 종류 식별자
 	///</summary>
 	public override int requestPacketType {
-		get { return (int)PacketType.WorldRank; }
+		get { return (int)PacketType.RequestWorldRank; }
 	}
 	
 	///<summary>
 	/// 응답 패킷 종류 식별자
 	///</summary>
 	public override int responsePacketType {
-		get { return (int)PacketType.WorldRankRet; }
+		get { return (int)PacketType.RequestWorldRankResult; }
 	}
 	
 	///<summary>

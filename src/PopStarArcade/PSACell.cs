@@ -181,7 +181,7 @@ namespace PopStarArcade
 			try {
 				if (enable) {
 					// Only normal, non-empty cells can be touched.
-					boxCollider.enabled = (cellInfo.cellStatus == GameCellStatus.NORMAL && !cellInfo.isEmpty);
+					boxCollider.enabled = (cellInfo.cellStatus == GameCellStatus.Normal && !cellInfo.isEmpty);
 				} else {
 					boxCollider.enabled = false;
 				}

@@ -515,10 +515,10 @@ namespace PopStarArcade {
             if(Random.Range(0f, 1f) < cellIntroSetting.fxRatio) {
                 var tr = ObjectCacheManager.instance.Instantiate(cellIntroSetting.spawnFx, cellIntroSetting.fxParent, true).transform;
 
-                var destructor = tr.GetComponent<AutoDestructor>();
+                var destructor = tr.GetComponent<AutoDestructShuriken>();
 
                 if(!destructor) {
-                    destructor = tr.gameObject.AddComponent<AutoDestructor>();
+                    destructor = tr.gameObject.AddComponent<AutoDestructShuriken>();
                 }
 
                 tr.position = cell.transform.parent.TransformPoint(initPosition);
@@ -698,7 +698,7 @@ namespace PopStarArcade {
             }
         }
 
-        public void MoveToPosition(Vector3 position, float delay, float acceleration, bool circular) {
+        public void MoveToPosition(Vector3 position, float delay, float acceleration, bool circular = false) {
             gameGrid.StartCoroutine(ProcessMove(position, delay, acceleration, circular));
         }
 

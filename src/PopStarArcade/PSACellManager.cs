@@ -115,7 +115,7 @@ public class PSACellManager : NorneFen.GGame.GameCellManagerBase<GameCellStatus,
 			cell.StopAnimation();
 		}
 
-		if (isNormal && cell.cellInfo.affectedWeather != AffectedWeather.None) {
+		if (isNormal && cell.cellInfo.affectedWeather != WeatherEffect.None) {
 			// Same offset as weather: affectedWeather value 1 uses affectedWeathers[0], and None
 			// never gets here.
 			int weatherIndex = (int)cell.cellInfo.affectedWeather - 1;
@@ -150,7 +150,7 @@ public class PSACellManager : NorneFen.GGame.GameCellManagerBase<GameCellStatus,
 			// Runs on every update so cached instances always draw with the cell FX panel
 			// material.
 			cell.cellObjectInstance.SetUIMaterial(GameFXManager.
-				instance.fxPanelCell);
+				instance.fxPanelCell, 0);
 		}
 	}
 	#endregion

@@ -219,7 +219,7 @@ namespace PopStarArcade
                 Dictionary<string, object> deserialized = (Dictionary<string, object>)Json.Deserialize(value.parsed);
                 foreach (KeyValuePair<string, object> pair in deserialized)
                 {
-                    ItemTemplate t = ItemManager.instance.GetTemplateByGuid(pair.Key);
+                    ItemTemplate t = ItemManager.instance.GetTemplateByGuid(pair.Key) as ItemTemplate;
                     // GUIDs with no matching template are skipped silently, so stored counts for
                     // removed items are dropped on the next save.
                     if (!t) continue;
@@ -782,7 +782,7 @@ namespace PopStarArcade
             dirty = true;
         }
         
-        public void SaveLog(bool force, bool toServer)
+        public void SaveLog(bool force = true, bool toServer = false)
         {
             // force skips the dirty check; either way the log is clean after saving.
             if (!dirty && !force) return;

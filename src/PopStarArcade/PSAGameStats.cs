@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using NorneFen;
 using NorneFen.Util;
-using NorneFen.Math;
 
 namespace PopStarArcade {
 //-------------------------------------------------------------

@@ -256,7 +256,7 @@ namespace PopStarArcade
 		
 		#region -- METHODS -----------------------------------------------------------------------
 		
-		public static Int32 CalculateScore(Int32 popCellCount, Boolean onlyOneCell)
+		public static Int32 CalculateScore(Int32 popCellCount, Boolean onlyOneCell = false)
 		{
 			// A single cell popped as a group scores nothing; when onlyOneCell is true the value
 			// is the marginal score of the n-th cell instead.
@@ -816,7 +816,7 @@ namespace PopStarArcade
 			if (bgmClips.Length > 0)
 			{
 				gCurrentBgm = -1;
-				ManagerBase<SoundManager>.instance.ChangeSound(null, SoundType.BGM);
+				ManagerBase<SoundManager>.instance.ChangeSound(null, SoundType.BGM, 1f, 1f, 1f);
 			}
 			foreach (AudioClip clip in audioStageFailed)
 			{
@@ -849,7 +849,7 @@ namespace PopStarArcade
 			}
 			gCurrentBgm = randomBGM;
 			AudioClip bgmToPlay = bgmClips[randomBGM];
-			ManagerBase<SoundManager>.instance.ChangeSound(bgmToPlay, SoundType.BGM, 1f, bgmVolume);
+			ManagerBase<SoundManager>.instance.ChangeSound(bgmToPlay, SoundType.BGM, 1f, bgmVolume, 1f);
 		}
 
 		public PSACellInfo GetCellInfo(Int32 row, Int32 column)
@@ -1419,7 +1419,7 @@ namespace PopStarArcade
 				// Weather length grows with the group size. 16 cells with ranges 2..30 give lerp
 				// at 14/28 = 0.5, so 16 s. Lerp clamps the results outside the range.
 				weatherDuration = Mathf.Lerp(weatherTimeRange.x, weatherTimeRange.y, (cellCount - weatherCellRange.x) / (weatherCellRange.y - weatherCellRange.x));
-				GameFXManager.instance.PlayWeather(weather, weatherDuration);
+				GameFXManager.instance.PlayWeather(weather, weatherDuration, false);
 			}
 
 			mNeedSave = true;
@@ -1444,7 +1444,7 @@ namespace PopStarArcade
 					if (!current.isPopping)
 					{
 						current.waitingPopId = cell.popId;
-						current.MoveTo(PSACellInfo.Direction.Down, current.GetDropCell(PSACellInfo.Direction.Down));
+						current.MoveTo(PSACellInfo.Direction.Down, current.GetDropCell(PSACellInfo.Direction.Down, true));
 					}
 					current = lastCell;
 				}

@@ -17,7 +17,7 @@ public class PSAPlayData : MonoBehaviour
     /// <summary>
     /// Separate keys per game type keep the normal and SNS modes' in-progress games apart.
     /// </summary>
-    public static string KEY_Play { get { return GameManager.instance.gameType == EnumGameType.Normal ? "PSAPlay" : "PSAPlaySNS"; } }
+    public static string KEY_Play { get { return GameManager.instance.gameType == GameType.Single ? "PSAPlay" : "PSAPlaySNS"; } }
 
     protected virtual void Awake()
     {

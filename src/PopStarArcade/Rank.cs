@@ -128,7 +128,7 @@ namespace PopStarArcade
 
 		private void OnResponseRank(FriendDataRequest request, FriendDataResponse response)
 		{
-			if (response.errorCode == ErrorCode.None)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				// The list is rebuilt only on success.
 				ClearList();
@@ -143,7 +143,7 @@ namespace PopStarArcade
 		protected override void OnInitFriendList()
 		{
 			base.OnInitFriendList();
-			UpdateBounds();
+			UpdateBounds(false);
 
 			// After a refresh, the list returns to the saved camera spot instead of animating rank
 			// changes.
@@ -175,7 +175,7 @@ namespace PopStarArcade
 
 		private void OnSendMail(NorneFen.Network.SendMailRequest request, NorneFen.Network.SendMailResponse response)
 		{
-			if (response.errorCode == ErrorCode.None)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				var dlg = UIManager.instance.OpenDialog<UIDlgCommon>(DialogType.Common);
 
@@ -183,7 +183,7 @@ namespace PopStarArcade
 				dlg.showCloseButton = false;
 				dlg.text = "Message/SendHeartSuccess";
 
-				dlg.AddLabelButton("Button/Close");
+				dlg.AddLabelButton("Button/Close", true, null);
 				// The receiver id travels as clickArg and is cast back to a string in
 				// OnSendMessage.
 				dlg.AddLabelButton("Button/SendMsg", false, OnSendMessage).clickArg = request.ReceiverId;

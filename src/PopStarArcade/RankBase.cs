@@ -29,7 +29,7 @@ namespace PopStarArcade
 			// While ranks are shifting, the camera follows the player's own row.
 			if (mIsChanging && selfItem)
 			{
-				MoveToPosition(selfItem.transform.localPosition, true);
+				MoveToPosition(selfItem.transform.localPosition, true, -1f);
 			}
 		}
 
@@ -77,7 +77,7 @@ namespace PopStarArcade
 					if (item2 == null)
 						break;
 
-					ReplaceItems(item1, item2);
+					ReplaceItems(item1, item2, false);
 					item1.gridItem.UpdateData();
 					item2.gridItem.UpdateData();
 
@@ -110,7 +110,7 @@ namespace PopStarArcade
 						break;
 
 					OnRankUp();
-					ReplaceItems(item1, item2);
+					ReplaceItems(item1, item2, false);
 					item1.gridItem.UpdateData();
 					item2.gridItem.UpdateData();
 

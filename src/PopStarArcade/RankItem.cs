@@ -82,7 +82,7 @@ namespace PopStarArcade
 			if(waitingWorldRank)
 				waitingWorldRank.SetActive(false);
 
-			if(response.errorCode == WorldRankError.None && labelWorldRank)
+			if(response.errorCode == NorneFen.Network.ErrorCode.OK && labelWorldRank)
 			{
                 // Shown as rank over total with group separators, for example 1,234/56,789.
                 labelWorldRank.text = response.Rank.ToString("N0")+"/"+response.Count.ToString("N0");

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using NorneFen.FX;
+using NorneFen;
 
 namespace PopStarArcade
 {

@@ -5,6 +5,7 @@ namespace PopStarArcade
 	using System.Collections.Generic;
 	using NorneFen;
 	using NorneFen.UI;
+	using NorneFen.Util;
 
 	/// <summary>
 	/// Starts, resumes or loads a game. Starting a new game costs one heart unless the game is

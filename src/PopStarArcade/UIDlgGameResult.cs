@@ -357,7 +357,7 @@ namespace PopStarArcade
 			dlg.title = string.Empty;
 			dlg.showCloseButton = false;
 			dlg.text = "Message/ShareFaile";
-			dlg.AddLabelButton("Button/OK", true);
+			dlg.AddLabelButton("Button/OK", true, null);
 		}
 
 		public void OnToFriendOK() {
@@ -365,7 +365,7 @@ namespace PopStarArcade
             dlg.title = string.Empty;
             dlg.showCloseButton = false;
             dlg.text = "Message/ShareSucceeded";
-            dlg.AddLabelButton("Button/OK", true);
+            dlg.AddLabelButton("Button/OK", true, null);
 		}
 		#endregion
 	}

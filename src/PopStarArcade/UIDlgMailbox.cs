@@ -1,8 +1,6 @@
 using UnityEngine;
 using NorneFen;
-using NorneFen.Language;
 using NorneFen.UI;
-using NorneFen.CodeGen;
 using NorneFen.SNS;
 using NorneFen.Mail;
 

@@ -4,9 +4,7 @@ using NorneFen;
 using NorneFen.UI;
 using NorneFen.SNS;
 using NorneFen.Network;
-using NorneFen.Performance;
 using NorneFen.Mail;
-using NorneFen.Language;
 
 namespace PopStarArcade
 {
@@ -184,14 +182,14 @@ namespace PopStarArcade
             // Only coins are taken from the sender's stock.
             content.decreaseItem = itemCoin;
             
-            MailManager.instance.SendMail(recipient.systemUser ? MailUserType.system : MailUserType.normal, recipient.id, content, true);
+            MailManager.instance.SendMail(recipient.systemUser ? MailUserType.System : MailUserType.User, recipient.id, content, true);
         }
         
         private void OnSendMail(SendMailRequest request, SendMailResponse response)
         {
             // onSendMail reports every send, so this dialog reacts to any mail result while it is
             // open.
-            if (response.errorCode == ErrorCode.NO_ERROR) {
+            if (response.errorCode == ErrorCode.OK) {
                 CloseDialog();
                 onSendSuccess.Invoke();
             }

@@ -5,8 +5,6 @@ using NorneFen.UI;
 using NorneFen.FX;
 using NorneFen.GGame;
 using NorneFen.SNS;
-using NorneFen.Performance;
-using NorneFen.Item;
 
 namespace PopStarArcade
 {
@@ -171,7 +169,7 @@ namespace PopStarArcade
 			UIDlgCommon dlg = UIManager.instance.OpenDialog<UIDlgCommon>(DialogType.Common);
 			dlg.title = string.Empty;
 			dlg.text = "Dialog/Giveup/Content";
-			dlg.AddLabelButton("Button/No", "Blue", true);
+			dlg.AddLabelButton("Button/No", "Blue", true, null);
 			dlg.AddLabelButton("Button/Yes", "Yellow", true, OnGiveupConfirm);
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using NorneFen;
-using NorneFen.Item;
 using NorneFen.SNS;
 using NorneFen.UI;
 

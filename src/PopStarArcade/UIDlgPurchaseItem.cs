@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using NorneFen;
 using NorneFen.Network;
-using NorneFen.Security;
 using NorneFen.Util;
 using NorneFen.UI;
 using NorneFen.FX;
@@ -150,7 +149,7 @@ namespace PopStarArcade
 		// SNS
 		void OnResponseBillingType(BillingTypeRequest request, BillingTypeResponse response)
 		{
-			if (response.errorCode == Network.RESPONSE_NO_ERROR)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				AlvaraHelper.buyProduct(response.ProductId);
 			}

@@ -22,7 +22,7 @@ namespace PopStarArcade
 			string productId	= null;
 			if(Title.Get.login  == Title.LoginType.QQLogin || Title.Get.login == Title.LoginType.WeixinLogin)
 				productId = "com.popstar2.psaitem.diamond.4";
-			else if(Title.Get.login == Title.LoginType.Local)
+			else if(Title.Get.login == Title.LoginType.Single)
 				productId = "com.popstar2.psaitem.coin.4";
 			AlvaraHelper.buyProduct(productId);
 			// purchased is set as soon as the request is sent, not when it completes.

@@ -1,5 +1,4 @@
 using NorneFen;
-using NorneFen.Collection;
 using NorneFen.Network;
 using NorneFen.UI;
 

@@ -171,7 +171,7 @@ namespace PopStarArcade
 
 		private void OnReceivedContent(MailStatusRequest request, MailStatusResponse response)
 		{
-			if (response.errorCode == Network.RESPONSE_NO_ERROR)
+			if (response.errorCode == ErrorCode.OK)
 				CloseDialog();
 		}
 	}

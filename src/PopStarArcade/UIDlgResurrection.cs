@@ -23,7 +23,7 @@ namespace PopStarArcade
 		IEnumerator ProcessResult()
 		{
 			if (labelText)
-				labelText.text	= string.Format(LocalizationManager.instance.Get((GameManager.instance.gameType == GameType.SingleGame) ? "Dialog/Resurrect/Content" : "Dialog/Resurrect/ContentSNS"),
+				labelText.text	= string.Format(LocalizationManager.instance.Get((GameManager.instance.gameType == GameType.Single) ? "Dialog/Resurrect/Content" : "Dialog/Resurrect/ContentSNS"),
 					ItemManager.instance.resurrectItem.itemTemplate.coins.ToString());
 			if (labelCoin)
 				labelCoin.text	= ItemManager.instance.resurrectItem.itemTemplate.coins.ToString();
@@ -68,7 +68,7 @@ namespace PopStarArcade
 
 		void OnResponseDiamondCount(DiamondCountRequest request, DiamondCountResponse response)
 		{
-			if (response.errorCode == Network.RESPONSE_NO_ERROR)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				DoRetry();
 			}

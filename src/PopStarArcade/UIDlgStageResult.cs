@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using NorneFen;
 using NorneFen.FX;
-using NorneFen.Model;
 using NorneFen.Mail;
 using NorneFen.UI;
 using NorneFen.Network;
@@ -205,7 +204,7 @@ namespace PopStarArcade
 		{
 			// Dialog
 			if (StageLogic.instance)
-				StageLogic.instance.OpenRetryDialog();
+				StageLogic.instance.OpenRetryDialog(false);
 		}
 
 		public void Skip()

@@ -97,7 +97,7 @@ namespace PopStarArcade
 				waitingWorldRank.SetActive(false);
 			if (worldRank)
 			{
-				if (response.errorCode == Network.RESPONSE_NO_ERROR)
+				if (response.errorCode == ErrorCode.OK)
 				{
 					// Example: rank 50 of 1,000 shows "50/1,000 (5.0%)". A Count of 0 would divide
 					// by zero here.

@@ -84,7 +84,7 @@ namespace PopStarArcade
 
 		private void OnResponseDiamondCount(DiamondCountRequest request, DiamondCountResponse response)
 		{
-			if (response.errorCode == ERROR_CODE.NO_ERROR)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				UseItem();
 			}

@@ -41,7 +41,7 @@ namespace PopStarArcade
 		/// </summary>
 		private void	OnSendMail(SendMailRequest request, SendMailResponse response)
 		{
-			if (response.errorCode == LogicErrorCodes.NoError)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				UIDlgCommon		dlg = UIManager.instance.OpenDialog<UIDlgCommon>(DialogType.Common);
 				dlg.title = string.Empty;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using NorneFen;
 using NorneFen.FX;
-using NorneFen.MetaData;
 using NorneFen.Network;
 using NorneFen.Mail;
 using NorneFen.UI;

@@ -249,7 +249,7 @@ namespace PopStarArcade
 		
 		void	OnResponseCheckCoin(DiamondCountRequest request, DiamondCountResponse response)
 		{
-			if (response.errorCode == LogicErrorCodes.NoError)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				// Zero difference means no diamonds were charged, so the item stays pending.
 				if (response.ResultDiff == 0) { return; }
@@ -329,9 +329,9 @@ namespace PopStarArcade
 		
 		private void	RefreshItems()
 		{
-			ItemTemplate[]		item = ItemManager.instance.GetItemTemplates(ItemType.Game);
+			NorneFen.ItemTemplate[]	item = ItemManager.instance.GetItemTemplates(ItemType.Game);
 			List<GameItem>		validGameItems = new List<GameItem>();
-			foreach (var element in item)
+			foreach (ItemTemplate element in item)
 			{
 				if (element == null || element.hidden) { continue; }
 				validGameItems.Add(element as GameItem);

@@ -2,7 +2,6 @@ using UnityEngine;
 using NorneFen;
 using NorneFen.Mail;
 using NorneFen.UI;
-using NorneFen.ItemDB;
 
 namespace PopStarArcade
 {

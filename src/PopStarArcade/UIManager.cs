@@ -36,7 +36,7 @@ namespace PopStarArcade
 
         public override UIDialogBase GetDialog(DialogType dialogType)
         {
-            if (GameManager.instance.gameType == GameType.Common)
+            if (GameManager.instance.gameType == GameType.Single)
             {
                 return base.GetDialog(dialogType);
             }

@@ -21,8 +21,8 @@ namespace NorneFen.FX
 		/// Per type, each source maps to its requested volume, so muting and fades can restore or
 		/// scale from it.
 		/// </summary>
-		protected Dictionary<AudioSource, float>[] mPlayingSounds = new Dictionary<AudioSource, float>[(int)SoundType.Count];
-		protected bool[] mSoundOn = new bool[(int)SoundType.Count];
+		protected Dictionary<AudioSource, float>[] mPlayingSounds = new Dictionary<AudioSource, float>[(int)SoundType.Max];
+		protected bool[] mSoundOn = new bool[(int)SoundType.Max];
 		/// <summary>
 		/// One source per clip while the clip is within its minimum interval; a repeat request in
 		/// that window reuses the existing source.
@@ -34,7 +34,7 @@ namespace NorneFen.FX
 		{
 			base.Awake();
 
-			for (int i = 0; i < (int)SoundType.Count; ++i)
+			for (int i = 0; i < (int)SoundType.Max; ++i)
 			{
 				mPlayingSounds[i] = new Dictionary<AudioSource, float>();
 				
@@ -85,7 +85,7 @@ namespace NorneFen.FX
 
 		private void ShrinkSounds()
 		{
-			for (int i = 0; i < (int)SoundType.Count; ++i)
+			for (int i = 0; i < (int)SoundType.Max; ++i)
 			{
 				// Removes at most one finished source per type per frame, because removing inside
 				// foreach ends the enumeration; looping sources are never reclaimed here.

@@ -10,7 +10,7 @@ using NorneFen.GGame;
 namespace NorneFen.GGame
 {
     /// <summary>
-    /// Drives one level through its stages; each stage has OnEnter, Process and OLeave hooks that
+    /// Drives one level through its stages; each stage has OnEnter, Process and OnLeave hooks that
     /// subclasses override, and the grid takes input only while Playing.
     /// </summary>
     public class GameLogic : LogicStatusBase<GameLogicStatus>
@@ -98,7 +98,7 @@ namespace NorneFen.GGame
                 yield return null;
         }
 
-        protected virtual void OLeaveIntro()
+        protected virtual void OnLeaveIntro()
         {
         }
 
@@ -130,7 +130,7 @@ namespace NorneFen.GGame
             yield break;
         }
 
-        protected virtual void OLeaveInit()
+        protected virtual void OnLeaveInit()
         {
         }
 
@@ -146,7 +146,7 @@ namespace NorneFen.GGame
                 yield return null;
         }
 
-        protected virtual void OLeaveReady()
+        protected virtual void OnLeaveReady()
         {
         }
 
@@ -165,7 +165,7 @@ namespace NorneFen.GGame
                 yield return null;
         }
 
-        protected virtual void OLeavePlaying()
+        protected virtual void OnLeavePlaying()
         {
         }
 
@@ -183,7 +183,7 @@ namespace NorneFen.GGame
                 yield return null;
         }
 
-        protected virtual void OLeaveScoring()
+        protected virtual void OnLeaveScoring()
         {
         }
         
@@ -197,7 +197,7 @@ namespace NorneFen.GGame
                 yield return null;
         }
 
-        protected virtual void OLeaveCheckout()
+        protected virtual void OnLeaveCheckout()
         {
         }
 
@@ -211,7 +211,7 @@ namespace NorneFen.GGame
                 yield return null;
         }
 
-        protected virtual void OLeaveBonus()
+        protected virtual void OnLeaveBonus()
         {
         }
 
@@ -228,7 +228,7 @@ namespace NorneFen.GGame
             yield return new WaitForSeconds(delaySuccess);
         }
 
-        protected virtual void OLeaveSuccess()
+        protected virtual void OnLeaveSuccess()
         {
         }
 
@@ -245,7 +245,7 @@ namespace NorneFen.GGame
                 yield return null;
         }
 
-        protected virtual void OLeaveFailure()
+        protected virtual void OnLeaveFailure()
         {
         }
 

@@ -490,9 +490,9 @@ namespace NorneFen.Network
             int ptype = 0;
             string error = string.Empty;
 
-            if (!Util.ParseInt(data, "PacketId", ref pid)||
-                !Util.ParseInt(data, "Type", ref ptype)||
-                !Util.ParseString(data, "Result", ref error))
+            if (!MiniJSON.Util.ParseInt(data, "PacketId", ref pid)||
+                !MiniJSON.Util.ParseInt(data, "Type", ref ptype)||
+                !MiniJSON.Util.ParseString(data, "Result", ref error))
             {
                 _Debug.LogError("ClientNVP.OnReceive() error : can't parse packet '" + Json.Serialize(data) + "' !!!");
 

@@ -9,7 +9,7 @@ namespace NorneFen.Network
     /// Handles friend data replies by writing each friend's values into that friend's own data
     /// dictionary in the SNS layer. The handler only stores what arrives.
     /// </summary>
-    public class PHFriendData : PacketHandler<FriendDataRequest, FriendDataResponse>
+    public partial class PHFriendData : PacketHandler<FriendDataRequest, FriendDataResponse>
     {
         protected Dictionary<string, Dictionary<string, DataStorageValue>> mFriendData = new Dictionary<string, Dictionary<string, DataStorageValue>>();
 

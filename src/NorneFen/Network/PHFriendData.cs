@@ -39,18 +39,8 @@ namespace NorneFen.Network
 		}
 	}
 	
-	public class PHFriendData : PacketHandler<FriendDataRequest,FriendDataResponse>
+	public partial class PHFriendData : PacketHandler<FriendDataRequest,FriendDataResponse>
 	{
-		public static new PHFriendData instance { get { return PacketHandler<FriendDataRequest,FriendDataResponse>.instance as PHFriendData; } }
-		
-		public override int requestPacketType { get { return 49; } }
-		public override int responsePacketType { get { return 50; } }
-		
-		public override bool OnReceive (RequestPacketBase<FriendDataRequest,FriendDataResponse> request, ResponsePacketBase<FriendDataRequest,FriendDataResponse> response)
-		{
-			return true;
-		}
-		
 		public void RequestFriendData (string[] friends, string keys)
 		{
 			RequestFriendData(friends, keys, null);

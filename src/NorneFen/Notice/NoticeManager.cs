@@ -184,7 +184,7 @@ namespace NorneFen.Notice
 	        // but the list is sorted and listeners run on every reply.
 	        UI.UIManager.instance.EndWaiting("NoticeList");
 
-			if (response.errorCode == ErrorCode.NONE)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				foreach (var item in response.List)
 				{
@@ -209,7 +209,7 @@ namespace NorneFen.Notice
 		private void OnResponseNoticeContent(NoticeContentRequest request, NoticeContentResponse response)
         {
 	        UI.UIManager.instance.EndWaiting("NoticeContent");
-			if (response.errorCode == ErrorCode.NONE)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				// Content for a notice not in the dictionary is dropped, yet listeners are still
 				// called.

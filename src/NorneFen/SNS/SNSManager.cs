@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using HedgehogTeam.EasyTouch;
 
-using NorneFen.Data;
-using NorneFen.Sound;
-using NorneFen.Web;
 using NorneFen.UI;
 
 namespace NorneFen.SNS

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using fastJSON;
-using NorneFen.Web;
-using NorneFen.Data;
 using NorneFen.Util;
 using HedgehogTeam.EasyTouch;
 using NorneFen.UI;

@@ -1,4 +1,5 @@
 using NorneFen;
+using NorneFen.Util;
 using UnityEngine;
 
 namespace NorneFen.UI {

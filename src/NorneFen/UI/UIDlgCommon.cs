@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NorneFen;
+using NorneFen.Util;
 using UnityEngine;
 
 namespace NorneFen.UI {

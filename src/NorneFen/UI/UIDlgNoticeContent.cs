@@ -44,7 +44,7 @@ namespace NorneFen.UI
 
 		private void OnResponseNoticeContent(NoticeContentRequest request, NoticeContentResponse response)
 		{
-			if (response.errorCode == ErrorCode.NONE)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				DisplayContent(response.Content);
 			}

@@ -107,7 +107,7 @@ namespace NorneFen.UI
 				draggableCamera.isPaused = false;
 			}
 			
-			if (response.errorCode == ErrorCode.NONE)
+			if (response.errorCode == ErrorCode.OK)
 			{
 				if (NoticeManager.instance.noticeList.Count != 0)
 				{

@@ -1,0 +1,35 @@
+// The start program's settings, from its command line and environment.
+using System;
+using System.IO;
+
+namespace Host
+{
+	public class Options
+	{
+		public string userData = Environment.GetEnvironmentVariable("GAME_USERDATA") ?? "userdata";
+		public float step = 1f / 30f;
+		public string scene = "Logo";
+
+		public static Options Parse(string[] args)
+		{
+			Options options = new Options();
+			for(int i = 0; i < args.Length; i++)
+			{
+				string value = i + 1 < args.Length ? args[i + 1] : null;
+				switch(args[i])
+				{
+				case "--userdata": options.userData = value; break;
+				case "--step": options.step = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
+				default: throw new ArgumentException("unknown option " + args[i] + "\nusage: host [--userdata DIR] [--step SECONDS]");
+				}
+				if(value == null)
+				{
+					throw new ArgumentException("option " + args[i] + " needs a value");
+				}
+				i++;
+			}
+			options.userData = Path.GetFullPath(options.userData);
+			return options;
+		}
+	}
+}

@@ -1,0 +1,138 @@
+// The start program's player: loads the first scene, runs frames at a fixed step and carries out typed commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+	public class Player
+	{
+		// Seconds of frames run after each command, so that what it started shows.
+		public const float settleSeconds = 1f;
+
+		private Options mOptions;
+
+		public bool quit { get { return EngineHost.quitRequested; } }
+
+		public Player(Options options)
+		{
+			mOptions = options;
+		}
+
+		public void Start()
+		{
+			EngineHost.persistentDataPath = mOptions.userData;
+			EngineHost.resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+			Scenes.Register();
+			U3dPlugin.Register();
+			Application.LoadLevel(mOptions.scene);
+			Run(3f);
+		}
+
+		public void Run(float seconds)
+		{
+			for(float time = 0f; time < seconds && !quit; time += mOptions.step)
+			{
+				EngineHost.Step(mOptions.step);
+			}
+		}
+
+		public string Execute(string line)
+		{
+			string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if(words.Length == 0)
+			{
+				return "";
+			}
+			string arg = words.Length > 1 ? words[1].Trim() : null;
+			string output = "";
+			switch(words[0])
+			{
+			case "show":
+				return ScreenText.Show();
+			case "quit":
+				Application.Quit();
+				return "";
+			case "wait":
+				float seconds;
+				if(arg == null || !float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+				{
+					return "error: wait SECONDS\n";
+				}
+				Run(seconds);
+				return "";
+			case "back":
+				EngineHost.SetKeyDown(KeyCode.Escape);
+				break;
+			case "click":
+			case "press":
+			case "release":
+			case "type":
+				output = Act(words[0], arg);
+				if(output != "")
+				{
+					return output;
+				}
+				break;
+			default:
+				return "error: unknown command '" + words[0] + "' (show, click NAME, press NAME, release NAME, type NAME TEXT, wait SECONDS, back, quit)\n";
+			}
+			Run(settleSeconds);
+			return output;
+		}
+
+		private string Act(string command, string arg)
+		{
+			if(arg == null)
+			{
+				return "error: " + command + " NAME\n";
+			}
+			string text = null;
+			if(command == "type")
+			{
+				string[] parts = arg.Split(new[] { ' ' }, 2);
+				arg = parts[0];
+				text = parts.Length > 1 ? parts[1] : "";
+			}
+			if(command == "click" && EngineHost.guiTexts.Contains(arg))
+			{
+				EngineHost.ClickGui(arg);
+				return "";
+			}
+			GameObject target = Find(arg);
+			if(target == null)
+			{
+				return "error: no object '" + arg + "' on screen\n";
+			}
+			switch(command)
+			{
+			case "press": target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); break;
+			case "release": target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); break;
+			case "type":
+				UIInput input = target.GetComponent<UIInput>();
+				if(input == null)
+				{
+					return "error: '" + arg + "' takes no text\n";
+				}
+				input.value = text;
+				break;
+			default:
+				target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				break;
+			}
+			return "";
+		}
+
+		// The active object with that name or path ending; the newest where several match, as a dialog opens on top.
+		public static GameObject Find(string name)
+		{
+			return EngineHost.allObjects.LastOrDefault(go => go && go.activeInHierarchy && (go.name == name || ScreenText.PathOf(go).EndsWith("/" + name)));
+		}
+	}
+}

@@ -1,0 +1,42 @@
+// Stand-in for Unity's UnityEngine.Bounds: an axis-aligned box (center and extents).
+namespace UnityEngine
+{
+	public struct Bounds
+	{
+		Vector3 mCenter;
+		Vector3 mExtents;
+
+		public Bounds(Vector3 center, Vector3 size) { mCenter = center; mExtents = size * 0.5f; }
+
+		public Vector3 center { get { return mCenter; } set { mCenter = value; } }
+		public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
+		public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
+		public Vector3 min { get { return mCenter - mExtents; } set { SetMinMax(value, max); } }
+		public Vector3 max { get { return mCenter + mExtents; } set { SetMinMax(min, value); } }
+
+		public void SetMinMax(Vector3 mn, Vector3 mx) { mExtents = (mx - mn) * 0.5f; mCenter = mn + mExtents; }
+
+		public void Encapsulate(Vector3 p)
+		{
+			Vector3 mn = min, mx = max;
+			SetMinMax(new Vector3(Mathf.Min(mn.x, p.x), Mathf.Min(mn.y, p.y), Mathf.Min(mn.z, p.z)),
+				new Vector3(Mathf.Max(mx.x, p.x), Mathf.Max(mx.y, p.y), Mathf.Max(mx.z, p.z)));
+		}
+
+		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
+
+		public bool Contains(Vector3 p)
+		{
+			Vector3 mn = min, mx = max;
+			return p.x >= mn.x && p.x <= mx.x && p.y >= mn.y && p.y <= mx.y && p.z >= mn.z && p.z <= mx.z;
+		}
+
+		public bool Intersects(Bounds b)
+		{
+			Vector3 mn = min, mx = max, bn = b.min, bx = b.max;
+			return mn.x <= bx.x && mx.x >= bn.x && mn.y <= bx.y && mx.y >= bn.y && mn.z <= bx.z && mx.z >= bn.z;
+		}
+
+		public override string ToString() { return string.Format("Center: {0}, Extents: {1}", mCenter, mExtents); }
+	}
+}

@@ -1,0 +1,103 @@
+// Stand-in for Unity's UnityEngine.ParticleSystem: holds state; "plays" for its duration, counts only the particles the game sets.
+namespace UnityEngine
+{
+	public class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			public Vector3 position;
+			public Vector3 velocity;
+			public float lifetime;
+			public float startLifetime;
+			public float size;
+			public Color32 color;
+			public uint randomSeed;
+		}
+
+		public struct CollisionEvent
+		{
+			public Vector3 intersection;
+			public Vector3 normal;
+			public Vector3 velocity;
+			public Collider collider;
+		}
+
+		public float duration = 1f;
+		public bool loop;
+		public bool playOnAwake = true;
+		public float startSpeed = 5f;
+		public float startSize = 1f;
+		public float startLifetime = 1f;
+		public Color startColor = Color.white;
+		public float gravityModifier;
+		public float emissionRate = 10f;
+		public bool enableEmission = true;
+		public float playbackSpeed = 1f;
+		Particle[] mParticles = new Particle[0];
+		float mStart = -1f;
+		bool mPlaying;
+
+		public bool isPlaying { get { return mPlaying && (loop || Time.time < mStart + duration); } }
+		public bool isStopped { get { return !isPlaying; } }
+		public int particleCount { get { return mParticles.Length; } }
+		public int safeCollisionEventSize { get { return 0; } }
+
+		public void Play() { Play(true); }
+
+		public void Play(bool withChildren)
+		{
+			mPlaying = true;
+			mStart = Time.time;
+			if (withChildren) foreach (ParticleSystem c in Children()) c.Play(false);
+		}
+
+		public void Stop() { Stop(true); }
+
+		public void Stop(bool withChildren)
+		{
+			if (isPlaying) mStart = Time.time - duration;
+			mPlaying = false;
+			if (withChildren) foreach (ParticleSystem c in Children()) c.Stop(false);
+		}
+
+		public void Clear() { Clear(true); }
+
+		public void Clear(bool withChildren)
+		{
+			mParticles = new Particle[0];
+			if (withChildren) foreach (ParticleSystem c in Children()) c.Clear(false);
+		}
+
+		public bool IsAlive() { return IsAlive(true); }
+
+		public bool IsAlive(bool withChildren)
+		{
+			bool alive = isPlaying || mParticles.Length > 0 || (mStart >= 0f && Time.time < mStart + duration + startLifetime && mPlaying);
+			if (!alive && withChildren) foreach (ParticleSystem c in Children()) if (c.IsAlive(false)) return true;
+			return alive;
+		}
+
+		public int GetParticles(Particle[] particles)
+		{
+			int n = System.Math.Min(particles.Length, mParticles.Length);
+			System.Array.Copy(mParticles, particles, n);
+			return n;
+		}
+
+		public void SetParticles(Particle[] particles, int size)
+		{
+			mParticles = new Particle[System.Math.Max(0, System.Math.Min(size, particles.Length))];
+			System.Array.Copy(particles, mParticles, mParticles.Length);
+		}
+
+		public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents) { return 0; }
+
+		ParticleSystem[] Children()
+		{
+			ParticleSystem[] all = GetComponentsInChildren<ParticleSystem>(true);
+			return System.Array.FindAll(all, p => p != this);
+		}
+
+		internal override void Activated() { if (playOnAwake) Play(false); }
+	}
+}

@@ -1,0 +1,93 @@
+// Stand-in for Unity's UnityEngine.WWW: a real HTTP request through HttpClient (POST when a form is given); file:// reads the file.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient sClient = new HttpClient();
+
+		readonly string mUrl;
+		Task mTask;
+		byte[] mBytes;
+		string mError;
+		Texture2D mTexture;
+
+		public WWW(string url) : this(url, (byte[])null) { }
+
+		public WWW(string url, WWWForm form) : this(url, form != null ? form.data : null) { }
+
+		public WWW(string url, byte[] postData)
+		{
+			mUrl = url;
+			mTask = Task.Run(() => Fetch(url, postData));
+		}
+
+		async Task Fetch(string url, byte[] postData)
+		{
+			try
+			{
+				if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+				{
+					string path = new Uri(url).LocalPath;
+					if (File.Exists(path)) mBytes = File.ReadAllBytes(path);
+					else mError = "Couldn't open file " + path;
+					return;
+				}
+				HttpResponseMessage response;
+				if (postData != null)
+				{
+					ByteArrayContent content = new ByteArrayContent(postData);
+					content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+					response = await sClient.PostAsync(url, content).ConfigureAwait(false);
+				}
+				else response = await sClient.GetAsync(url).ConfigureAwait(false);
+				mBytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+				if (!response.IsSuccessStatusCode) mError = (int)response.StatusCode + " " + response.ReasonPhrase;
+			}
+			catch (Exception e)
+			{
+				mError = e.InnerException != null ? e.InnerException.Message : e.Message;
+			}
+		}
+
+		public string url { get { return mUrl; } }
+		public bool isDone { get { return mTask.IsCompleted; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return isDone ? mError : null; } }
+		public byte[] bytes { get { return isDone && mBytes != null ? mBytes : new byte[0]; } }
+
+		public string text
+		{
+			get
+			{
+				byte[] b = bytes;
+				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+			}
+		}
+
+		public Texture2D texture
+		{
+			get
+			{
+				if (mTexture == null)
+				{
+					mTexture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+					if (isDone && mBytes != null) mTexture.LoadImage(mBytes);
+				}
+				return mTexture;
+			}
+		}
+
+		public void LoadImageIntoTexture(Texture2D tex) { if (isDone && mBytes != null) tex.LoadImage(mBytes); }
+
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+
+		public void Dispose() { }
+	}
+}
