@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public static void Register()
 		{
@@ -43,8 +43,7 @@ namespace Host
 			ui.waitingDialog = ui.dialogPrefabs[(int)DialogType.Waiting].dialog as UIDlgWaiting;
 			Build.Child<LoginManager>(root, "LoginManager");
 			SNSManager sns = Build.Child<SNSManager>(root, "SNSManager");
-			Build.Child<SNSDummy>(sns.gameObject, "SNSDummy");
-			sns.RefreshSNSApis();
+			sns.apis = new SNSApi[] { Build.Child<SNSDummy>(sns.gameObject, "SNSDummy") };
 			NetworkManager network = Build.Child<NetworkManager>(root, "NetworkManager");
 			network.apis = new ClientApi[] { Build.Child<ClientDummy>(network.gameObject, "ClientDummy") };
 			return root;
@@ -92,6 +91,7 @@ namespace Host
 			LoginStarter starter = Build.Button(parent, name, key, onClick).gameObject.AddComponent<LoginStarter>();
 			starter.snsType = snsType;
 			starter.clientType = clientType;
+			starter.goForwardAfterLogin = false;
 			starter.labelStatus = Build.Child<UILabel>(starter.gameObject, "Status");
 			return starter;
 		}

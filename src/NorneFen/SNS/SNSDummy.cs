@@ -75,10 +75,6 @@ namespace NorneFen.SNS
         {
         }
 
-        /// <summary>
-        /// Also calls InvokeFriendList itself; the manager calls it again, so OnResultFriendList
-        /// may arrive twice.
-        /// </summary>
         public override void InvokeSelfInfo()
         {
             Dictionary<string, object> self = new Dictionary<string, object>();
@@ -87,8 +83,6 @@ namespace NorneFen.SNS
             self.Add(pictureUrlKey, string.Empty);
 
             OnResultSelfInfo(self, true, string.Empty);
-
-            InvokeFriendList();
         }
 
         public override void InvokeFriendList()
