@@ -1,6 +1,7 @@
 // Helpers for the scene builders: objects, children and the widget fields a scene or prefab would have set.
 using System;
 using System.Reflection;
+using NorneFen.UI;
 using UnityEngine;
 
 namespace Host
@@ -78,6 +79,12 @@ namespace Host
 					if(field.FieldType == typeof(GameObject))
 					{
 						field.SetValue(component, Child(component.gameObject, field.Name));
+					}
+					else if(field.FieldType == typeof(UIDialogButton))
+					{
+						UIDialogButton button = Button(component.gameObject, field.Name, null, null).gameObject.AddComponent<UIDialogButton>();
+						button.dialog = component as UIDialogBase;
+						field.SetValue(component, Widgets(button));
 					}
 					else if(IsWidget(field.FieldType))
 					{

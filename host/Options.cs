@@ -9,6 +9,8 @@ namespace Host
 		public string userData = Environment.GetEnvironmentVariable("GAME_USERDATA") ?? "userdata";
 		public float step = 1f / 30f;
 		public string scene = "Logo";
+		// The game server's address (GameConfig.gameUrl), e.g. the stand-in's http://127.0.0.1:8480; empty: none.
+		public string server = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "";
 
 		public static Options Parse(string[] args)
 		{
@@ -19,8 +21,9 @@ namespace Host
 				switch(args[i])
 				{
 				case "--userdata": options.userData = value; break;
+				case "--server": options.server = value; break;
 				case "--step": options.step = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
-				default: throw new ArgumentException("unknown option " + args[i] + "\nusage: host [--userdata DIR] [--step SECONDS]");
+				default: throw new ArgumentException("unknown option " + args[i] + "\nusage: host [--userdata DIR] [--step SECONDS] [--server URL]");
 				}
 				if(value == null)
 				{

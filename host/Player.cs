@@ -27,6 +27,8 @@ namespace Host
 		{
 			EngineHost.persistentDataPath = mOptions.userData;
 			EngineHost.resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+			// Before the scenes are built: ClientNVP takes the address when it is created.
+			GameConfig.gameUrl = mOptions.server;
 			Scenes.Register();
 			U3dPlugin.Register();
 			Application.LoadLevel(mOptions.scene);
@@ -129,10 +131,18 @@ namespace Host
 			return "";
 		}
 
-		// The active object with that name or path ending; the newest where several match, as a dialog opens on top.
+		// The active object with that name or path ending, else the one that holds a label showing that text; the newest
+		// where several match, as a dialog opens on top.
 		public static GameObject Find(string name)
 		{
-			return EngineHost.allObjects.LastOrDefault(go => go && go.activeInHierarchy && (go.name == name || ScreenText.PathOf(go).EndsWith("/" + name)));
+			List<GameObject> shown = EngineHost.allObjects.Where(go => go && go.activeInHierarchy).ToList();
+			GameObject found = shown.LastOrDefault(go => go.name == name || ScreenText.PathOf(go) == name || ScreenText.PathOf(go).EndsWith("/" + name));
+			if(found == null)
+			{
+				UILabel label = shown.Select(go => go.GetComponent<UILabel>()).LastOrDefault(l => l != null && l.text == name);
+				found = label == null ? null : label.GetComponent<Collider>() != null || label.transform.parent == null ? label.gameObject : label.transform.parent.gameObject;
+			}
+			return found;
 		}
 	}
 }

@@ -17,6 +17,8 @@ namespace Host
 			Build.Prefab(ManagerLauncher.managerResourceName, Managers());
 			EngineHost.RegisterScene("Logo", Logo);
 			EngineHost.RegisterScene("Title", Title);
+			EngineHost.RegisterScene("MainMenu", MainMenu);
+			RegisterGame();
 		}
 
 		//--------------------------------------
@@ -34,19 +36,75 @@ namespace Host
 			localization.languages = new[] { new LocalizationManager.Language { language = SystemLanguage.Chinese, textAsset = Resources.Load("Localization/Chinese") as TextAsset } };
 			Build.Child<ObjectCacheManager>(root, "ObjectCacheManager");
 			Build.Child<NorneFen.FX.SoundManager>(root, "SoundManager");
-			Build.Child<Navigation>(root, "Navigation");
+			Navigation navigation = Build.Child<Navigation>(root, "Navigation");
+			navigation.forwardScenes.Add(new Navigation.ForwardScene { scene = "MainMenu", forwardScene = "GamePlay" });
+			Build.Child<GameManager>(root, "GameManager");
+			Build.Child<EventManager>(root, "EventManager");
+			PSADataManager data = Build.Child<PSADataManager>(root, "PSADataManager");
+			data.gameData = Build.Child<PSAGameData>(data.gameObject, "GameData");
+			data.playData = Build.Child<PSAPlayData>(data.gameObject, "PlayData");
+			data.saveData = Build.Child<PSASaveData>(data.gameObject, "SaveData");
+			Build.Child<NorneFen.Billing.BillingManager>(root, "BillingManager");
+			Items(Build.Child<PopStarArcade.ItemManager>(root, "ItemManager").gameObject);
+			Build.Child<MissionManager>(root, "MissionManager");
 			PopStarArcade.UIManager ui = Build.Child<PopStarArcade.UIManager>(root, "UIManager");
 			foreach(DialogType type in Enum.GetValues(typeof(DialogType)))
 			{
 				ui.dialogPrefabs.Add(UIDialogData.New(type.ToString(), Dialog(type)));
 			}
 			ui.waitingDialog = ui.dialogPrefabs[(int)DialogType.Waiting].dialog as UIDlgWaiting;
-			Build.Child<LoginManager>(root, "LoginManager");
+			LoginManager login = Build.Child<LoginManager>(root, "LoginManager");
+			login.loginErrorKey = "Message/LoginError";
+			login.loginTimeoutKey = "Message/LoginTimeout";
 			SNSManager sns = Build.Child<SNSManager>(root, "SNSManager");
-			sns.apis = new SNSApi[] { Build.Child<SNSDummy>(sns.gameObject, "SNSDummy") };
+			SNSQQ qq = Build.Child<SNSQQ>(sns.gameObject, "SNSQQ");
+			qq.myInfo = qq.friendsInfo = new TextAsset();
+			sns.apis = new SNSApi[] { Build.Child<SNSDummy>(sns.gameObject, "SNSDummy"), qq };
 			NetworkManager network = Build.Child<NetworkManager>(root, "NetworkManager");
-			network.apis = new ClientApi[] { Build.Child<ClientDummy>(network.gameObject, "ClientDummy") };
+			network.apis = new ClientApi[] { Build.Child<ClientDummy>(network.gameObject, "ClientDummy"), network.gameObject.AddComponent<PopStarArcade.ClientNVP>() };
+			// The server's parts, at GameConfig.gameUrl: the cloud save, mail, notices, the clock and crash reports.
+			storage.dataStorages = new DataStorage[] { storage.dataStorages[0], Build.Child<DataStorageNVPServer>(storage.gameObject, "NVPServer") };
+			Build.Child<NorneFen.Mail.MailManager>(root, "MailManager");
+			Build.Child<NorneFen.Notice.NoticeManager>(root, "NoticeManager");
+			Build.Child<TimerManager>(root, "TimerManager");
+			if(GameConfig.gameUrl != "")
+			{
+				Build.Child<ErrorManager>(root, "ErrorManager").serverURL = GameConfig.gameUrl + "/report";
+			}
 			return root;
+		}
+
+		// The item templates the ItemManager finds among its children: coins, hearts, the stage items and the
+		// game items of the item bar, with their starting counts and prices in coins.
+		private static void Items(GameObject manager)
+		{
+			Item<CoinItem>(manager, "coin", 10, 0).coinType = CoinItem.CoinType.Single;
+			Item<CoinItem>(manager, "coin.sns", 0, 0).coinType = CoinItem.CoinType.SNS;
+			Item<HeartItem>(manager, "heart", 5, 10);
+			Item<RetryItem>(manager, "retry", 0, 20);
+			Item<SaveItem>(manager, "save", 0, 20);
+			Item<ResurrectItem>(manager, "resurrect", 0, 30);
+			foreach(GameItemFunction function in new[] { GameItemFunction.Undo, GameItemFunction.Shuffle, GameItemFunction.Hammer, GameItemFunction.Paint })
+			{
+				GameItem item = Item<GameItem>(manager, function.ToString().ToLowerInvariant(), 1, 10);
+				item.itemFunction = function;
+				item.needCell = function == GameItemFunction.Hammer || function == GameItemFunction.Paint;
+			}
+		}
+
+		private static T Item<T>(GameObject manager, string guid, int initCount, int coins) where T : PopStarArcade.ItemTemplate
+		{
+			T item = Build.Child<T>(manager, guid);
+			item.guid = guid;
+			item.itemName = "Item/" + guid;
+			item.initCount = initCount;
+			item.coins = coins;
+			item.purchaseByCoin = coins > 0;
+			if(coins > 0)
+			{
+				item.saleData = new[] { new ItemSaleData { itemTemplate = item, count = 1, price = coins, useCoin = true } };
+			}
+			return item;
 		}
 
 		// The dialog prefab of a type: its UIDlg component, found by the type's name, with its widgets.
@@ -54,13 +112,14 @@ namespace Host
 		{
 			Type component = typeof(PopStarArcade.UIManager).Assembly.GetType("PopStarArcade.UIDlg" + type)
 				?? typeof(UIDialogBase).Assembly.GetType("NorneFen.UI.UIDlg" + type);
-			if(component == null || !typeof(UIDialogBase).IsAssignableFrom(component))
-			{
-				return null;
-			}
-			GameObject root = Build.Root("Dlg" + type);
+			return component != null && typeof(UIDialogBase).IsAssignableFrom(component) ? Dialog(component) : null;
+		}
+
+		private static UIDialogBase Dialog(Type component)
+		{
+			GameObject root = Build.Root(component.Name);
 			UIDialogBase dialog = (UIDialogBase)Build.Widgets(root.AddComponent(component));
-			Build.Prefab("Dialogs/" + type, root);
+			Build.Prefab("Dialogs/" + component.Name, root);
 			return dialog;
 		}
 
@@ -80,10 +139,39 @@ namespace Host
 			PopStarArcade.Title title = root.AddComponent<PopStarArcade.Title>();
 			Build.Child<AlvaraHelper>(root, "AlvaraHelper");
 			title.loginStarterSingle = LoginButton(root, "LoginSingle", "Button/Play", title.PlaySingle, "Dummy", "Dummy");
-			title.loginStarterQQ = LoginButton(root, "LoginQQ", "Word/QQLogin", title.PlayQQ, "SNSQQ", "Dummy");
-			title.loginStarterWeChat = LoginButton(root, "LoginWeChat", "Word/WeixinLogin", title.ConfirmPlayWeChat, "WeChat", "Dummy");
+			title.loginStarterQQ = LoginButton(root, "LoginQQ", "Word/QQLogin", title.PlayQQ, "SNSQQ", "NorneFen_NVP");
+			title.loginStarterWeChat = LoginButton(root, "LoginWeChat", "Word/WeixinLogin", title.ConfirmPlayWeChat, "WeChat", "NorneFen_NVP");
 			Build.Child<UILabel>(root, "LoginType").gameObject.AddComponent<UILoginType>();
 			root.SetActive(true);
+		}
+
+		private static void MainMenu()
+		{
+			GameObject root = Build.Root("MainMenu");
+			Build.Child<AlvaraHelper>(root, "AlvaraHelper");
+			PlayButton(root, "Play").chooseGame = true;
+			PlayButton(root, "Resume").resumeGame = true;
+			PlayButton(root, "Load").loadGame = true;
+			Build.Button(root, "ExchangeCode", "Dialog/ExchangeCode/Title", null).gameObject.AddComponent<UIBtnExchangeCode>();
+			DialogButton(root, "Option", Dialog(typeof(UIDlgOption)));
+			DialogButton(root, "Mailbox", Dialog(typeof(PopStarArcade.UIDlgMailbox)));
+			DialogButton(root, "Notices", Dialog(typeof(UIDlgNoticeList)));
+			DialogButton(root, "Statistics", Dialog(typeof(UIDlgStatistics)));
+			root.SetActive(true);
+		}
+
+		private static UIBtnPlayGame PlayButton(GameObject parent, string name)
+		{
+			UIButton button = Build.Button(parent, name, "Button/Play", null);
+			UIBtnPlayGame play = button.gameObject.AddComponent<UIBtnPlayGame>();
+			play.labelText = button.transform.Find("Label").GetComponent<UILocalizedLabel>();
+			return play;
+		}
+
+		// A button that opens a copy of the dialog prefab, as the menu's buttons open their dialogs.
+		private static void DialogButton(GameObject parent, string name, UIDialogBase dialog)
+		{
+			Build.Button(parent, name, "Button/" + name, () => NorneFen.Util.Generic.OpenDialog(dialog));
 		}
 
 		private static LoginStarter LoginButton(GameObject parent, string name, string key, EventDelegate.Callback onClick, string snsType, string clientType)

@@ -1,4 +1,5 @@
 // What the start program's `show` prints: the active objects that show something, as text.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -16,6 +17,7 @@ namespace Host
 			{
 				Append(text, go.transform);
 			}
+			Board(text);
 			foreach(string gui in EngineHost.guiTexts)
 			{
 				text.Append("gui \"").Append(gui).Append("\"\n");
@@ -35,7 +37,7 @@ namespace Host
 
 		private static void Append(StringBuilder text, Transform transform)
 		{
-			if(!transform.gameObject.activeSelf)
+			if(!transform.gameObject.activeSelf || transform.GetComponent<NorneFen.GGame.GameCell>())
 			{
 				return;
 			}
@@ -55,6 +57,32 @@ namespace Host
 			for(int i = 0; i < transform.childCount; i++)
 			{
 				Append(text, transform.GetChild(i));
+			}
+		}
+
+		// The board in play as rows of star colours (0 empty; a letter cell adds its letter, a weather cell R or S,
+		// a selected cell *), with the stage, the score, the target and the selection "n / score".
+		private static void Board(StringBuilder text)
+		{
+			PopStarArcade.PSALogic logic = PopStarArcade.PSALogic.instance;
+			if(!logic || logic.gameGrid.dataArray == null)
+			{
+				return;
+			}
+			int selected = logic.gameGrid.selectedCells.Count;
+			text.Append("board stage ").Append(PopStarArcade.StageLogic.instance.stage).Append(", score ").Append(logic.gameFactors.finalScore)
+				.Append(", target ").Append(logic.gameFactors.targetScore).Append(", ").Append(logic.status);
+			text.Append(selected > 0 ? ", selection " + selected + " / " + PopStarArcade.PSALogic.CalculateScore(selected) : "").Append('\n');
+			for(int row = 0; row < logic.gameGrid.rows; row++)
+			{
+				for(int column = 0; column < logic.gameGrid.columns; column++)
+				{
+					PopStarArcade.PSACellInfo cell = logic.GetCellInfo(row, column);
+					string mark = cell.isEmpty || !cell.isStar ? "0" : Math.Max(cell.starType, 0).ToString();
+					mark += cell.letterIndex >= 0 ? cell.letter.ToString() : cell.weather != PopStarArcade.WeatherEffect.None ? cell.weather.ToString().Substring(0, 1) : "";
+					text.Append(' ', 4 - mark.Length).Append(mark).Append(cell.isSelected ? "*" : " ");
+				}
+				text.Append('\n');
 			}
 		}
 

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string persistentDataPath { get { return EngineHost.persistentDataPath; } }
 		public static string loadedLevelName { get { return mLoadedLevelName; } }
-		public static int loadedLevel { get { return EngineHost.LevelIndex(mLoadedLevelName); } }
 
 		public static void LoadLevel(string name) { EngineHost.LoadLevel(name, false); }
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.LoadLevel(name, true); }

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		float mStart = -1f;
 		bool mPlaying;
@@ -49,8 +48,6 @@ namespace UnityEngine
 			mStart = Time.time + delay;
 		}
 
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { mPlaying = false; }
 		public void Pause() { mPlaying = false; }
 

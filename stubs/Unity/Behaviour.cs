@@ -17,7 +17,5 @@ namespace UnityEngine
 				EngineHost.CallMessage(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return mEnabled && mGameObject != null && mGameObject.activeInHierarchy; } }
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public Bounds(Vector3 center, Vector3 size) { mCenter = center; mExtents = size * 0.5f; }
 
 		public Vector3 center { get { return mCenter; } set { mCenter = value; } }
-		public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
 		public Vector3 size { get { return mExtents * 2f; } set { mExtents = value * 0.5f; } }
 		public Vector3 min { get { return mCenter - mExtents; } set { SetMinMax(value, max); } }
 		public Vector3 max { get { return mCenter + mExtents; } set { SetMinMax(min, value); } }
@@ -29,12 +28,6 @@ namespace UnityEngine
 		{
 			Vector3 mn = min, mx = max;
 			return p.x >= mn.x && p.x <= mx.x && p.y >= mn.y && p.y <= mx.y && p.z >= mn.z && p.z <= mx.z;
-		}
-
-		public bool Intersects(Bounds b)
-		{
-			Vector3 mn = min, mx = max, bn = b.min, bx = b.max;
-			return mn.x <= bx.x && mx.x >= bn.x && mn.y <= bx.y && mx.y >= bn.y && mn.z <= bx.z && mx.z >= bn.z;
 		}
 
 		public override string ToString() { return string.Format("Center: {0}, Extents: {1}", mCenter, mExtents); }

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Camera: an orthographic camera's state and its point conversions (no rendering).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class Camera : Behaviour
@@ -10,9 +8,6 @@ namespace UnityEngine
 		public float depth;
 		public int cullingMask = -1;
 		public int eventMask = -1;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float fieldOfView = 60f;
 		public Color backgroundColor = Color.black;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		float mAspect = -1f;
@@ -24,33 +19,19 @@ namespace UnityEngine
 				foreach (Object o in EngineHost.FindAll(typeof(Camera), false))
 				{
 					Camera c = (Camera)o;
-					if (c.enabled && c.CompareTag("MainCamera")) return c;
+					if (c.enabled && c.tag == "MainCamera") return c;
 				}
 				return null;
 			}
 		}
 
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> r = new List<Camera>();
-				foreach (Object o in EngineHost.FindAll(typeof(Camera), false)) if (((Camera)o).enabled) r.Add((Camera)o);
-				return r.ToArray();
-			}
-		}
-
-		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
+		Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 
 		public float aspect
 		{
 			get { return mAspect > 0f ? mAspect : pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f; }
 			set { mAspect = value; }
 		}
-
-		public void ResetAspect() { mAspect = -1f; }
 
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{
@@ -65,8 +46,8 @@ namespace UnityEngine
 			return new Vector3(l.x / w + 0.5f, l.y / h + 0.5f, l.z);
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-		public Vector3 ScreenToViewportPoint(Vector3 s) { Rect r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
+		Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
+		Vector3 ScreenToViewportPoint(Vector3 s) { Rect r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
 		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
 	}

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}

@@ -22,8 +22,6 @@ namespace UnityEngine
 			set { mGameObject.tag = value; }
 		}
 
-		public bool CompareTag(string t) { return mGameObject.tag == t; }
-
 		// Engine components that start on activation (playOnAwake) override this.
 		internal virtual void Activated() { }
 
@@ -39,6 +37,7 @@ namespace UnityEngine
 		public Component[] GetComponents(Type type) { return mGameObject.GetComponents(type); }
 		public Component GetComponentInChildren(Type type) { return mGameObject.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return mGameObject.GetComponentsInChildren(type, includeInactive); }

@@ -121,6 +121,7 @@ namespace UnityEngine
 			sInStep = true;
 			try
 			{
+				WWW.WaitPending(deltaTime);
 				Time.Advance(deltaTime);
 				sKeysNow = sKeysPending;
 				sKeysPending = new HashSet<KeyCode>();
@@ -378,7 +379,6 @@ namespace UnityEngine
 			foreach (GameObject g in SceneObjects())
 				if (g.mTransform.mParent == null && !g.mDontDestroy) DestroyNow(g);
 			Application.mLoadedLevelName = name;
-			Time.LevelLoaded();
 			sScenes[name]();
 			int level = LevelIndex(name);
 			foreach (MonoBehaviour mb in Behaviours()) if (Runs(mb)) CallMethod(mb, "OnLevelWasLoaded", level, 1);

@@ -32,7 +32,6 @@ namespace UnityEngine
 		public int fontSize;
 		public FontStyle fontStyle;
 		public bool stretchWidth;
-		public bool wordWrap;
 
 		// A rough measure: half the font size (12 when unset) a character, one line high, plus padding.
 		public Vector2 CalcSize(GUIContent content)
@@ -62,8 +61,6 @@ namespace UnityEngine
 		public static Color color = Color.white;
 		public static Color contentColor = Color.white;
 		public static Color backgroundColor = Color.white;
-		public static bool enabled = true;
-		public static int depth;
 
 		public static GUISkin skin
 		{

@@ -38,8 +38,6 @@ namespace UnityEngine
 			set { mTag = value ?? "Untagged"; }
 		}
 
-		public bool CompareTag(string t) { return mTag == t; }
-
 		public bool activeSelf { get { return mActiveSelf; } }
 
 		public bool activeInHierarchy
@@ -141,10 +139,12 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 
-		public Component GetComponentInChildren(Type type)
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+
+		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			List<GameObject> all = new List<GameObject>();
-			if (activeInHierarchy) Collect(all, false);
+			if (includeInactive || activeInHierarchy) Collect(all, includeInactive);
 			foreach (GameObject g in all)
 			{
 				Component c = g.GetComponent(type);
@@ -153,7 +153,8 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
@@ -263,9 +264,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
-		public static GameObject FindWithTag(string tag)
+		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject g in EngineHost.SceneObjects()) if (g.mTag == tag && g.activeInHierarchy) return g;
 			return null;

@@ -9,10 +9,6 @@ namespace UnityEngine
 		internal bool mAwoken;
 		internal bool mStarted;
 
-		public bool useGUILayout = true;
-
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) return null;

@@ -18,8 +18,6 @@ namespace UnityEngine
 			set { mName = value; }
 		}
 
-		public int GetInstanceID() { return mId; }
-
 		internal Object CloneObject()
 		{
 			Object o = (Object)MemberwiseClone();

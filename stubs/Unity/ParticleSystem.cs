@@ -31,14 +31,11 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public float gravityModifier;
 		public float emissionRate = 10f;
-		public bool enableEmission = true;
-		public float playbackSpeed = 1f;
 		Particle[] mParticles = new Particle[0];
 		float mStart = -1f;
 		bool mPlaying;
 
 		public bool isPlaying { get { return mPlaying && (loop || Time.time < mStart + duration); } }
-		public bool isStopped { get { return !isPlaying; } }
 		public int particleCount { get { return mParticles.Length; } }
 		public int safeCollisionEventSize { get { return 0; } }
 

@@ -16,13 +16,5 @@ namespace UnityEngine
 
 		public static float Range(float min, float max) { return min + (float)(sRandom.Next(0, 1 << 24) / (double)((1 << 24) - 1)) * (max - min); }
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double a = sRandom.NextDouble() * 2 * System.Math.PI, r = System.Math.Sqrt(sRandom.NextDouble());
-				return new Vector2((float)(r * System.Math.Cos(a)), (float)(r * System.Math.Sin(a)));
-			}
-		}
 	}
 }

@@ -1,11 +1,10 @@
-// Stand-in for Unity's UnityEngine.Renderer and MeshRenderer: holds materials and visibility (no drawing).
+// Stand-in for Unity's UnityEngine.Renderer: holds materials and visibility (no drawing).
 namespace UnityEngine
 {
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material sharedMaterial;
-		public int sortingOrder;
+		Material sharedMaterial;
 		bool mOwnMaterial;
 
 		public Material material
@@ -31,9 +30,5 @@ namespace UnityEngine
 			get { return material != null ? new[] { material } : new Material[0]; }
 			set { material = value != null && value.Length > 0 ? value[0] : null; }
 		}
-
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
-
-	public class MeshRenderer : Renderer { }
 }

@@ -47,7 +47,5 @@ namespace UnityEngine
 		}
 
 		public static Object[] FindObjectsOfTypeAll(Type type) { return (Object[])EngineHost.ToArray(EngineHost.FindAll(type, true), type); }
-
-		public static void UnloadUnusedAssets() { }
 	}
 }

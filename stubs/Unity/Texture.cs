@@ -41,7 +41,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public byte[] EncodeToPNG() { return mData; }
 
 		// Pixels the game set; an image loaded from bytes is not decoded, so it reads as clear pixels.
 		public Color[] GetPixels()

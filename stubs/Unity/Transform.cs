@@ -72,28 +72,6 @@ namespace UnityEngine
 			return cur;
 		}
 
-		public Transform FindChild(string name) { return Find(name); }
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.mParent) if (t == p) return true;
-			return false;
-		}
-
-		public void DetachChildren() { foreach (Transform c in mChildren.ToArray()) c.SetParent(null, true); }
-
-		public int GetSiblingIndex() { return mParent != null ? mParent.mChildren.IndexOf(this) : 0; }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (mParent == null) return;
-			mParent.mChildren.Remove(this);
-			mParent.mChildren.Insert(Mathf.Clamp(index, 0, mParent.mChildren.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
 		public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
 		#endregion
 
@@ -118,12 +96,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -145,27 +117,6 @@ namespace UnityEngine
 
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
-
-		public void Translate(Vector3 t, Space relativeTo)
-		{
-			if (relativeTo == Space.World) position += t;
-			else position += TransformDirection(t);
-		}
-
-		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-
-		public void Rotate(Vector3 euler, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(euler);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		#endregion
 	}
 }

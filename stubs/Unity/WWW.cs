@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.WWW: a real HTTP request through HttpClient (POST when a form is given); file:// reads the file.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -10,6 +11,7 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient sClient = new HttpClient();
+		static readonly List<Task> sPending = new List<Task>();
 
 		readonly string mUrl;
 		Task mTask;
@@ -25,6 +27,20 @@ namespace UnityEngine
 		{
 			mUrl = url;
 			mTask = Task.Run(() => Fetch(url, postData));
+			lock (sPending) sPending.Add(mTask);
+		}
+
+		// Waits up to the given real seconds for the requests in flight, so that a frame's step of game time is
+		// not shorter in real time while the network is busy (EngineHost.Step).
+		internal static void WaitPending(float seconds)
+		{
+			Task[] pending;
+			lock (sPending)
+			{
+				sPending.RemoveAll(t => t.IsCompleted);
+				pending = sPending.ToArray();
+			}
+			if (pending.Length > 0) Task.WaitAll(pending, TimeSpan.FromSeconds(seconds));
 		}
 
 		async Task Fetch(string url, byte[] postData)
@@ -85,8 +101,6 @@ namespace UnityEngine
 		}
 
 		public void LoadImageIntoTexture(Texture2D tex) { if (isDone && mBytes != null) tex.LoadImage(mBytes); }
-
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
 
 		public void Dispose() { }
 	}

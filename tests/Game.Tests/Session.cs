@@ -1,6 +1,8 @@
 // Starts the host's player on a fresh userdata folder, as `dotnet run --project host` does.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -11,13 +13,31 @@ namespace Game.Tests
 {
 	public static class Session
 	{
-		public static Player Start(string userData = null)
+		public static Player Start(string userData = null, string[] hostArgs = null)
 		{
 			EngineHost.Reset();
+			ForgetProcessState();
 			userData = userData ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Player player = new Player(Options.Parse(new[] { "--userdata", userData }));
+			Player player = new Player(Options.Parse(new[] { "--userdata", userData }.Concat(hostArgs ?? new string[0]).ToArray()));
 			player.Start();
 			return player;
+		}
+
+		// What the game keeps once a process (the packet handlers made by the managers' Awake, the launcher's quitting
+		// mark); each test starts a new game.
+		private static void ForgetProcessState()
+		{
+			typeof(NorneFen.ManagerLauncher).GetField("mQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			foreach(Type type in typeof(NorneFen.Network.PacketHandlerBase).Assembly.GetTypes())
+			{
+				for(Type handler = type; handler != null && !type.IsAbstract; handler = handler.BaseType)
+				{
+					if(handler.IsGenericType && handler.GetGenericTypeDefinition().Name.StartsWith("PacketHandler"))
+					{
+						handler.GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+					}
+				}
+			}
 		}
 	}
 }

@@ -526,11 +526,9 @@ namespace NorneFen.Network
 
             
             bool rt = OnReceive(response);
-            if (rt)
-            {
-                packet.packetUnits.Remove(packetUnit);
-                packet.packetUnitDict.Remove(packetUnit.request.packetId);
-            }
+            // Answered, handled or not: its callbacks have run, so the unit is neither resent nor answered again.
+            packet.packetUnits.Remove(packetUnit);
+            packet.packetUnitDict.Remove(packetUnit.request.packetId);
             return rt;
         }
 	}

@@ -103,11 +103,12 @@ namespace NorneFen.Util
 		}
 
 		/// <summary>
-		/// Takes the dialog off the stack; false when it is not open (already closed).
+		/// Takes the dialog off the stack; false when it was already closed. A dialog shown without OpenDialog (a copy
+		/// the game activates itself, as the level info) is not on the stack and closes too.
 		/// </summary>
 		public static bool OnClosedDialog(UIDialogBase dialog)
 		{
-			return mDialogs.Remove(dialog);
+			return mDialogs.Remove(dialog) || !dialog.closeCalled;
 		}
 
 		/// <summary>
