@@ -16,7 +16,7 @@ namespace PopStarArcade {
 		/// Every change is saved with the other item counts (PSAGameData.SaveItems skips it while
 		/// loading or logged out).
 		/// </summary>
-		public new int itemCount {
+		public override int itemCount {
 			get { return base.itemCount; }
 			set {
 				if (base.itemCount == value) return;
