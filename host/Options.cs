@@ -9,8 +9,14 @@ namespace Host
 		public string userData = Environment.GetEnvironmentVariable("GAME_USERDATA") ?? "userdata";
 		public float step = 1f / 30f;
 		public string scene = "Logo";
+		// The folder the file browser scene (UIDlgFile) lists first.
+		public string folder = ".";
 		// The game server's address (GameConfig.gameUrl), e.g. the stand-in's http://127.0.0.1:8480; empty: none.
 		public string server = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "";
+		// The Java plugin's settings: the QQ/WeChat account signed in on the phone, its friends, the apps not installed.
+		public string user = "10001";
+		public string friends = "";
+		public string uninstalled = "";
 
 		public static Options Parse(string[] args)
 		{
@@ -22,8 +28,13 @@ namespace Host
 				{
 				case "--userdata": options.userData = value; break;
 				case "--server": options.server = value; break;
+				case "--scene": options.scene = value; break;
+				case "--folder": options.folder = value; break;
+				case "--user": options.user = value; break;
+				case "--friends": options.friends = value; break;
+				case "--uninstalled": options.uninstalled = value; break;
 				case "--step": options.step = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
-				default: throw new ArgumentException("unknown option " + args[i] + "\nusage: host [--userdata DIR] [--step SECONDS] [--server URL]");
+				default: throw new ArgumentException("unknown option " + args[i] + "\nusage: host [--userdata DIR] [--step SECONDS] [--server URL] [--scene NAME] [--folder DIR] [--user ID] [--friends ID,ID] [--uninstalled QQ,WeChat]");
 				}
 				if(value == null)
 				{

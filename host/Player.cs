@@ -29,8 +29,16 @@ namespace Host
 			EngineHost.resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 			// Before the scenes are built: ClientNVP takes the address when it is created.
 			GameConfig.gameUrl = mOptions.server;
+			Scenes.fileFolder = mOptions.folder;
 			Scenes.Register();
-			U3dPlugin.Register();
+			U3dPlugin plugin = U3dPlugin.Register();
+			plugin.userId = mOptions.user;
+			foreach(string id in mOptions.friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				plugin.friends.Add(new JavaUser(id, "Friend " + id, ""));
+			}
+			plugin.qqInstalled = !mOptions.uninstalled.Contains("QQ");
+			plugin.weChatInstalled = !mOptions.uninstalled.Contains("WeChat");
 			Application.LoadLevel(mOptions.scene);
 			Run(3f);
 		}
@@ -74,6 +82,7 @@ namespace Host
 			case "press":
 			case "release":
 			case "type":
+			case "drag":
 				output = Act(words[0], arg);
 				if(output != "")
 				{
@@ -81,7 +90,7 @@ namespace Host
 				}
 				break;
 			default:
-				return "error: unknown command '" + words[0] + "' (show, click NAME, press NAME, release NAME, type NAME TEXT, wait SECONDS, back, quit)\n";
+				return "error: unknown command '" + words[0] + "' (show, click NAME, press NAME, release NAME, drag NAME DX DY, type NAME TEXT, wait SECONDS, back, quit)\n";
 			}
 			Run(settleSeconds);
 			return output;
@@ -100,6 +109,17 @@ namespace Host
 				arg = parts[0];
 				text = parts.Length > 1 ? parts[1] : "";
 			}
+			Vector2 delta = Vector2.zero;
+			if(command == "drag")
+			{
+				string[] parts = arg.Split(' ');
+				if(parts.Length < 3 || !float.TryParse(parts[parts.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out delta.x)
+					|| !float.TryParse(parts[parts.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out delta.y))
+				{
+					return "error: drag NAME DX DY\n";
+				}
+				arg = string.Join(" ", parts, 0, parts.Length - 2);
+			}
 			if(command == "click" && EngineHost.guiTexts.Contains(arg))
 			{
 				EngineHost.ClickGui(arg);
@@ -109,6 +129,23 @@ namespace Host
 			if(target == null)
 			{
 				return "error: no object '" + arg + "' on screen\n";
+			}
+			// As a touch hits the topmost collider: a dialog with a collider of its own covers the screen, so a touch
+			// outside it lands on it; an object whose collider is off is reached through the collider over it (a child).
+			NorneFen.UI.UIDialogBase top = NorneFen.Util.Generic.topDialog;
+			Transform inside = target.transform;
+			while(inside != null && top && inside != top.transform)
+			{
+				inside = inside.parent;
+			}
+			if(inside == null && top.GetComponent<Collider>())
+			{
+				target = top.gameObject;
+			}
+			Collider collider = target.GetComponent<Collider>();
+			if(collider && !collider.enabled)
+			{
+				target = target.GetComponentsInChildren<Collider>().Where(c => c.enabled).Select(c => c.gameObject).FirstOrDefault() ?? target;
 			}
 			switch(command)
 			{
@@ -121,6 +158,12 @@ namespace Host
 					return "error: '" + arg + "' takes no text\n";
 				}
 				input.value = text;
+				break;
+			case "drag":
+				// NGUI's drag: the press, one move of DX, DY screen pixels, the release.
+				target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+				target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 				break;
 			default:
 				target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);

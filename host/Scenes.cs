@@ -19,6 +19,11 @@ namespace Host
 			EngineHost.RegisterScene("Title", Title);
 			EngineHost.RegisterScene("MainMenu", MainMenu);
 			RegisterGame();
+			RegisterOptions();
+			RegisterFramework();
+			RegisterItems();
+			RegisterSocial();
+			RegisterOnline();
 		}
 
 		//--------------------------------------
@@ -38,6 +43,7 @@ namespace Host
 			Build.Child<NorneFen.FX.SoundManager>(root, "SoundManager");
 			Navigation navigation = Build.Child<Navigation>(root, "Navigation");
 			navigation.forwardScenes.Add(new Navigation.ForwardScene { scene = "MainMenu", forwardScene = "GamePlay" });
+			navigation.forwardScenes.Add(new Navigation.ForwardScene { scene = "MainGate", forwardScene = "GamePlay" });
 			Build.Child<GameManager>(root, "GameManager");
 			Build.Child<EventManager>(root, "EventManager");
 			PSADataManager data = Build.Child<PSADataManager>(root, "PSADataManager");
@@ -59,7 +65,7 @@ namespace Host
 			SNSManager sns = Build.Child<SNSManager>(root, "SNSManager");
 			SNSQQ qq = Build.Child<SNSQQ>(sns.gameObject, "SNSQQ");
 			qq.myInfo = qq.friendsInfo = new TextAsset();
-			sns.apis = new SNSApi[] { Build.Child<SNSDummy>(sns.gameObject, "SNSDummy"), qq };
+			sns.apis = new SNSApi[] { Build.Child<SNSDummy>(sns.gameObject, "SNSDummy"), qq, Build.Child<SNSWeChat>(sns.gameObject, "SNSWeChat") };
 			NetworkManager network = Build.Child<NetworkManager>(root, "NetworkManager");
 			network.apis = new ClientApi[] { Build.Child<ClientDummy>(network.gameObject, "ClientDummy"), network.gameObject.AddComponent<PopStarArcade.ClientNVP>() };
 			// The server's parts, at GameConfig.gameUrl: the cloud save, mail, notices, the clock and crash reports.
@@ -71,6 +77,7 @@ namespace Host
 			{
 				Build.Child<ErrorManager>(root, "ErrorManager").serverURL = GameConfig.gameUrl + "/report";
 			}
+			OptionManagers(root);
 			return root;
 		}
 
@@ -78,7 +85,15 @@ namespace Host
 		// game items of the item bar, with their starting counts and prices in coins.
 		private static void Items(GameObject manager)
 		{
-			Item<CoinItem>(manager, "coin", 10, 0).coinType = CoinItem.CoinType.Single;
+			CoinItem coin = Item<CoinItem>(manager, "coin", 10, 0);
+			coin.coinType = CoinItem.CoinType.Single;
+			// The coin packs sold for money (price in yuan), as AlvaraHelper's product table knows them.
+			int[] yuan = { 2, 4, 6, 10, 20, 30 }, packs = { 30, 66, 108, 195, 420, 675 };
+			coin.saleData = new ItemSaleData[yuan.Length];
+			for(int i = 0; i < yuan.Length; i++)
+			{
+				coin.saleData[i] = new ItemSaleData { itemTemplate = coin, count = packs[i], price = yuan[i], storeId = "com.popstar2.psaitem.coin." + (i + 1) };
+			}
 			Item<CoinItem>(manager, "coin.sns", 0, 0).coinType = CoinItem.CoinType.SNS;
 			Item<HeartItem>(manager, "heart", 5, 10);
 			Item<RetryItem>(manager, "retry", 0, 20);
@@ -89,6 +104,7 @@ namespace Host
 				GameItem item = Item<GameItem>(manager, function.ToString().ToLowerInvariant(), 1, 10);
 				item.itemFunction = function;
 				item.needCell = function == GameItemFunction.Hammer || function == GameItemFunction.Paint;
+				GameItemParts(item);
 			}
 		}
 
@@ -99,6 +115,7 @@ namespace Host
 			item.itemName = "Item/" + guid;
 			item.initCount = initCount;
 			item.coins = coins;
+			item.iconName = item.shopIconName = item.shopSmallIconName = "Item_" + guid;
 			item.purchaseByCoin = coins > 0;
 			if(coins > 0)
 			{
@@ -111,6 +128,7 @@ namespace Host
 		private static UIDialogBase Dialog(DialogType type)
 		{
 			Type component = typeof(PopStarArcade.UIManager).Assembly.GetType("PopStarArcade.UIDlg" + type)
+				?? typeof(PopStarArcade.UIManager).Assembly.GetType("PopStarAracde.UIDlg" + type)
 				?? typeof(UIDialogBase).Assembly.GetType("NorneFen.UI.UIDlg" + type);
 			return component != null && typeof(UIDialogBase).IsAssignableFrom(component) ? Dialog(component) : null;
 		}
@@ -147,17 +165,23 @@ namespace Host
 
 		private static void MainMenu()
 		{
-			GameObject root = Build.Root("MainMenu");
+			Menu("MainMenu", GameType.Single).SetActive(true);
+		}
+
+		// The menu's objects, the single game's menu and the SNS menu (MainGate) alike, with the game type it plays.
+		static GameObject Menu(string name, GameType type)
+		{
+			GameObject root = Build.Root(name);
+			root.AddComponent<GameTypeSelector>().gameType = type;
 			Build.Child<AlvaraHelper>(root, "AlvaraHelper");
 			PlayButton(root, "Play").chooseGame = true;
 			PlayButton(root, "Resume").resumeGame = true;
 			PlayButton(root, "Load").loadGame = true;
 			Build.Button(root, "ExchangeCode", "Dialog/ExchangeCode/Title", null).gameObject.AddComponent<UIBtnExchangeCode>();
-			DialogButton(root, "Option", Dialog(typeof(UIDlgOption)));
-			DialogButton(root, "Mailbox", Dialog(typeof(PopStarArcade.UIDlgMailbox)));
-			DialogButton(root, "Notices", Dialog(typeof(UIDlgNoticeList)));
-			DialogButton(root, "Statistics", Dialog(typeof(UIDlgStatistics)));
-			root.SetActive(true);
+			OnlineMenu(root);
+			OptionMenu(root);
+			MenuItems(root);
+			return root;
 		}
 
 		private static UIBtnPlayGame PlayButton(GameObject parent, string name)

@@ -23,22 +23,23 @@ namespace Host
 			{
 				stamp.AddComponent<iTweenDebut>();
 			}
-			stageResult.bestCellType = Build.Child<UICellType>(stageResult.gameObject, "bestCellType");
-			stageResult.weatherCellType = Build.Child<UICellType>(stageResult.gameObject, "weatherCellType");
-			stageResult.missionCellType = Build.Child<UICellType>(stageResult.gameObject, "missionCellType");
+			stageResult.bestCellType = CellType(stageResult, "bestCellType");
+			stageResult.weatherCellType = CellType(stageResult, "weatherCellType");
+			stageResult.missionCellType = CellType(stageResult, "missionCellType");
 			UIDlgGameResult gameResult = DialogPrefab<UIDlgGameResult>();
 			Build.Button(gameResult.objectResult, "Close", "Button/Close", null).onClick.Add(new EventDelegate(gameResult, "OnClickClose"));
 			Build.Button(gameResult.objectResult, "Retry", "Button/Retry", null).onClick.Add(new EventDelegate(gameResult, "OnClickRetry"));
-			UIDlgActionList actions = DialogPrefab<UIDlgActionList>();
-			actions.actionButton = Build.Button(actions.gameObject, "Action", null, null).gameObject.AddComponent<UIDialogButton>();
-			actions.actionButton.dialog = actions;
-			actions.actionButton.label = Build.Child<UILabel>(actions.actionButton.gameObject, "Label");
 		}
 
 		// A dialog prefab the Managers prefab registered, for the parts its type needs beyond its widget fields.
 		static T DialogPrefab<T>() where T : UIDialogBase
 		{
 			return ((GameObject)Resources.Load("Dialogs/" + typeof(T).Name)).GetComponent<T>();
+		}
+
+		private static UICellType CellType(Component parent, string name)
+		{
+			return Build.Child<UISprite>(parent.gameObject, name).gameObject.AddComponent<UICellType>();
 		}
 
 		//--------------------------------------
@@ -48,6 +49,7 @@ namespace Host
 		{
 			GameObject root = Build.Root("GamePlay");
 			root.AddComponent<UIRoot>();
+			Build.Child<AlvaraHelper>(root, "AlvaraHelper");
 			Camera camera = Build.Child<Camera>(root, "Camera");
 			GameObject board = Build.Child(root, "Board");
 			PSALogic logic = board.AddComponent<PSALogic>();
@@ -60,7 +62,8 @@ namespace Host
 			logic.cellIntroSetting.fxRatio = 0f;
 			logic.audioStageFailed = new AudioClip[0];
 			Build.Child<PSABackground>(root, "Background").gameObject.AddComponent<BoxCollider>();
-			logic.objectScore = Build.Child(root, "Score");
+			logic.objectScore = Label(root, "Score", logic.gameFactors, "finalScore").gameObject;
+			Label(root, "Target", logic.gameFactors, "targetScore");
 			Label(root, "Stage", stage, "stage").gameObject.tag = "levelNum";
 			logic.labelSelection = Build.Child<UILabel>(root, "Selection");
 			logic.labelSelection.gameObject.AddComponent<iTweenDebut>();
@@ -174,19 +177,20 @@ namespace Host
 		{
 			GameObject go = Build.Child(parent, name);
 			go.SetActive(false);
-			go.AddComponent<UILabel>();
 			GameCellScore score = go.AddComponent<GameCellScore>();
+			score.labelScore = go.AddComponent<UILabel>();
 			score.scoreType = type;
 			return score;
 		}
 
-		// The item bar: a slot for each game item, "Item(0,n)" in the item manager's order; a slot's click makes its
-		// item pending, and Confirm uses it (Cancel gives it up).
+		// The item bar: a slot with its count for each game item, "Item(0,n)" in the item manager's order (undo first);
+		// a slot's click makes its item pending, and Confirm uses it (Cancel gives it up).
 		private static void Inventory(GameObject root, Camera camera)
 		{
 			UIStorageItem slot = Build.Child<UIStorageItem>(root, "Item");
 			slot.gameObject.SetActive(false);
 			slot.gameObject.AddComponent<BoxCollider>();
+			Label(slot.gameObject, "Count", slot, "itemInstance.itemCount");
 			UIItemInventory inventory = Build.Child<UIItemInventory>(root, "Items");
 			inventory.gameObject.AddComponent<iTweenDebut>();
 			inventory.itemTemplate = slot;
@@ -216,7 +220,11 @@ namespace Host
 			rank.itemCamera = camera;
 			rank.panel = rank.gameObject.AddComponent<UIPanel>();
 			rank.includeSelfUser = true;
+			rank.sortDescend = true;
 			rank.sortDataName = "maxScore";
+			DataLabel(item.gameObject, "Name", item, "friend.name");
+			// The boasts over the friends passed, once the game's result closes.
+			Build.Child<RankEffectLogic>(root, "RankEffectLogic");
 		}
 
 		private static UISprite Sprite(GameObject parent, string name, string spriteName)

@@ -37,7 +37,8 @@ namespace Host
 
 		private static void Append(StringBuilder text, Transform transform)
 		{
-			if(!transform.gameObject.activeSelf || transform.GetComponent<NorneFen.GGame.GameCell>())
+			// The board's cells show as the board's rows; a cell a tutorial lifts out to be tapped shows itself.
+			if(!transform.gameObject.activeSelf || transform.GetComponent<NorneFen.GGame.GameCell>() && !transform.GetComponentInChildren<NorneFen.GGame.TutorialInputProxy>())
 			{
 				return;
 			}
@@ -100,13 +101,43 @@ namespace Host
 			{
 				return "toggle " + (toggle.value ? "on" : "off");
 			}
+			if(component is NorneFen.UI.UIToggleSlider slider)
+			{
+				return "switch " + (slider.isOn ? "on" : "off");
+			}
+			// A page of HTML as its text; each link a child object that a click follows.
+			if(component is HTMLEngine.NGUI.NGUIHTML html)
+			{
+				return "\"" + html.text + "\"";
+			}
+			if(component is HTMLEngine.NGUI.NGUIHTMLLink link)
+			{
+				return "link " + link.href;
+			}
 			if(component is UIInput input)
 			{
 				return "input \"" + input.value + "\"";
 			}
+			if(component is NorneFen.UI.UIGridTestItem item)
+			{
+				return item.itemData != null ? "item" : null;
+			}
+			if(component is DemoScript)
+			{
+				return "offer walls on: " + string.Join(", ", component.GetComponents<MonoBehaviour>().Where(b => b.enabled && b.GetType().Name.EndsWith("ManagerUnity")).Select(b => b.GetType().Name));
+			}
 			if(component is UIButton button)
 			{
 				return button.isEnabled ? "button" : "button (disabled)";
+			}
+			// Sound and effects as state: the clip a source plays (muted when its kind of sound is off), a playing effect.
+			if(component is AudioSource audio)
+			{
+				return audio.isPlaying ? "sound " + audio.clip.name + (audio.volume > 0f ? "" : " (muted)") : null;
+			}
+			if(component is ParticleSystem particles)
+			{
+				return particles.isPlaying ? "particles" : null;
 			}
 			return null;
 		}

@@ -100,10 +100,11 @@ public class AlvaraHelper : MonoBehaviour
         AndroidPlugin("ShareToFriendsCircle", path, shareType);
     }
 
-    public static void ReturnTitleScenesCallBack(string str)
+    public void ReturnTitleScenesCallBack(string str)
     {
         Debug.Log("XXXXXXXX" + str);
         LoginManager.instance.ClearLogin();
+        Navigation.instance.GoRoot();
         Logger.Log("AlvaraHelper.ReturnTitleScenesCallBack() info : " + str);
     }
 
@@ -188,6 +189,7 @@ public class AlvaraHelper : MonoBehaviour
         else if (productID == "1")
         {
             //商品购买失败
+            UIManager.instance.OpenErrorDialog().text = "Message/PurchaseFailed";
         }
         else
         {

@@ -38,6 +38,7 @@ namespace PopStarArcade
             base.Awake();
 
             isAchievementEnabled = LoginManager.instance.isOnline;
+            LoginManager.instance.onLoggedIn.Add(() => isAchievementEnabled = LoginManager.instance.isOnline);
 
             stageMission.missionScope = MissionScope.Stage;
 

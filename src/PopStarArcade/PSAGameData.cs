@@ -453,6 +453,7 @@ namespace PopStarArcade
                 gameLog.startStage = 1;
             }
             gameLog.gameSeq = gameSeq;
+            gameLog.startRank = RankEffectLogic.GetSelfRank(out gameLog.rankUsers);
             
             gameLog.SaveLog(true, false);
 

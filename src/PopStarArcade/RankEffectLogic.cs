@@ -107,8 +107,8 @@ namespace PopStarArcade
 			if (rankUsers == null || rankUsers.Count == 0)
 				GetSelfRank(out rankUsers);
 
-			// Both ranks are clamped into 1..Count, so rankUsers[rank - 1] below stays in bounds.
-			int startRank = Mathf.Clamp(PSADataManager.instance.gameData.gameLog.startRank, 1, rankUsers.Count);
+			// The start rank may be below every friend (Count + 1); the loop below reads from startRank - 1, in bounds.
+			int startRank = Mathf.Clamp(PSADataManager.instance.gameData.gameLog.startRank, 1, rankUsers.Count + 1);
 			int endRank = Mathf.Clamp(PSADataManager.instance.gameData.gameLog.endRank, 1, rankUsers.Count);
 			
 			SNSUser selfUser = SNSManager.instance.selfUser;

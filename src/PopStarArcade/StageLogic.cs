@@ -150,9 +150,8 @@ namespace PopStarArcade {
 					// pass choose newgame, resume, load, just to ready
 					ManagerBase<GameManager>.instance.resumeGame = false;
 
-					// This goes straight to Ready without running NewGame, so stage and factors
-					// keep whatever values they already hold.
-					EnterStatus(StageLogicStatus.Ready);
+					// A new game, counted in the stats, as the dialog's new game would start it.
+					EnterStatus(StageLogicStatus.NewGame);
 				}
 				else {
 					// show option dialog for saved data

@@ -133,7 +133,7 @@ namespace PopStarArcade
 			{
 				PurchaseProduct(sale.productId);
 				// turn off in-game dialog
-				if (Application.loadedLevelName != "GamePlay" || Application.loadedLevelName != "SingleGame")
+				if (Application.loadedLevelName != "GamePlay" && Application.loadedLevelName != "SingleGame")
 				{
 					CloseDialog();
 				}

@@ -13,7 +13,7 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static bool isPlaying { get { return true; } }
-		public static bool isDebugBuild { get { return false; } }
+		public static bool isDebugBuild { get { return EngineHost.debugBuild; } }
 		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string persistentDataPath { get { return EngineHost.persistentDataPath; } }

@@ -99,7 +99,7 @@ namespace UnityEngine
 				return map.TryGetValue(v, out m) ? m : v;
 			}
 			Type vt = v.GetType();
-			if (vt.IsPrimitive || vt.IsEnum || v is string || vt == typeof(decimal) || vt.Assembly == typeof(Object).Assembly) return v;
+			if (vt.IsPrimitive || vt.IsEnum || v is string || vt == typeof(decimal) || !vt.IsArray && vt.Assembly == typeof(Object).Assembly) return v;
 			if (shallow) return v;
 			if (depth > 7) return Skip;
 			if (vt.IsArray)

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		public static bool isDebugBuild { get { return EngineHost.debugBuild; } }
 
 		public static void Log(object message) { Write(LogType.Log, message, ""); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, ""); }

@@ -45,6 +45,8 @@ namespace UnityEngine
 		public static string persistentDataPath = "userdata";
 		public static bool quitRequested;
 		public static List<string> guiTexts = new List<string>();
+		// A development build (Debug.isDebugBuild); a release player's by default.
+		public static bool debugBuild;
 
 		#region Host API
 		public static void RegisterScene(string name, Action build)
@@ -110,6 +112,7 @@ namespace UnityEngine
 			sClicksNow.Clear();
 			guiTexts.Clear();
 			quitRequested = false;
+			debugBuild = false;
 			Time.ResetClock();
 			Application.mLoadedLevelName = "";
 		}

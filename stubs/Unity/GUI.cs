@@ -1,5 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle, GUIContent): nothing is drawn; the texts of
-// a pass are kept in EngineHost.guiTexts and a button the host clicked (EngineHost.ClickGui) returns true once.
+// a pass are kept in EngineHost.guiTexts (a label drawn on a background, e.g. the box's, as [text]) and a button the host
+// clicked (EngineHost.ClickGui) returns true once.
 namespace UnityEngine
 {
 	public class GUIContent
@@ -47,7 +48,8 @@ namespace UnityEngine
 	public class GUISkin : Object
 	{
 		public GUIStyle label = new GUIStyle();
-		public GUIStyle box = new GUIStyle();
+		// The built-in skin's box has a background, as Unity's has.
+		public GUIStyle box = new GUIStyle { normal = { background = new Texture2D(1, 1) } };
 		public GUIStyle button = new GUIStyle();
 	}
 
@@ -74,15 +76,17 @@ namespace UnityEngine
 
 		internal static void Record(string text) { if (!string.IsNullOrEmpty(text)) EngineHost.guiTexts.Add(text); }
 
-		public static void Label(Rect position, string text) { Record(text); }
-		public static void Label(Rect position, string text, GUIStyle style) { Record(text); }
+		internal static void Record(string text, GUIStyle style) { Record(style.normal.background != null && !string.IsNullOrEmpty(text) ? "[" + text + "]" : text); }
+
+		public static void Label(Rect position, string text) { Record(text, skin.label); }
+		public static void Label(Rect position, string text, GUIStyle style) { Record(text, style); }
 		public static void Box(Rect position, string text) { Record(text); }
 		public static bool Button(Rect position, string text) { Record(text); return EngineHost.TakeClick(text); }
 	}
 
 	public static class GUILayout
 	{
-		public static void Label(string text, params GUILayoutOption[] options) { GUI.Record(text); }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.Record(text, GUI.skin.label); }
 		public static bool Button(string text, params GUILayoutOption[] options) { GUI.Record(text); return EngineHost.TakeClick(text); }
 		public static void Space(float pixels) { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }

@@ -15,6 +15,8 @@ namespace Game.Tests
 	{
 		public static Player Start(string userData = null, string[] hostArgs = null)
 		{
+			// The last test's game quits first, as a player's does, so that nothing it tears down starts managers anew.
+			Application.Quit();
 			EngineHost.Reset();
 			ForgetProcessState();
 			userData = userData ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

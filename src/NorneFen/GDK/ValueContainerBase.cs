@@ -50,6 +50,7 @@ namespace NorneFen.GDK
 			{
 				mAffectors = new HashSet<ValueContainerBase>(affectors);
 				mAffectees = new HashSet<ValueContainerBase>(affectees);
+				dirty = true;
 			}
 		}
 

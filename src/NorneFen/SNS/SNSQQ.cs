@@ -150,16 +150,16 @@ namespace NorneFen.SNS
 		}
 
 		/// <summary>
-		/// Answers with the player's own data regardless of userId, while filing it under the
-		/// requested id.
+		/// Answers with the requested id as the user's id and name; no other user's data is
+		/// looked up.
 		/// </summary>
 		public override void RequestUserInfo(string userId)
 		{
 			Logger.Log("SNSQQ : RequestUserInfo() : " + userId);
 			Dictionary<string, object> user = new Dictionary<string, object>();
-			user.Add(idKey, userInfo.openId);
-			user.Add(nameKey, userInfo.nickName);
-			user.Add(pictureUrlKey, userInfo.pictureSmall);
+			user.Add(idKey, userId);
+			user.Add(nameKey, userId);
+			user.Add(pictureUrlKey, string.Empty);
 			OnResultUserInfo(userId, user, true, string.Empty);
 
 		}

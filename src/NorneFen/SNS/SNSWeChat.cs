@@ -100,11 +100,11 @@ public class SNSWeChat : SNSApi
     public override void RequestUserInfo(string userId)
     {
 		var userDictionary = new Dictionary<string, object>();
-        // Always answers with the self user's data whatever userId is asked for, and throws if
-        // InitUserInfo has not run yet.
-        userDictionary.Add(idKey, userInfo.openId);
-        userDictionary.Add(nameKey, userInfo.nickName);
-		userDictionary.Add(pictureUrlKey, userInfo.pictureSmall);
+        // Answers with the requested id as the user's id and name; no other user's data is
+        // looked up.
+        userDictionary.Add(idKey, userId);
+        userDictionary.Add(nameKey, userId);
+		userDictionary.Add(pictureUrlKey, string.Empty);
 
         OnResultUserInfo(userId, userDictionary, true, string.Empty);
     }

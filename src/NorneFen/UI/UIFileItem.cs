@@ -88,6 +88,11 @@ namespace NorneFen.UI
 
 			fileData = mItemData as UIFileItemData;
 
+			// A reused item forgets what it showed before.
+			mDirectoryInfo = null;
+			mFileInfo = null;
+			mSelected = false;
+
 			// A directory takes precedence over a file. Data with neither, from an index past both
 			// lists, hides the item.
 			if (fileData.directoryInfo != null)

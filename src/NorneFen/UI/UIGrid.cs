@@ -674,7 +674,7 @@ namespace NorneFen.UI {
 				mSpareItems.RemoveAt(0);
 			}
 			else {
-				spawn = ManagerBase<ObjectCacheManager>.instance.Instantiate<UIGridItem>(itemTemplate);
+				spawn = ManagerBase<ObjectCacheManager>.instance.Instantiate<UIGridItem>(itemTemplate, mTemplateTransform.parent);
 			}
 			PerfTimer.AddItem("Instantiate", "UIGrid.AddItem");
 
@@ -942,13 +942,6 @@ namespace NorneFen.UI {
 
 		/// <summary> Local Position을 기준으로 계산. (UIGridItemData를 위해 UIGridItemData내 GetItemRowColumn 함수 참조) </summary> 
 		public bool GetItemData(Vector2 position, out int row, out int col, out UIGridItemData item) {
-			// A position whose x is exactly 0 is reported as no cell.
-			if (position.x == 0f) {
-				col = 0;
-				row = 0;
-				item = null;
-				return false;
-			}
 			Vector2 pos = position - new Vector2(mTemplateTransform.localPosition.x, mTemplateTransform.localPosition.y);
 			// 반올림 처리
 			col = (int)(pos.x / itemSize.x + 0.5f);

@@ -76,7 +76,9 @@ namespace NorneFen.UI
 			mGrid = grid;
 			mItemData = itemData;
 			mItemData.gridItem = this;
+			// Subclasses take their data after the base's InitItem, so the item shows it once they all have.
 			InitItem();
+			UpdateItem();
 		}
 
 		public void _ReleaseItem()
@@ -93,7 +95,6 @@ namespace NorneFen.UI
 
 		protected virtual void InitItem()
 		{
-			UpdateItem();
 		}
 
 		protected virtual void UpdateItem()

@@ -12,16 +12,20 @@ namespace NorneFen.UI
 		[NonSerialized]
 		protected UIGrid	mGrid;
 
-		public int	row;
-		public int	column;
+		int	mRow;
+		int	mColumn;
+		[NonSerialized]
+		UIGridItem	mGridItem;
+
+		public int row { get { return mRow; } set { mRow = value; Rename(); } }
+		public int column { get { return mColumn; } set { mColumn = value; Rename(); } }
 
 		/// <summary>
 		/// A mover is a free item on top of the grid, not kept in the grid's data array.
 		/// </summary>
 		public bool	mover;
 
-		[NonSerialized]
-		public UIGridItem	gridItem;
+		public UIGridItem gridItem { get { return mGridItem; } set { mGridItem = value; Rename(); } }
 
 		/// <summary>
 		/// Cells counted row by row: with 4 columns, row 2 column 1 is index 9.
@@ -44,6 +48,15 @@ namespace NorneFen.UI
 		public void _ReleaseItem()
 		{
 			gridItem = null;
+		}
+
+		/// <summary>
+		/// The item showing the cell takes its name, "Cell(2,5)" for row 2 and column 5 of a grid whose template is
+		/// "Cell", as the game finds cells by such names.
+		/// </summary>
+		void Rename()
+		{
+			if(mGridItem && mGrid) mGridItem.name = mGrid.itemTemplate.name + "(" + mRow + "," + mColumn + ")";
 		}
 
 		protected virtual void InitItem()

@@ -72,6 +72,14 @@ public class U3dPlugin
 		mSignedIn = null;
 	}
 
+	/// <summary>Test hook: the account signs out on the phone (its session ends), and the Java side sends the game
+	/// back to its title.</summary>
+	public void SignOut()
+	{
+		mSignedIn = null;
+		Send("ReturnTitleScenesCallBack", "SignedOut");
+	}
+
 	/// <summary>loginType is the game's Title.LoginType: 1 QQ, 2 WeChat.</summary>
 	public void judgeInstallApplicationType(object loginType)
 	{
@@ -101,7 +109,8 @@ public class U3dPlugin
 		Send("PurchaseCallBack", payPurchases ? productId : "1");
 	}
 
-	/// <summary>Checks enteredCDKey; a valid code answers "type|coins", an invalid one nothing.</summary>
+	/// <summary>Checks enteredCDKey; a valid code answers "kind|coins", an invalid one nothing. The box of a
+	/// stand-alone game (type 0) gives coins (kind 1), an SNS one (type 1) diamonds (kind 2).</summary>
 	public void openCDKey(int type)
 	{
 		int coins;
@@ -109,7 +118,7 @@ public class U3dPlugin
 		if (!validCDKeys.TryGetValue(code, out coins))
 			return;
 		validCDKeys.Remove(code);
-		Send("CDKeyCallBack", type + "|" + coins);
+		Send("CDKeyCallBack", (type + 1) + "|" + coins);
 	}
 
 	//----------------------------------------------------------------------------------------------------------

@@ -1,0 +1,275 @@
+// The online jobs against the server stand-in, started by each test on a free loopback port, through real HTTP.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Host;
+using NorneFen;
+using NorneFen.Mail;
+using NorneFen.Network;
+using NorneFen.Notice;
+using NorneFen.SNS;
+using PopStarArcade;
+using Server;
+using UnityEngine;
+using Xunit;
+using ItemManager = PopStarArcade.ItemManager;
+
+namespace Game.Tests
+{
+	public class ServerTests : IDisposable
+	{
+		private StandIn mServer = StartServer();
+
+		public void Dispose()
+		{
+			mServer.Stop();
+		}
+
+		// The stand-in in this process, with a data file of its own (seeded with the given JSON).
+		internal static StandIn StartServer(string data = null)
+		{
+			string path = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N") + ".json");
+			if(data != null)
+			{
+				File.WriteAllText(path, data);
+			}
+			StandIn server = new StandIn(path);
+			server.Start(FreePort());
+			return server;
+		}
+
+		private static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		// A QQ login from the title, as the player with that id and friends, to the given server.
+		internal static Player LogIn(string url, string userId, string userData = null, params string[] friendIds)
+		{
+			Player player = Session.Start(userData, new[] { "--server", url });
+			U3dPlugin.instance.userId = userId;
+			foreach(string friendId in friendIds)
+			{
+				U3dPlugin.instance.friends.Add(new JavaUser(friendId, "Friend " + friendId, ""));
+			}
+			player.Execute("click LoginQQ");
+			// The SNS game type (diamonds held by the server), as the SNS menu's GameTypeSelector sets it.
+			GameManager.instance.gameType = GameType.SNS;
+			return player;
+		}
+
+		// A click on the dialog button labelled with that text key.
+		private static void ClickButton(Player player, string key)
+		{
+			Assert.Equal("", player.Execute("click " + LocalizationManager.instance.Get(key)));
+		}
+
+		internal static Store.DataValue Value(string data, DataAccessLevel access)
+		{
+			return new Store.DataValue { Value = new DataStorageValue { time = 1, accessLevel = access, parsed = data }.ToString(), Access = (int)access };
+		}
+
+		[Fact]
+		public void QQLoginSignsInOnTheServerAndDownloadsOwnAndFriendsData()
+		{
+			lock(mServer.store)
+			{
+				mServer.store.data.users["10001"] = new Store.User { data = { ["Greeting"] = Value("hello", DataAccessLevel.Private) } };
+				mServer.store.data.users["20002"] = new Store.User { data = { ["Score"] = Value("1200", DataAccessLevel.PublicFriends), ["Secret"] = Value("x", DataAccessLevel.Private) } };
+			}
+
+			LogIn(mServer.url, "10001", null, "20002");
+
+			Assert.Equal(LoginStatus.Done, LoginManager.instance.status);
+			Assert.Equal(ClientStatus.LoggedIn, NetworkManager.instance.status);
+			Assert.Equal("hello", SNSManager.instance.selfUser["Greeting"].parsed);
+			Assert.Equal("1200", SNSManager.instance.GetFriend("20002")["Score"].parsed);
+			Assert.False(SNSManager.instance.GetFriend("20002")["Secret"].isValid);
+		}
+
+		[Fact]
+		public void LoginToAServerThatDoesNotAnswerEndsInTheErrorDialog()
+		{
+			Player player = LogIn("http://127.0.0.1:" + FreePort(), "10001");
+			player.Run(12f);
+
+			Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+			Assert.Contains("登录失败：", player.Execute("show"));
+		}
+
+		[Fact]
+		public void CloudSaveLoadsOnAnotherMachine()
+		{
+			Player player = LogIn(mServer.url, "30003");
+			ItemManager.instance.AddItem("retry", 3);
+			PSADataManager.instance.gameData.stats.maxScore = 4321;
+			PSADataManager.instance.gameData.SaveStats();
+			player.Run(1f);
+
+			player = LogIn(mServer.url, "30003");
+
+			Assert.Equal(3, ItemManager.instance.CountItem("retry"));
+			Assert.Equal(4321, PSADataManager.instance.gameData.stats.maxScore);
+		}
+
+		[Fact]
+		public void CoinsAndAHeartSentToAFriendAreListedReadClaimedAndDeleted()
+		{
+			lock(mServer.store)
+			{
+				mServer.store.data.users["10001"] = new Store.User { diamonds = 10 };
+			}
+			Player player = LogIn(mServer.url, "10001", null, "20002");
+			// What the new-mail dialog sends for 4 coins, and the rank board's heart (not taken from the sender).
+			MailManager.instance.SendMail(MailUserType.User, "20002", new MailContentItem("for you", ItemManager.instance.coinItem.itemTemplate, 4), true);
+			MailManager.instance.SendMail(MailUserType.User, "20002", new MailContentItem("", ItemManager.instance.heartItem.itemTemplate, 1) { decreaseItem = false }, true);
+			player.Run(2f);
+
+			Assert.Equal(6, ItemManager.instance.coinItem.itemCount);
+			Assert.Equal(6, mServer.store.data.users["10001"].diamonds);
+			Assert.True(SNSManager.instance.GetFriend("20002").GetMailSentTime("Item") > DateTime.UtcNow.AddMinutes(-1));
+
+			player = LogIn(mServer.url, "20002", null, "10001");
+			MailManager.instance.RefreshMails();
+			MailManager.instance.RefreshMailCount();
+			player.Run(1f);
+			Assert.Equal(2, MailManager.instance.unreceivedCount);
+			MailData coins = MailManager.instance.mailDataList.Find(m => ((MailContentItem)m.content).itemCount == 4);
+			MailData heart = MailManager.instance.mailDataList.Find(m => ((MailContentItem)m.content).itemCount == 1);
+			UIDlgReadMail read = PopStarArcade.UIManager.instance.OpenDialog<UIDlgReadMail>(DialogType.ReadMail);
+			read.mailData = coins;
+			string shown = player.Execute("show");
+			Assert.Contains("\"Friend 10001\"", shown);
+			Assert.Contains("\"for you\"", shown);
+			ClickButton(player, "Button/Receive");
+			player.Run(1f);
+
+			Assert.Equal(4, ItemManager.instance.coinItem.itemCount);
+			Assert.Equal(4, mServer.store.data.users["20002"].diamonds);
+			Assert.Equal(new[] { heart }, MailManager.instance.mailDataList);
+
+			read = PopStarArcade.UIManager.instance.OpenDialog<UIDlgReadMail>(DialogType.ReadMail);
+			read.mailData = heart;
+			ClickButton(player, "Button/Delete");
+			Assert.Empty(MailManager.instance.mailDataList);
+			Assert.Empty(mServer.store.data.mails);
+		}
+
+		[Fact]
+		public void NoticesFromTheDataFileAreListedCountedAndRead()
+		{
+			mServer.Stop();
+			mServer = StartServer("{\"notices\": ["
+				+ "{\"Seq\": 1, \"Id\": \"n1\", \"Time\": \"2020-01-01 00:00:00\", \"Subject\": \"Old\", \"Content\": \"<p>old</p>\"},"
+				+ "{\"Seq\": 2, \"Id\": \"n2\", \"Time\": \"2099-01-01 00:00:00\", \"Subject\": \"New\", \"Content\": \"<b>Hello</b> player\"}]}");
+			Player player = LogIn(mServer.url, "10001");
+			NoticeManager.instance.RequestNoticeList(0, 20, true);
+			NoticeManager.instance.RequestNoticeNewCount();
+			player.Run(1f);
+
+			Assert.Equal(new[] { "New", "Old" }, NoticeManager.instance.noticeList.ConvertAll(n => n.subject));
+			Assert.Equal(1, NoticeManager.instance.newCount);
+
+			NorneFen.UI.UIDlgNoticeContent content = PopStarArcade.UIManager.instance.OpenDialog<NorneFen.UI.UIDlgNoticeContent>(DialogType.NoticeContent);
+			content.noticeData = NoticeManager.instance.noticeList[0];
+			player.Run(1f);
+			Assert.Equal("<b>Hello</b> player", NoticeManager.instance.GetNoticeData("n2").content);
+		}
+
+		[Fact]
+		public void StatisticsShowTheWorldRankFromStoredMaxScores()
+		{
+			lock(mServer.store)
+			{
+				mServer.store.data.users["40004"] = new Store.User { maxScore = 5000 };
+				mServer.store.data.users["50005"] = new Store.User { maxScore = 100 };
+			}
+			Player player = LogIn(mServer.url, "10001");
+			PSADataManager.instance.gameData.stats.maxScore = 900;
+			// The menu with the statistics button (the SNS menu that a QQ login leads to is not built yet).
+			Application.LoadLevel("MainMenu");
+			Assert.Equal("", player.Execute("click Statistics"));
+
+			Assert.Contains("UIDlgStatistics/worldRank: \"2/3 (66.7 %)\"", player.Execute("show"));
+			Assert.Equal(900, mServer.store.data.users["10001"].maxScore);
+		}
+
+		[Fact]
+		public void DiamondsAreGainedAndASpendBeyondThemIsRefused()
+		{
+			Player player = LogIn(mServer.url, "10001");
+			ItemManager.instance.AddItem(ItemManager.instance.snsCoinItem.itemTemplate, 3);
+			player.Run(1f);
+			Assert.Equal(3, ItemManager.instance.coinItem.itemCount);
+
+			List<int> spent = new List<int>();
+			PHDiamondCount.instance.RequestDiamondCount(-5, (rq, rs) => spent.Add(rs.ResultDiff));
+			player.Run(1f);
+			PHDiamondCount.instance.RequestDiamondCount(-2, (rq, rs) => spent.Add(rs.ResultDiff));
+			player.Run(1f);
+
+			Assert.Equal(new[] { 0, -2 }, spent);
+			Assert.Equal(1, ItemManager.instance.coinItem.itemCount);
+			Assert.Equal(1, mServer.store.data.users["10001"].diamonds);
+		}
+
+		[Fact]
+		public void TheServersTimeSetsTheClock()
+		{
+			Clock.Init(new DateTime(2000, 1, 1));
+			LogIn(mServer.url, "10001");
+
+			Assert.False(Clock.isSystemTime);
+			Assert.InRange(Clock.UtcNow, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
+		}
+
+		[Fact]
+		public void CrashReportsAreKept()
+		{
+			Player player = LogIn(mServer.url, "10001");
+			Debug.LogException(new InvalidOperationException("the test's crash"));
+			player.Run(1f);
+
+			Dictionary<string, string> report = Assert.Single(mServer.store.data.reports);
+			Assert.Equal("Exception", report["Type"]);
+			Assert.Contains("the test's crash", report["Text"]);
+		}
+
+		[Fact]
+		public void StatisticsUploadsAndLogCountsAreKeptWithTheirSignature()
+		{
+			Player player = LogIn(mServer.url, "10001");
+			GameObject.Find("AlvaraHelper").SendMessage("PurchaseSuccessCallBack", "11|order-7|6.00|1700000000|ch|sub|sign|coin.sns");
+			PHLogCount.instance.RequestLogCount("Item/retry", "UseItem", "FromDialog", 1, 2);
+			EventStatistic events = new GameObject("EventStatistic").AddComponent<EventStatistic>();
+			player.Run(0.1f);
+			UploadUseItemRequest.StatsData used = new UploadUseItemRequest.StatsData { username = "10001", nickname = "Player", props_type = "hammer", props_amount = "1" };
+			events.AddQueueJson(new EventStatistics<UploadUseItemRequest.StatsData>(used, 105, NetworkManager.instance.newPacketId, "10001").GetJson(), null);
+			player.Run(1f);
+
+			Assert.Equal(new[] { 101, 105 }, mServer.store.data.statistics.ConvertAll(s => (int)s["Type"]));
+			Assert.Equal("order-7", (string)mServer.store.data.statistics[0]["StatisticsData"]["nickname"]);
+			Assert.Equal("hammer", (string)mServer.store.data.statistics[1]["StatisticsData"]["props_type"]);
+			Assert.All(mServer.store.data.statistics, s => Assert.Matches("^[0-9a-f]{32}$", (string)s["Sig"]));
+			Assert.Equal("Item/retry", (string)Assert.Single(mServer.store.data.logCounts)["CountType"]);
+		}
+
+		[Fact]
+		public void AnErrorReplyReachesTheCallerOnce()
+		{
+			Player player = LogIn(mServer.url, "10001");
+			List<string> errors = new List<string>();
+			NoticeManager.instance.onNoticeContent.Add((rq, rs) => errors.Add(rs.errorCode + " " + rs.errorString));
+			NoticeManager.instance.RequestNoticeContent("no-such-notice", true);
+			player.Run(30f);
+
+			Assert.Equal(new[] { "SERVER NoNotice" }, errors);
+		}
+	}
+}
