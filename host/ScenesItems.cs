@@ -64,6 +64,9 @@ namespace Host
 		{
 			Count(root, "Coins", "coinItem.itemInstance.itemCount");
 			Count(root, "Hearts", "heartItem.itemInstance.itemCount");
+			Count(root, "Retries", "retryItem.itemInstance.itemCount");
+			Count(root, "Saves", "saveItem.itemInstance.itemCount");
+			Count(root, "Resurrects", "resurrectItem.itemInstance.itemCount");
 			Build.Button(root, "CoinShop", "Button/CoinShop", () => PopStarArcade.ItemManager.instance.OpenPurchaseItem(PopStarArcade.ItemManager.instance.coinItem.itemInstance));
 			Build.Button(root, "HeartShop", "Button/HeartShop", () => PopStarArcade.ItemManager.instance.OpenPurchaseItem(PopStarArcade.ItemManager.instance.heartItem.itemInstance));
 			Build.Button(root, "BuyCoins", "Button/BuyCoins", () => PopStarArcade.UIManager.instance.OpenDialog(DialogType.PurchaseCoin));

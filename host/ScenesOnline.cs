@@ -13,7 +13,8 @@ namespace Host
 	{
 		static void RegisterOnline()
 		{
-			// The mailbox: a row a mail with its sender, message, gift and age (the stand-in keeps mail, so no days left); Read opens it, Receive claims the gift.
+			// The mailbox: a row a mail with its sender, message, gift and age (no days left: the server keeps mail); Read
+			// opens it, Receive claims the gift.
 			PopStarArcade.UIDlgMailbox mailbox = (PopStarArcade.UIDlgMailbox)Dialog(typeof(PopStarArcade.UIDlgMailbox));
 			Heading(mailbox, "Button/Mailbox");
 			GameObject list = Build.Child(mailbox.gameObject, "List");
@@ -56,20 +57,22 @@ namespace Host
 			content.html = Build.Child<NGUIHTML>(content.gameObject, "html");
 		}
 
-		// The menu's mailbox and notices, each with its count (mail not yet claimed, notices since the last visit), asked
-		// of the server as the menu opens, with the diamonds it holds (the coins of the SNS game).
+		// The SNS menu's mailbox and notices, each with its count (mail not yet claimed, notices since the last visit),
+		// asked of the server as the menu opens, with the diamonds it holds (the SNS game's coins). The single game's menu
+		// has none: its client answers at once, before the mailbox's waiting opens, which then never closes.
 		static void OnlineMenu(GameObject root)
 		{
+			if(root.GetComponent<GameTypeSelector>().gameType != GameType.SNS)
+			{
+				return;
+			}
 			DialogButton(root, "Mailbox", DialogPrefab<PopStarArcade.UIDlgMailbox>());
 			DialogButton(root, "Notices", DialogPrefab<UIDlgNoticeList>());
 			DataLabel(root.transform.Find("Mailbox").gameObject, "Count", MailManager.instance, "unreceivedCount");
 			DataLabel(root.transform.Find("Notices").gameObject, "Count", NoticeManager.instance, "newCount");
 			MailManager.instance.RefreshMailCount();
 			NoticeManager.instance.RequestNoticeNewCount();
-			if(root.GetComponent<GameTypeSelector>().gameType == GameType.SNS)
-			{
-				PHDiamondCount.instance.RequestDiamondCount(0);
-			}
+			PHDiamondCount.instance.RequestDiamondCount(0);
 		}
 	}
 }

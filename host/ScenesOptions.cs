@@ -190,7 +190,7 @@ namespace Host
 			fx.allClearFX.particleSystem = Effect(fx, "AllClear", false);
 			fx.stageSuccessFX.particleSystem = Effect(fx, "StageSuccess", true);
 			fx.achievementAlert = Build.Widgets(Build.Child<UIAchievementAlert>(fx.fxPanelTopmost.gameObject, "AchievementAlert"));
-			fx.achievementAlert.gameObject.AddComponent<iTweenDebut>().showTime = 2f;
+			fx.achievementAlert.gameObject.AddComponent<iTweenDebut>().showTime = 3f;
 			fx.achievementAlert.gameObject.SetActive(false);
 			// The sounds: the music of the stages and the effects' sounds.
 			logic.bgmClips = new[] { Clip("BGM_Game1", 120f), Clip("BGM_Game2", 120f) };

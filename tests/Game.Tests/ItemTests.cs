@@ -1,6 +1,5 @@
 // The item jobs, stand-alone: counts kept, hearts, the shops, exchange codes, the offer walls' free coins, and in play
 // the item bar, the stage result's save and retry items, resurrection and resuming.
-using System;
 using System.IO;
 using System.Linq;
 using Host;
@@ -66,8 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void EnoughCoinsBuyAnItemAndTheCountsAreKeptForTheNextStart()
 		{
-			string userData = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Player player = Menu(userData);
+			Player player = Menu();
 			Assert.Contains("MainMenu/Coins: \"10\"", player.Execute("show"));
 
 			player.Execute("click HeartShop");
@@ -75,7 +73,8 @@ namespace Game.Tests
 
 			Assert.Equal(new[] { 0, 6 }, new[] { coins, hearts });
 			player.Execute("quit");
-			string shown = Menu(userData).Execute("show");
+			string shown = Menu(EngineHost.persistentDataPath).Execute("show");
+			Assert.True(PlayerPrefs.HasKey(DataStoragePlayerPrefs.MakeKey(PSAGameData.KEY_Item)));
 			Assert.Contains("MainMenu/Coins: \"0\"", shown);
 			Assert.Contains("MainMenu/Hearts: \"6\"", shown);
 		}

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using Host;
 using NorneFen;
-using NorneFen.Mail;
 using NorneFen.Network;
 using NorneFen.Notice;
 using NorneFen.SNS;
@@ -119,67 +118,70 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CoinsAndAHeartSentToAFriendAreListedReadClaimedAndDeleted()
+		public void CoinsSentFromTheNewMailDialogAreCountedListedReadAndClaimedAndAHeartDeleted()
 		{
 			lock(mServer.store)
 			{
 				mServer.store.data.users["10001"] = new Store.User { diamonds = 10 };
+				mServer.store.data.mails.Add(new Store.Mail { Name = "heart-1", ContentType = "Item", Status = 1, RecvDate = "2024-05-01 10:00:00", ReceiverType = "User",
+					ReceiverId = "20002", SenderType = "User", SenderId = "30003", MailValue = "{\"Item\":\"heart\",\"ItemCount\":1,\"Message\":\"\"}" });
 			}
 			Player player = LogIn(mServer.url, "10001", null, "20002");
-			// What the new-mail dialog sends for 4 coins, and the rank board's heart (not taken from the sender).
-			MailManager.instance.SendMail(MailUserType.User, "20002", new MailContentItem("for you", ItemManager.instance.coinItem.itemTemplate, 4), true);
-			MailManager.instance.SendMail(MailUserType.User, "20002", new MailContentItem("", ItemManager.instance.heartItem.itemTemplate, 1) { decreaseItem = false }, true);
-			player.Run(2f);
+			player.Execute("click " + ScreenText.PathOf(Player.Find("Friend 20002")) + "/objectAppFriend/SendMail");
+			player.Execute("click Gift");
+			player.Execute("type inputItemCount 40");
+			Assert.Contains("inputItemCount: input \"10\"", player.Execute("show"));
+			player.Execute("type inputItemCount 4");
+			player.Execute("type labelMessage for you");
+			player.Execute("click Send");
 
-			Assert.Equal(6, ItemManager.instance.coinItem.itemCount);
-			Assert.Equal(6, mServer.store.data.users["10001"].diamonds);
-			Assert.True(SNSManager.instance.GetFriend("20002").GetMailSentTime("Item") > DateTime.UtcNow.AddMinutes(-1));
-
-			player = LogIn(mServer.url, "20002", null, "10001");
-			MailManager.instance.RefreshMails();
-			MailManager.instance.RefreshMailCount();
-			player.Run(1f);
-			Assert.Equal(2, MailManager.instance.unreceivedCount);
-			MailData coins = MailManager.instance.mailDataList.Find(m => ((MailContentItem)m.content).itemCount == 4);
-			MailData heart = MailManager.instance.mailDataList.Find(m => ((MailContentItem)m.content).itemCount == 1);
-			UIDlgReadMail read = PopStarArcade.UIManager.instance.OpenDialog<UIDlgReadMail>(DialogType.ReadMail);
-			read.mailData = coins;
 			string shown = player.Execute("show");
-			Assert.Contains("\"Friend 10001\"", shown);
-			Assert.Contains("\"for you\"", shown);
+			Assert.Contains("MainGate/Coins: \"6\"", shown);
+			Assert.Contains("/labelTime: \"23:59:5", shown);
+			Assert.Equal(6, mServer.store.data.users["10001"].diamonds);
+
+			player = LogIn(mServer.url, "20002", null, "10001", "30003");
+			Assert.Contains("MainGate/Mailbox/Count: \"2\"", player.Execute("show"));
+			player.Execute("click Mailbox");
+			shown = player.Execute("show");
+			Assert.Contains("Mail(0,0)/Sender: \"Friend 30003\"", shown);
+			Assert.Contains("Mail(1,0)/Sender: \"Friend 10001\"", shown);
+			Assert.Contains("Mail(1,0)/Message: \"for you\"", shown);
+			Assert.Contains("Mail(1,0)/Count: \"4\"", shown);
+			player.Execute("click Mail(1,0)/Read");
 			ClickButton(player, "Button/Receive");
-			player.Run(1f);
 
-			Assert.Equal(4, ItemManager.instance.coinItem.itemCount);
+			shown = player.Execute("show");
+			Assert.Contains("MainGate/Coins: \"4\"", shown);
+			Assert.Contains("MainGate/Mailbox/Count: \"1\"", shown);
+			Assert.DoesNotContain("Mail(1,0)", shown);
 			Assert.Equal(4, mServer.store.data.users["20002"].diamonds);
-			Assert.Equal(new[] { heart }, MailManager.instance.mailDataList);
-
-			read = PopStarArcade.UIManager.instance.OpenDialog<UIDlgReadMail>(DialogType.ReadMail);
-			read.mailData = heart;
+			player.Execute("click Mail(0,0)/Read");
 			ClickButton(player, "Button/Delete");
-			Assert.Empty(MailManager.instance.mailDataList);
+			Assert.DoesNotContain("Mail(0,0)", player.Execute("show"));
 			Assert.Empty(mServer.store.data.mails);
 		}
 
 		[Fact]
-		public void NoticesFromTheDataFileAreListedCountedAndRead()
+		public void NoticesFromTheDataFileAreCountedListedAndReadWithTheirHtml()
 		{
 			mServer.Stop();
 			mServer = StartServer("{\"notices\": ["
 				+ "{\"Seq\": 1, \"Id\": \"n1\", \"Time\": \"2020-01-01 00:00:00\", \"Subject\": \"Old\", \"Content\": \"<p>old</p>\"},"
-				+ "{\"Seq\": 2, \"Id\": \"n2\", \"Time\": \"2099-01-01 00:00:00\", \"Subject\": \"New\", \"Content\": \"<b>Hello</b> player\"}]}");
+				+ "{\"Seq\": 2, \"Id\": \"n2\", \"Time\": \"2099-01-01 00:00:00\", \"Subject\": \"New\", \"Content\": \"<b>Hello</b> player<br><a href='http://example.com/news'>News</a>\"}]}");
 			Player player = LogIn(mServer.url, "10001");
-			NoticeManager.instance.RequestNoticeList(0, 20, true);
-			NoticeManager.instance.RequestNoticeNewCount();
-			player.Run(1f);
+			Assert.Contains("MainGate/Notices/Count: \"1\"", player.Execute("show"));
+			player.Execute("click Notices");
 
-			Assert.Equal(new[] { "New", "Old" }, NoticeManager.instance.noticeList.ConvertAll(n => n.subject));
-			Assert.Equal(1, NoticeManager.instance.newCount);
-
-			NorneFen.UI.UIDlgNoticeContent content = PopStarArcade.UIManager.instance.OpenDialog<NorneFen.UI.UIDlgNoticeContent>(DialogType.NoticeContent);
-			content.noticeData = NoticeManager.instance.noticeList[0];
-			player.Run(1f);
-			Assert.Equal("<b>Hello</b> player", NoticeManager.instance.GetNoticeData("n2").content);
+			string shown = player.Execute("show");
+			Assert.Contains("Notice(0,0)/labelSubject: \"New\"", shown);
+			Assert.Contains("Notice(0,0)/objectNew/Label: \"新\"", shown);
+			Assert.Contains("Notice(1,0)/labelSubject: \"Old\"", shown);
+			Assert.DoesNotContain("Notice(1,0)/objectNew", shown);
+			player.Execute("click Notice(0,0)");
+			shown = player.Execute("show");
+			Assert.Contains("UIDlgNoticeContent/html: \"Hello player\nNews\"", shown);
+			Assert.Contains("UIDlgNoticeContent/html/News: link http://example.com/news", shown);
 		}
 
 		[Fact]
@@ -192,8 +194,6 @@ namespace Game.Tests
 			}
 			Player player = LogIn(mServer.url, "10001");
 			PSADataManager.instance.gameData.stats.maxScore = 900;
-			// The menu with the statistics button (the SNS menu that a QQ login leads to is not built yet).
-			Application.LoadLevel("MainMenu");
 			Assert.Equal("", player.Execute("click Statistics"));
 
 			Assert.Contains("UIDlgStatistics/worldRank: \"2/3 (66.7 %)\"", player.Execute("show"));
