@@ -147,10 +147,18 @@ namespace Host
 			{
 				target = target.GetComponentsInChildren<Collider>().Where(c => c.enabled).Select(c => c.gameObject).FirstOrDefault() ?? target;
 			}
+			// As UICamera's raycast: the point touched is the object's.
+			UICamera.lastHit = new RaycastHit { point = target.transform.position, collider = target.GetComponent<Collider>() };
 			switch(command)
 			{
-			case "press": target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); break;
-			case "release": target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); break;
+			case "press":
+				EngineHost.touching = true;
+				target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				break;
+			case "release":
+				EngineHost.touching = false;
+				target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				break;
 			case "type":
 				UIInput input = target.GetComponent<UIInput>();
 				if(input == null)

@@ -44,6 +44,8 @@ namespace UnityEngine
 		public static string resourcesPath = "src/Resources";
 		public static string persistentDataPath = "userdata";
 		public static bool quitRequested;
+		// A touch held on the screen between the host's press and release (Input.GetMouseButton(0)).
+		public static bool touching;
 		public static List<string> guiTexts = new List<string>();
 		// A development build (Debug.isDebugBuild); a release player's by default.
 		public static bool debugBuild;
@@ -112,6 +114,7 @@ namespace UnityEngine
 			sClicksNow.Clear();
 			guiTexts.Clear();
 			quitRequested = false;
+			touching = false;
 			debugBuild = false;
 			Time.ResetClock();
 			Application.mLoadedLevelName = "";

@@ -5,6 +5,6 @@ namespace UnityEngine
 	{
 		public static bool GetKeyDown(KeyCode key) { return EngineHost.IsKeyDown(key); }
 		public static bool GetKey(KeyCode key) { return EngineHost.IsKeyDown(key); }
-		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButton(int button) { return button == 0 && EngineHost.touching; }
 	}
 }

@@ -198,6 +198,14 @@ namespace Game.Tests
 
 			string before = Board();
 			player.Execute("click Item(0,2)");
+			// The cursor follows the touch to the cell the hammer is for.
+			PSACellCursor cursor = Resources.FindObjectsOfTypeAll(typeof(PSACellCursor)).Cast<PSACellCursor>().First(c => c.mover);
+			PSAGrid grid = PSALogic.instance.gameGrid;
+			PSACellInfo target = Enumerable.Range(0, grid.rows * grid.columns).Select(i => grid.GetCellInfo(i / grid.columns, i % grid.columns))
+				.First(c => c != null && !c.isEmpty && (c.row != cursor.row || c.column != cursor.column));
+			player.Execute("press Cell(" + target.row + "," + target.column + ")");
+			player.Execute("release Cell(" + target.row + "," + target.column + ")");
+			Assert.Equal(new[] { target.row, target.column }, new[] { cursor.row, cursor.column });
 			player.Execute("click Confirm");
 			Settle(player);
 			Assert.Equal(before.Count(c => c != '.') - 1, Board().Count(c => c != '.'));

@@ -140,8 +140,12 @@ namespace NorneFen.UI
 			cachedTransform.localPosition = position;
 		}
 
+		/// <summary>
+		/// A mover takes the cell it is sent to.
+		/// </summary>
 		public void MoveToItem(int row, int column, int springStrength)
 		{
+			if(mover) SetMoverCell(row, column);
 			MoveToPosition(mGrid.GetOriginPosition(row, column), springStrength);
 		}
 
@@ -271,7 +275,12 @@ namespace NorneFen.UI
 			int newRow, newColumn;
 			UIGridItemData data;
 			mGrid.GetItemData(cachedTransform.localPosition, out newRow, out newColumn, out data);
-			if(data == null || (newRow == row && newColumn == column)) return;
+			if(data != null) SetMoverCell(newRow, newColumn);
+		}
+
+		void SetMoverCell(int newRow, int newColumn)
+		{
+			if(newRow == row && newColumn == column) return;
 
 			int prevRow = row;
 			int prevColumn = column;
