@@ -51,11 +51,7 @@ namespace Host
 		// A label showing a member of the container, read again every tenth of a second.
 		static void DataLabel(GameObject parent, string name, DataContainer container, string dataName)
 		{
-			UIDisplayData display = Build.Child<UIDisplayData>(parent, name);
-			display.labelData = display.gameObject.AddComponent<UILabel>();
-			display.dataContainer = container;
-			display.dataName = dataName;
-			display.updateTime = 0.1f;
+			Label(parent, name, container, dataName).GetComponent<UIDisplayData>().updateTime = 0.1f;
 		}
 
 		// The test grid: 100 items that scroll by drags on the background; an item dropped onto another swaps with
