@@ -57,17 +57,16 @@ namespace Host
 			content.html = Build.Child<NGUIHTML>(content.gameObject, "html");
 		}
 
-		// The SNS menu's mailbox and notices, each with its count (mail not yet claimed, notices since the last visit),
-		// asked of the server as the menu opens, with the diamonds it holds (the SNS game's coins). The single game's menu
-		// has none: its client answers at once, before the mailbox's waiting opens, which then never closes.
+		// The menu's mailbox and notices; on the SNS menu each with its count (mail not yet claimed, notices since the
+		// last visit), asked of the server as the menu opens, with the diamonds it holds (the SNS game's coins).
 		static void OnlineMenu(GameObject root)
 		{
+			DialogButton(root, "Mailbox", DialogPrefab<PopStarArcade.UIDlgMailbox>());
+			DialogButton(root, "Notices", DialogPrefab<UIDlgNoticeList>());
 			if(root.GetComponent<GameTypeSelector>().gameType != GameType.SNS)
 			{
 				return;
 			}
-			DialogButton(root, "Mailbox", DialogPrefab<PopStarArcade.UIDlgMailbox>());
-			DialogButton(root, "Notices", DialogPrefab<UIDlgNoticeList>());
 			DataLabel(root.transform.Find("Mailbox").gameObject, "Count", MailManager.instance, "unreceivedCount");
 			DataLabel(root.transform.Find("Notices").gameObject, "Count", NoticeManager.instance, "newCount");
 			MailManager.instance.RefreshMailCount();

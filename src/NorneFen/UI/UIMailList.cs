@@ -27,11 +27,12 @@ namespace NorneFen.UI
 		protected override void Start()
 		{
 			base.Start();
-			// The waiting dialog opens only if a request was actually sent, so it is never left
-			// open while offline.
+			// The waiting dialog opens before the request, whose answer may come at once, and closes
+			// again if no request was sent, so it is never left open while offline.
 			MailManager.instance.onRefreshMailList.Add(new Action<MailListRequest,MailListResponse>(OnRefreshMailList));
 			
-			if(MailManager.instance.RefreshMails()) UIManager.instance.StartWaiting("RefreshMail");
+			UIManager.instance.StartWaiting("RefreshMail");
+			if(!MailManager.instance.RefreshMails()) UIManager.instance.EndWaiting("RefreshMail");
 		}
 		
 		protected override void OnDestroy()
