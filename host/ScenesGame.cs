@@ -79,6 +79,7 @@ namespace Host
 			Effects(root, logic, letters.transform);
 			Inventory(root, camera);
 			Rank(root, camera);
+			InPlay(root);
 			root.SetActive(true);
 		}
 

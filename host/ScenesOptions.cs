@@ -13,14 +13,11 @@ namespace Host
 {
 	public static partial class Scenes
 	{
-		// The game scene with these jobs' parts.
+		// The menu's statistics and achievement dialogs.
 		static void RegisterOptions()
 		{
-			EngineHost.RegisterScene("GamePlay", () =>
-			{
-				GamePlay();
-				InPlay(GameObject.Find("GamePlay"));
-			});
+			Statistics();
+			Achievements();
 		}
 
 		//--------------------------------------
@@ -104,8 +101,8 @@ namespace Host
 		private static void OptionMenu(GameObject root)
 		{
 			DialogButton(root, "Option", DialogPrefab<UIDlgOption>());
-			DialogButton(root, "Statistics", Statistics());
-			DialogButton(root, "Achievements", Achievements());
+			DialogButton(root, "Statistics", DialogPrefab<UIDlgStatistics>());
+			DialogButton(root, "Achievements", ((GameObject)Resources.Load("Dialogs/UIDlgAchievements")).GetComponent<UIDialogBase>());
 			ParticleSystem stars = Build.Child<ParticleSystem>(root, "Stars");
 			PerfParticleSystem perf = stars.gameObject.AddComponent<PerfParticleSystem>();
 			foreach(string name in new[] { "Sparkle", "Glow" })
@@ -117,7 +114,7 @@ namespace Host
 		}
 
 		// The statistics dialog: each figure's label with its caption.
-		private static UIDialogBase Statistics()
+		private static void Statistics()
 		{
 			UIDlgStatistics statistics = (UIDlgStatistics)Dialog(typeof(UIDlgStatistics));
 			foreach(UILabel label in statistics.GetComponentsInChildren<UILabel>(true))
@@ -128,12 +125,11 @@ namespace Host
 				}
 			}
 			Heading(statistics, "Dialog/Statistics/Title");
-			return statistics;
 		}
 
 		// The achievements dialog: the list, an achievement row (its name opens and closes its levels) and the row of a
 		// level, whose medal shows once reached and whose button claims the reward.
-		private static UIDialogBase Achievements()
+		private static void Achievements()
 		{
 			GameObject root = Build.Root("UIDlgAchievements");
 			UIDialogBase dialog = Build.Widgets(root.AddComponent<UIDialogBase>());
@@ -157,19 +153,19 @@ namespace Host
 			level.unaccomplished = new[] { level.spriteLevelOff.gameObject };
 			level.receivable = new GameObject[0];
 			Build.Prefab("Dialogs/UIDlgAchievements", root);
-			return dialog;
 		}
 
 		//--------------------------------------
 		// The game scene
 
+		// The game scene's parts for these jobs, built with the rest of the scene before it wakes.
 		private static void InPlay(GameObject game)
 		{
-			PSALogic logic = game.GetComponentInChildren<PSALogic>();
+			PSALogic logic = game.GetComponentInChildren<PSALogic>(true);
 			Build.Button(game, "Option", "Button/Option", logic.OnOpenOption);
 			game.transform.Find("Mission").gameObject.tag = "Mission";
 			// A sprite for each star colour (its name ends in the colour), which the tutorial compares.
-			PSACellManager cells = game.GetComponentInChildren<PSACellManager>();
+			PSACellManager cells = game.GetComponentInChildren<PSACellManager>(true);
 			foreach(GameCellManagerBase<GameCellStatus, GameCellType>.CellData data in new System.Collections.ArrayList(cells.cellData))
 			{
 				for(int colour = 1; colour <= 5; colour++)
@@ -183,7 +179,7 @@ namespace Host
 				}
 			}
 			Tutorial(logic);
-			GameFXManager fx = game.GetComponentInChildren<GameFXManager>();
+			GameFXManager fx = game.GetComponentInChildren<GameFXManager>(true);
 			// The marks of a mission done, the target reached and a stage won stay until the game stops them.
 			fx.missionClearFX.particleSystem = Effect(fx, "MissionClear", true);
 			fx.stageClearFX.particleSystem = Effect(fx, "StageClear", true);
