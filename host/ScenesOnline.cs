@@ -58,7 +58,7 @@ namespace Host
 		}
 
 		// The menu's mailbox and notices; on the SNS menu each with its count (mail not yet claimed, notices since the
-		// last visit), asked of the server as the menu opens, with the diamonds it holds (the SNS game's coins).
+		// last visit), which the managers ask of the server at login.
 		static void OnlineMenu(GameObject root)
 		{
 			DialogButton(root, "Mailbox", DialogPrefab<PopStarArcade.UIDlgMailbox>());
@@ -69,9 +69,6 @@ namespace Host
 			}
 			DataLabel(root.transform.Find("Mailbox").gameObject, "Count", MailManager.instance, "unreceivedCount");
 			DataLabel(root.transform.Find("Notices").gameObject, "Count", NoticeManager.instance, "newCount");
-			MailManager.instance.RefreshMailCount();
-			NoticeManager.instance.RequestNoticeNewCount();
-			PHDiamondCount.instance.RequestDiamondCount(0);
 		}
 	}
 }

@@ -192,6 +192,8 @@ namespace Game.Tests
 			Assert.Equal(0, score);
 
 			player.Execute("click Item(0,1)");
+			// A shuffle that leaves groups for the items after it, as a random one may not.
+			Random.seed = 1;
 			player.Execute("click Confirm");
 			Settle(player);
 			Assert.Equal(start.OrderBy(c => c), Board().OrderBy(c => c));

@@ -122,11 +122,11 @@ namespace Game.Tests
 		{
 			lock(mServer.store)
 			{
-				mServer.store.data.users["10001"] = new Store.User { diamonds = 10 };
 				mServer.store.data.mails.Add(new Store.Mail { Name = "heart-1", ContentType = "Item", Status = 1, RecvDate = "2024-05-01 10:00:00", ReceiverType = "User",
 					ReceiverId = "20002", SenderType = "User", SenderId = "30003", MailValue = "{\"Item\":\"heart\",\"ItemCount\":1,\"Message\":\"\"}" });
 			}
 			Player player = LogIn(mServer.url, "10001", null, "20002");
+			ItemManager.instance.AddItem(ItemManager.instance.snsCoinItem.itemTemplate, 10);
 			player.Execute("click " + ScreenText.PathOf(Player.Find("Friend 20002")) + "/objectAppFriend/SendMail");
 			player.Execute("click Gift");
 			player.Execute("type inputItemCount 40");

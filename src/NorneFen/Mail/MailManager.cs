@@ -72,6 +72,14 @@ namespace NorneFen.Mail
 			RegisterContentType<MailContentItem>("Item");
 		}
 
+		/// <summary>
+		/// The count of mail not yet claimed is asked for at each login, for the menu's count.
+		/// </summary>
+		protected virtual void Start()
+		{
+			LoginManager.instance.onLoggedIn.Add(() => RefreshMailCount());
+		}
+
 		protected virtual void OnDestroy()
 		{
 		}

@@ -65,6 +65,7 @@ namespace NorneFen.Notice
 		private void OnLoggedIn()
 		{
 			LoadNewInfo();
+			RefreshNewCount(false);
 		}
 	    
 		public void LoadNewInfo()
