@@ -47,22 +47,7 @@ namespace NorneFen.UI
 		protected override Vector3 CalculateConstrainOffset()
 		{
 			if(!mUseForcedBounds) return base.CalculateConstrainOffset();
-
-			Vector3 position = transform.position;
-			Vector3 half = mCam ? new Vector3(mCam.orthographicSize * mCam.aspect, mCam.orthographicSize, 0f) : Vector3.zero;
-			return new Vector3(ConstrainAxis(position.x - half.x, position.x + half.x, mForcedBounds.min.x, mForcedBounds.max.x),
-							   ConstrainAxis(position.y - half.y, position.y + half.y, mForcedBounds.min.y, mForcedBounds.max.y), 0f);
-		}
-
-		/// <summary>
-		/// The move that puts the view inside [min, max], or centres it when it is the larger.
-		/// </summary>
-		static float ConstrainAxis(float viewMin, float viewMax, float min, float max)
-		{
-			if(viewMax - viewMin > max - min) return (min + max) * 0.5f - (viewMin + viewMax) * 0.5f;
-			if(viewMin < min) return min - viewMin;
-			if(viewMax > max) return max - viewMax;
-			return 0f;
+			return ConstrainOffset(mForcedBounds);
 		}
 
 		public override void Press(bool isPressed)

@@ -24,14 +24,16 @@ public class UIDraggableCamera : MonoBehaviour
 	{
 		if (rootForBounds == null) return Vector3.zero;
 		mBounds = NGUIMath.CalculateAbsoluteWidgetBounds(rootForBounds);
+		return ConstrainOffset(mBounds);
+	}
+
+	/// <summary>How far the camera must move to show only what lies inside these bounds, centred when the view is the larger.</summary>
+	protected Vector3 ConstrainOffset(Bounds bounds)
+	{
 		Vector3 pos = transform.position;
 		Vector3 half = Vector3.zero;
 		if (mCam != null) half = new Vector3(mCam.orthographicSize * mCam.aspect, mCam.orthographicSize, 0f);
-		Vector3 min = mBounds.min, max = mBounds.max;
-		Vector3 offset = Vector3.zero;
-		offset.x = Axis(pos.x - half.x, pos.x + half.x, min.x, max.x);
-		offset.y = Axis(pos.y - half.y, pos.y + half.y, min.y, max.y);
-		return offset;
+		return new Vector3(Axis(pos.x - half.x, pos.x + half.x, bounds.min.x, bounds.max.x), Axis(pos.y - half.y, pos.y + half.y, bounds.min.y, bounds.max.y), 0f);
 	}
 
 	static float Axis(float viewMin, float viewMax, float min, float max)
