@@ -16,7 +16,7 @@ namespace Game.Tests
 	public class ItemTests
 	{
 		// Logs in stand-alone: the menu with 10 coins and 5 hearts.
-		static Player Menu(string userData = null)
+		internal static Player Menu(string userData = null)
 		{
 			Player player = Session.Start(userData);
 			player.Execute("click LoginSingle");
@@ -24,7 +24,7 @@ namespace Game.Tests
 		}
 
 		// Plays from the menu's play button, past the tutorial, on a preset board: rows from the top, '.' empty, 1-5 a colour.
-		static Player Stage(Player player, params string[] rows)
+		internal static Player Stage(Player player, params string[] rows)
 		{
 			DataStorageManager.instance.SaveString(TutorialLogic.KEY_TutorialSkip, new AESCipher().Encrypt("Level_1"));
 			player.Execute("click Play");

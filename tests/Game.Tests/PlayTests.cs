@@ -11,20 +11,6 @@ namespace Game.Tests
 {
 	public class PlayTests
 	{
-		// Logs in stand-alone, past the first stage's tutorial, plays from the menu's play button and lays out the first
-		// stage's board as the game lays out a preset one: rows from the top, '.' empty, 1-5 a star's colour.
-		static Player StartStage(params string[] rows)
-		{
-			Player player = Session.Start();
-			player.Execute("click LoginSingle");
-			NorneFen.DataStorageManager.instance.SaveString(TutorialLogic.KEY_TutorialSkip, new AESCipher().Encrypt("Level_1"));
-			player.Execute("click Play");
-			WaitFor(player, () => PSALogic.instance && PSALogic.instance.status == GameLogicStatus.Intro);
-			PSALogic.instance.cellInfoValues = string.Concat(string.Concat(rows).Select(c => c == '.' ? "0:-1/2:-1|" : "0:-1/5:" + c + "|"));
-			WaitFor(player, () => PSALogic.instance.status == GameLogicStatus.Playing && !PSALogic.instance.gameGrid.isBusy);
-			return player;
-		}
-
 		internal static void WaitFor(Player player, Func<bool> done)
 		{
 			for(float time = 0f; !done() && time < 60f; time += 0.25f)
@@ -32,11 +18,6 @@ namespace Game.Tests
 				player.Run(0.25f);
 			}
 			Assert.True(done());
-		}
-
-		static string[] Empty(int count)
-		{
-			return Enumerable.Repeat("..........", count).ToArray();
 		}
 
 		// A row of the board's colours, '.' where it is empty.
@@ -58,7 +39,7 @@ namespace Game.Tests
 		[Fact]
 		public void APopScoresFiveTimesTheSquareTheBoardFallsAndShiftsAndTheStageLeadsToTheNext()
 		{
-			Player player = StartStage(Empty(7).Concat(new[] { ".5........", "14........", "143......." }).ToArray());
+			Player player = ItemTests.Stage(ItemTests.Menu(), ".5", "14", "143");
 
 			// A lone cell does not select.
 			player.Execute("click Cell(9,2)");
@@ -92,7 +73,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnAllClearPaysItsBonus()
 		{
-			Player player = StartStage(Empty(9).Concat(new[] { "11........" }).ToArray());
+			Player player = ItemTests.Stage(ItemTests.Menu(), "11");
 
 			Pop(player, 9, 0);
 			WaitFor(player, () => Generic.topDialog is UIDlgStageResult);
@@ -102,7 +83,7 @@ namespace Game.Tests
 		[Fact]
 		public void FailingTheTargetEndsTheGameAndGoesBackToTheMenu()
 		{
-			Player player = StartStage(Empty(9).Concat(new[] { "1123232..." }).ToArray());
+			Player player = ItemTests.Stage(ItemTests.Menu(), "1123232");
 
 			Pop(player, 9, 0);
 			// Five stars left earn no bonus: 20 points miss the target of 1000.

@@ -36,14 +36,6 @@ namespace Game.Tests
 			return Session.Start(null, new[] { "--server", mServer.url }.Concat(options).ToArray());
 		}
 
-		// The menu's play button, past the first stage's tutorial, until the board takes taps.
-		private static void Play(Player player)
-		{
-			DataStorageManager.instance.SaveString(TutorialLogic.KEY_TutorialSkip, new NorneFen.Util.AESCipher().Encrypt("Level_1"));
-			player.Execute("click Play");
-			PlayTests.WaitFor(player, () => PSALogic.instance && PSALogic.instance.status == GameLogicStatus.Playing && !PSALogic.instance.gameGrid.isBusy);
-		}
-
 		// Gives the game up from its options, which ends it in its result.
 		private static void GiveUp(Player player)
 		{
@@ -173,7 +165,7 @@ namespace Game.Tests
 		public void TheGameResultSharesToWeChatMoments()
 		{
 			Player player = ServerTests.LogIn(mServer.url, "10001");
-			Play(player);
+			OptionTests.Play(player);
 			GiveUp(player);
 			player.Execute("click Share");
 			player.Execute("click 朋友圈");
@@ -187,7 +179,7 @@ namespace Game.Tests
 			Score("20002", 5);
 			Score("30003", 10);
 			Player player = ServerTests.LogIn(mServer.url, "10001", null, "20002", "30003");
-			Play(player);
+			OptionTests.Play(player);
 			RankInGame rank = UnityEngine.Object.FindObjectOfType<RankInGame>();
 			Assert.Equal(2, rank.selfIndex);
 
