@@ -20,7 +20,7 @@ namespace NorneFen
 		public ItemTemplate template { get { return mTemplate; } }
 
 		[DataObservable]
-		public virtual int itemCount
+		public int itemCount
 		{
 			get { return mItemCount; }
 			set
@@ -28,7 +28,12 @@ namespace NorneFen
 				if(mItemCount == value) return;
 				mItemCount = value;
 				UpdateData("itemCount", mItemCount);
+				OnChangeItemCount();
 			}
+		}
+
+		protected virtual void OnChangeItemCount()
+		{
 		}
 
 		//--------------------------------------

@@ -24,14 +24,5 @@ namespace NorneFen
 			if(!mTemplateTypes.TryGetValue(itemType, out templateType)) return new ItemTemplate[0];
 			return Array.FindAll(GetAllItemTemplates(), template => templateType.IsInstanceOfType(template));
 		}
-
-		/// <summary>
-		/// Null when the kind has no template.
-		/// </summary>
-		public ItemTemplate GetRandomItemTemplate(T itemType)
-		{
-			ItemTemplate[] templates = GetItemTemplates(itemType);
-			return templates.Length > 0 ? templates[UnityEngine.Random.Range(0, templates.Length)] : null;
-		}
 	}
 }

@@ -16,14 +16,9 @@ namespace PopStarArcade {
 		/// Every change is saved with the other item counts (PSAGameData.SaveItems skips it while
 		/// loading or logged out).
 		/// </summary>
-		public override int itemCount {
-			get { return base.itemCount; }
-			set {
-				if (base.itemCount == value) return;
-				base.itemCount = value;
-				if (PSADataManager.instance) {
-					PSADataManager.instance.gameData.SaveItems();
-				}
+		protected override void OnChangeItemCount() {
+			if (PSADataManager.instance) {
+				PSADataManager.instance.gameData.SaveItems();
 			}
 		}
 
