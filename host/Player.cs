@@ -187,7 +187,11 @@ namespace Host
 		public static GameObject Find(string name)
 		{
 			List<GameObject> shown = EngineHost.allObjects.Where(go => go && go.activeInHierarchy).ToList();
-			GameObject found = shown.LastOrDefault(go => go.name == name || ScreenText.PathOf(go) == name || ScreenText.PathOf(go).EndsWith("/" + name));
+			GameObject found = shown.LastOrDefault(go =>
+			{
+				string path = NGUITools.GetHierarchy(go);
+				return go.name == name || path == name || path.EndsWith("/" + name);
+			});
 			if(found == null)
 			{
 				UILabel label = shown.Select(go => go.GetComponent<UILabel>()).LastOrDefault(l => l != null && l.text == name);

@@ -36,7 +36,8 @@ namespace Host
 			Build.Child<DataManager>(root, "DataManager");
 			Build.Child<AppManager>(root, "AppManager").appName = "PopStarArcade";
 			DataStorageManager storage = Build.Child<DataStorageManager>(root, "DataStorageManager");
-			storage.dataStorages = new DataStorage[] { Build.Child<DataStoragePlayerPrefs>(storage.gameObject, "PlayerPrefs") };
+			// The saved values on this machine, and the cloud save on the server at GameConfig.gameUrl.
+			storage.dataStorages = new DataStorage[] { Build.Child<DataStoragePlayerPrefs>(storage.gameObject, "PlayerPrefs"), Build.Child<DataStorageNVPServer>(storage.gameObject, "NVPServer") };
 			LocalizationManager localization = Build.Child<LocalizationManager>(root, "LocalizationManager");
 			localization.languages = new[] { new LocalizationManager.Language { language = SystemLanguage.Chinese, textAsset = Resources.Load("Localization/Chinese") as TextAsset } };
 			Build.Child<ObjectCacheManager>(root, "ObjectCacheManager");
@@ -68,8 +69,7 @@ namespace Host
 			sns.apis = new SNSApi[] { Build.Child<SNSDummy>(sns.gameObject, "SNSDummy"), qq, Build.Child<SNSWeChat>(sns.gameObject, "SNSWeChat") };
 			NetworkManager network = Build.Child<NetworkManager>(root, "NetworkManager");
 			network.apis = new ClientApi[] { Build.Child<ClientDummy>(network.gameObject, "ClientDummy"), network.gameObject.AddComponent<PopStarArcade.ClientNVP>() };
-			// The server's parts, at GameConfig.gameUrl: the cloud save, mail, notices, the clock and crash reports.
-			storage.dataStorages = new DataStorage[] { storage.dataStorages[0], Build.Child<DataStorageNVPServer>(storage.gameObject, "NVPServer") };
+			// The server's parts, at GameConfig.gameUrl: mail, notices, the clock and crash reports.
 			Build.Child<NorneFen.Mail.MailManager>(root, "MailManager");
 			Build.Child<NorneFen.Notice.NoticeManager>(root, "NoticeManager");
 			Build.Child<TimerManager>(root, "TimerManager");

@@ -17,8 +17,7 @@ namespace Host
 		{
 			EngineHost.RegisterScene("GamePlay", GamePlay);
 			UIDlgStageResult stageResult = DialogPrefab<UIDlgStageResult>();
-			stageResult.labelButton = Build.Button(stageResult.gameObject, "Next", "Skip", null).GetComponentInChildren<UILocalizedLabel>();
-			stageResult.labelButton.transform.parent.GetComponent<UIButton>().onClick.Add(new EventDelegate(stageResult, "Skip"));
+			stageResult.labelButton = Button(stageResult.gameObject, "Next", "Skip", stageResult, "Skip").GetComponentInChildren<UILocalizedLabel>();
 			foreach(GameObject stamp in new[] { stageResult.restPerfect, stageResult.missionSuccess, stageResult.missionFailure })
 			{
 				stamp.AddComponent<iTweenDebut>();
@@ -27,8 +26,8 @@ namespace Host
 			stageResult.weatherCellType = CellType(stageResult, "weatherCellType");
 			stageResult.missionCellType = CellType(stageResult, "missionCellType");
 			UIDlgGameResult gameResult = DialogPrefab<UIDlgGameResult>();
-			Build.Button(gameResult.objectResult, "Close", "Button/Close", null).onClick.Add(new EventDelegate(gameResult, "OnClickClose"));
-			Build.Button(gameResult.objectResult, "Retry", "Button/Retry", null).onClick.Add(new EventDelegate(gameResult, "OnClickRetry"));
+			Button(gameResult.objectResult, "Close", "Button/Close", gameResult, "OnClickClose");
+			Button(gameResult.objectResult, "Retry", "Button/Retry", gameResult, "OnClickRetry");
 		}
 
 		// A dialog prefab the Managers prefab registered, for the parts its type needs beyond its widget fields.
@@ -99,16 +98,22 @@ namespace Host
 			return settings;
 		}
 
+		// A cell's star sprite (the tutorial finds it by this name), its selection mark and its count.
+		private static void CellParts(PSACell cell)
+		{
+			cell.cellSprite = Build.Child<UISprite>(cell.gameObject, "Sprite (Cell)");
+			cell.selectionSprite = Build.Child<UISprite>(cell.gameObject, "Selection");
+			cell.labelCount = Build.Child<UILabel>(cell.gameObject, "Count");
+		}
+
 		// The board: a 10x10 grid of PSACell copies named after their cells, the cell manager with a placeholder sprite
-		// for each status and type of cell, and the letter and weather marks it puts on cells.
+		// for each status, type and colour of cell, and the letter and weather marks it puts on cells.
 		private static PSAGrid Grid(GameObject board, PSALogic logic, Camera camera)
 		{
 			PSACell cell = Build.Child<PSACell>(board, "Cell");
 			cell.gameObject.SetActive(false);
 			cell.gameObject.AddComponent<BoxCollider>();
-			cell.cellSprite = Build.Child<UISprite>(cell.gameObject, "Sprite (Cell)");
-			cell.selectionSprite = Build.Child<UISprite>(cell.gameObject, "Selection");
-			cell.labelCount = Build.Child<UILabel>(cell.gameObject, "Count");
+			CellParts(cell);
 			PSAGrid grid = board.AddComponent<PSAGrid>();
 			((GameGridBase<GameCellStatus, GameCellType>)grid).gameLogic = logic;
 			grid.itemTemplate = cell;
@@ -130,6 +135,16 @@ namespace Host
 					data.typeDefalult = true;
 					data.cellSprite = status + "_" + type;
 					cells.cellData.Add(data);
+					// A sprite for each star colour (its name ends in the colour), which the tutorial compares.
+					for(int colour = 1; colour <= 5; colour++)
+					{
+						GameCellManagerBase<GameCellStatus, GameCellType>.CellData typed = cells.NewCellData();
+						typed.cellStatus = status;
+						typed.cellType = type;
+						typed.subType = colour;
+						typed.cellSprite = data.cellSprite + "_" + colour;
+						cells.cellData.Add(typed);
+					}
 				}
 			}
 			GameObject marks = Build.Child(board, "Marks");

@@ -23,15 +23,15 @@ namespace Host
 			shop.purchaseButton = Build.Widgets(purchase);
 			UIDlgPurchaseCoin coins = DialogPrefab<UIDlgPurchaseCoin>();
 			coins.buttonClose.closeDialog = true;
-			Build.Button(coins.gameObject, "Purchase", "Button/Purchase", null).onClick.Add(new EventDelegate(coins, "OnClickPurchase"));
+			Button(coins.gameObject, "Purchase", "Button/Purchase", coins, "OnClickPurchase");
 			DialogPrefab<UIDlgUseItem>().buttonClose.closeDialog = true;
 			// A cleared stage's result offers the save and retry items.
 			UIDlgStageResult result = DialogPrefab<UIDlgStageResult>();
-			Build.Button(result.gameObject, "Save", "Button/Save", null).onClick.Add(new EventDelegate(result, "Save"));
-			Build.Button(result.gameObject, "Retry", "Button/Retry", null).onClick.Add(new EventDelegate(result, "Retry"));
+			Button(result.gameObject, "Save", "Button/Save", result, "Save");
+			Button(result.gameObject, "Retry", "Button/Retry", result, "Retry");
 			UIDlgResurrection resurrection = DialogPrefab<UIDlgResurrection>();
 			resurrection.buttonClose.GetComponent<UIButton>().onClick.Add(new EventDelegate(resurrection, "OnClickClose"));
-			Build.Button(resurrection.gameObject, "Resurrect", "Button/Resurrect", null).onClick.Add(new EventDelegate(resurrection, "OnClickRetry"));
+			Button(resurrection.gameObject, "Resurrect", "Button/Resurrect", resurrection, "OnClickRetry");
 			UIDlgExitGame exit = DialogPrefab<UIDlgExitGame>();
 			exit.buttonOK.label.gameObject.AddComponent<UILocalizedLabel>().key = "Button/OK";
 			exit.buttonCancel.label.gameObject.AddComponent<UILocalizedLabel>().key = "Button/Cancel";
@@ -44,29 +44,27 @@ namespace Host
 			{
 				item.cursor = Build.Child<PSACellCursor>(item.gameObject, "Cursor");
 				item.cursor.gameObject.SetActive(false);
-				item.cursor.cellSprite = Build.Child<UISprite>(item.cursor.gameObject, "Sprite (Cell)");
-				item.cursor.selectionSprite = Build.Child<UISprite>(item.cursor.gameObject, "Selection");
-				item.cursor.labelCount = Build.Child<UILabel>(item.cursor.gameObject, "Count");
+				CellParts(item.cursor);
 			}
 			if(item.itemFunction == GameItemFunction.Paint)
 			{
 				item.painterDialog = (UIDlgSelectPainter)Dialog(typeof(UIDlgSelectPainter));
 				for(int star = 1; star <= 5; star++)
 				{
-					Build.Button(item.painterDialog.gameObject, "Star" + star, null, null).onClick.Add(new EventDelegate(item.painterDialog, "OnStar" + star));
+					Button(item.painterDialog.gameObject, "Star" + star, null, item.painterDialog, "OnStar" + star);
 				}
-				Build.Button(item.painterDialog.gameObject, "Cancel", "Button/Cancel", null).onClick.Add(new EventDelegate(item.painterDialog, "OnCanceled"));
+				Button(item.painterDialog.gameObject, "Cancel", "Button/Cancel", item.painterDialog, "OnCanceled");
 			}
 		}
 
 		// The menu's item objects: the counts, the shops, and the free coins of the offer walls.
 		static void MenuItems(GameObject root)
 		{
-			Count(root, "Coins", "coinItem.itemInstance.itemCount");
-			Count(root, "Hearts", "heartItem.itemInstance.itemCount");
-			Count(root, "Retries", "retryItem.itemInstance.itemCount");
-			Count(root, "Saves", "saveItem.itemInstance.itemCount");
-			Count(root, "Resurrects", "resurrectItem.itemInstance.itemCount");
+			Label(root, "Coins", PopStarArcade.ItemManager.instance, "coinItem.itemInstance.itemCount");
+			Label(root, "Hearts", PopStarArcade.ItemManager.instance, "heartItem.itemInstance.itemCount");
+			Label(root, "Retries", PopStarArcade.ItemManager.instance, "retryItem.itemInstance.itemCount");
+			Label(root, "Saves", PopStarArcade.ItemManager.instance, "saveItem.itemInstance.itemCount");
+			Label(root, "Resurrects", PopStarArcade.ItemManager.instance, "resurrectItem.itemInstance.itemCount");
 			Build.Button(root, "CoinShop", "Button/CoinShop", () => PopStarArcade.ItemManager.instance.OpenPurchaseItem(PopStarArcade.ItemManager.instance.coinItem.itemInstance));
 			Build.Button(root, "HeartShop", "Button/HeartShop", () => PopStarArcade.ItemManager.instance.OpenPurchaseItem(PopStarArcade.ItemManager.instance.heartItem.itemInstance));
 			Build.Button(root, "BuyCoins", "Button/BuyCoins", () => PopStarArcade.UIManager.instance.OpenDialog(DialogType.PurchaseCoin));
@@ -76,15 +74,6 @@ namespace Host
 			free.freeButton.AddComponent<ControlOffterWall>();
 			GetCion get = Build.Button(root, "GetCoins", "Button/GetCoins", null).gameObject.AddComponent<GetCion>();
 			get.offerwallCionNum = Build.Child<UILabel>(get.gameObject, "Count");
-		}
-
-		// A label that shows a count the item manager observes.
-		static void Count(GameObject parent, string name, string dataName)
-		{
-			UIDisplayData display = Build.Child<UIDisplayData>(parent, name);
-			display.labelData = display.gameObject.AddComponent<UILabel>();
-			display.dataContainer = PopStarArcade.ItemManager.instance;
-			display.dataName = dataName;
 		}
 	}
 }

@@ -164,20 +164,6 @@ namespace Host
 			PSALogic logic = game.GetComponentInChildren<PSALogic>(true);
 			Build.Button(game, "Option", "Button/Option", logic.OnOpenOption);
 			game.transform.Find("Mission").gameObject.tag = "Mission";
-			// A sprite for each star colour (its name ends in the colour), which the tutorial compares.
-			PSACellManager cells = game.GetComponentInChildren<PSACellManager>(true);
-			foreach(GameCellManagerBase<GameCellStatus, GameCellType>.CellData data in new System.Collections.ArrayList(cells.cellData))
-			{
-				for(int colour = 1; colour <= 5; colour++)
-				{
-					GameCellManagerBase<GameCellStatus, GameCellType>.CellData typed = cells.NewCellData();
-					typed.cellStatus = data.cellStatus;
-					typed.cellType = data.cellType;
-					typed.subType = colour;
-					typed.cellSprite = data.cellSprite + "_" + colour;
-					cells.cellData.Add(typed);
-				}
-			}
 			Tutorial(logic);
 			GameFXManager fx = game.GetComponentInChildren<GameFXManager>(true);
 			// The marks of a mission done, the target reached and a stage won stay until the game stops them.

@@ -25,16 +25,6 @@ namespace Host
 			return text.ToString();
 		}
 
-		public static string PathOf(GameObject go)
-		{
-			string path = go.name;
-			for(Transform parent = go.transform.parent; parent != null; parent = parent.parent)
-			{
-				path = parent.name + "/" + path;
-			}
-			return path;
-		}
-
 		private static void Append(StringBuilder text, Transform transform)
 		{
 			// The board's cells show as the board's rows; a cell a tutorial lifts out to be tapped shows itself.
@@ -53,7 +43,7 @@ namespace Host
 			}
 			if(shown.Count > 0)
 			{
-				text.Append(PathOf(transform.gameObject)).Append(": ").Append(string.Join(", ", shown)).Append('\n');
+				text.Append(NGUITools.GetHierarchy(transform.gameObject)).Append(": ").Append(string.Join(", ", shown)).Append('\n');
 			}
 			for(int i = 0; i < transform.childCount; i++)
 			{

@@ -127,7 +127,7 @@ namespace Game.Tests
 			}
 			Player player = LogIn(mServer.url, "10001", null, "20002");
 			ItemManager.instance.AddItem(ItemManager.instance.snsCoinItem.itemTemplate, 10);
-			player.Execute("click " + ScreenText.PathOf(Player.Find("Friend 20002")) + "/objectAppFriend/SendMail");
+			player.Execute("click " + NGUITools.GetHierarchy(Player.Find("Friend 20002")) + "/objectAppFriend/SendMail");
 			player.Execute("click Gift");
 			player.Execute("type inputItemCount 40");
 			Assert.Contains("inputItemCount: input \"10\"", player.Execute("show"));
