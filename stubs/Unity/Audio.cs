@@ -49,7 +49,6 @@ namespace UnityEngine
 		}
 
 		public void Stop() { mPlaying = false; }
-		public void Pause() { mPlaying = false; }
 
 		internal override void Activated() { if (playOnAwake && enabled) Play(); }
 	}

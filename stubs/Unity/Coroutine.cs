@@ -19,8 +19,6 @@ namespace UnityEngine
 		internal bool mDone;
 		public bool isDone { get { return mDone; } }
 		public float progress { get { return mDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	// A running coroutine: a stack of nested enumerators and what the top one waits for.

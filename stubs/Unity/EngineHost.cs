@@ -319,8 +319,19 @@ namespace UnityEngine
 		static void Forget(Component c)
 		{
 			c.mDestroyed = true;
-			foreach (Coroutine r in sRoutines) if (r.mOwner == (object)c) r.Stop();
-			sInvokes.RemoveAll(e => e.owner == (object)c);
+			StopRoutines(c, null, null);
+			CancelInvokes(c, null);
+		}
+
+		// Makes a change that can alter activeInHierarchy in root's hierarchy (passed to the change), then ActivityChanged.
+		internal static void ChangeActivity(GameObject root, Action<List<GameObject>> change)
+		{
+			List<GameObject> all = new List<GameObject>();
+			root.Collect(all, true);
+			bool[] before = new bool[all.Count];
+			for (int i = 0; i < all.Count; ++i) before[i] = all[i].activeInHierarchy;
+			change(all);
+			ActivityChanged(all, before);
 		}
 
 		// Awake/OnEnable/OnDisable for objects whose activeInHierarchy changed.
@@ -348,7 +359,7 @@ namespace UnityEngine
 					}
 					else
 					{
-						foreach (Coroutine r in sRoutines) if (r.mOwner == (object)mb) r.Stop();
+						StopRoutines(mb, null, null);
 						if (mb.mAwoken && mb.mEnabled) CallMessage(mb, "OnDisable");
 					}
 				}
@@ -430,30 +441,38 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static bool HasMethod(MonoBehaviour mb, string name, object value) { return Pick(mb, name, value, 1) != null; }
-
 		internal static void CallMessage(MonoBehaviour mb, string name) { CallMethod(mb, name, null, 0); }
 
-		// Calls the method by reflection; an exception inside is logged as Unity logs it. Returns the method's result.
+		// Calls the method by reflection (see TryCall). Returns the method's result.
 		internal static object CallMethod(MonoBehaviour mb, string name, object value, int argMode)
 		{
+			object result;
+			TryCall(mb, name, value, argMode, out result);
+			return result;
+		}
+
+		// Calls the method by reflection; an exception inside is logged as Unity logs it. False when there is no such method.
+		internal static bool TryCall(MonoBehaviour mb, string name, object value, int argMode, out object result)
+		{
+			result = null;
 			MethodInfo m = Pick(mb, name, value, argMode);
-			if (m == null) return null;
+			if (m == null) return false;
 			object[] args = null;
-			if (m.GetParameters().Length == 1)
+			ParameterInfo[] ps = m.GetParameters();
+			if (ps.Length == 1)
 			{
-				Type pt = m.GetParameters()[0].ParameterType;
+				Type pt = ps[0].ParameterType;
 				args = new object[] { value == null && pt.IsValueType ? Activator.CreateInstance(pt) : value };
 			}
 			try
 			{
-				return m.Invoke(mb, args);
+				result = m.Invoke(mb, args);
 			}
 			catch (TargetInvocationException e)
 			{
 				Debug.LogException(e.InnerException ?? e);
-				return null;
 			}
+			return true;
 		}
 		#endregion
 
@@ -467,7 +486,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopRoutines(MonoBehaviour owner, string methodName, IEnumerator routine)
+		internal static void StopRoutines(Component owner, string methodName, IEnumerator routine)
 		{
 			foreach (Coroutine c in sRoutines)
 			{
@@ -483,7 +502,7 @@ namespace UnityEngine
 			sInvokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, rate = rate });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour owner, string method)
+		internal static void CancelInvokes(Component owner, string method)
 		{
 			sInvokes.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
 		}

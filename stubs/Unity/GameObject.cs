@@ -54,22 +54,12 @@ namespace UnityEngine
 		public void SetActive(bool value)
 		{
 			if (mActiveSelf == value) return;
-			List<GameObject> all = new List<GameObject>();
-			Collect(all, true);
-			bool[] before = new bool[all.Count];
-			for (int i = 0; i < all.Count; ++i) before[i] = all[i].activeInHierarchy;
-			mActiveSelf = value;
-			EngineHost.ActivityChanged(all, before);
+			EngineHost.ChangeActivity(this, all => mActiveSelf = value);
 		}
 
 		public void SetActiveRecursively(bool state)
 		{
-			List<GameObject> all = new List<GameObject>();
-			Collect(all, true);
-			bool[] before = new bool[all.Count];
-			for (int i = 0; i < all.Count; ++i) before[i] = all[i].activeInHierarchy;
-			foreach (GameObject g in all) g.mActiveSelf = state;
-			EngineHost.ActivityChanged(all, before);
+			EngineHost.ChangeActivity(this, all => { foreach (GameObject g in all) g.mActiveSelf = state; });
 		}
 
 		// This object and its descendants, depth first.
@@ -117,12 +107,6 @@ namespace UnityEngine
 		{
 			foreach (Component c in mComponents) if (c is T && !c.mDestroyed) return (T)(object)c;
 			return default(T);
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in mComponents) if (c.GetType().Name == type && !c.mDestroyed) return c;
-			return null;
 		}
 
 		public Component[] GetComponents(Type type)
@@ -173,19 +157,6 @@ namespace UnityEngine
 			foreach (Component c in GetComponentsInChildren(typeof(T), includeInactive)) r.Add((T)(object)c);
 			return r.ToArray();
 		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = mTransform; t != null; t = t.mParent)
-			{
-				if (!t.mGameObject.activeInHierarchy) continue;
-				Component c = t.mGameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 		#endregion
 
 		#region Messages
@@ -198,15 +169,6 @@ namespace UnityEngine
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = mTransform; t != null; t = t.mParent) any |= t.mGameObject.Deliver(methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
 
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -228,13 +190,11 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.mDestroyed) continue;
-				if (EngineHost.HasMethod(mb, methodName, value))
-				{
-					any = true;
-					object r = EngineHost.CallMethod(mb, methodName, value, 1);
-					if (r is System.Collections.IEnumerator && mb.mGameObject.activeInHierarchy)
-						EngineHost.StartRoutine(mb, (System.Collections.IEnumerator)r, methodName);
-				}
+				object r;
+				if (!EngineHost.TryCall(mb, methodName, value, 1, out r)) continue;
+				any = true;
+				if (r is System.Collections.IEnumerator && mb.mGameObject.activeInHierarchy)
+					EngineHost.StartRoutine(mb, (System.Collections.IEnumerator)r, methodName);
 			}
 			return any;
 		}

@@ -57,10 +57,6 @@ namespace UnityEngine
 			EngineHost.QueueDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;

@@ -52,7 +52,6 @@ namespace UnityEngine
 
 		public void Stop(bool withChildren)
 		{
-			if (isPlaying) mStart = Time.time - duration;
 			mPlaying = false;
 			if (withChildren) foreach (ParticleSystem c in Children()) c.Stop(false);
 		}

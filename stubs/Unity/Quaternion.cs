@@ -56,32 +56,6 @@ namespace UnityEngine
 			return n > 0f ? new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n) : identity;
 		}
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				// ZXY order: R = Ry * Rx * Rz
-				float sx = 2f * (w * x - y * z);
-				sx = Mathf.Clamp(sx, -1f, 1f);
-				float ax = (float)Math.Asin(sx);
-				float ay, az;
-				if (Math.Abs(sx) < 0.9999f)
-				{
-					ay = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-					az = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
-				}
-				else
-				{
-					ay = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-					az = 0f;
-				}
-				return new Vector3(Wrap(ax * Mathf.Rad2Deg), Wrap(ay * Mathf.Rad2Deg), Wrap(az * Mathf.Rad2Deg));
-			}
-			set { this = Euler(value); }
-		}
-
-		static float Wrap(float a) { a %= 360f; return a < 0f ? a + 360f : a; }
-
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
 			return new Quaternion(

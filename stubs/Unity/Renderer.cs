@@ -4,26 +4,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		Material sharedMaterial;
-		bool mOwnMaterial;
-
-		public Material material
-		{
-			get
-			{
-				if (!mOwnMaterial && sharedMaterial != null)
-				{
-					sharedMaterial = new Material(sharedMaterial);
-					mOwnMaterial = true;
-				}
-				return sharedMaterial;
-			}
-			set
-			{
-				sharedMaterial = value;
-				mOwnMaterial = true;
-			}
-		}
+		public Material material { get; set; }
 
 		public Material[] materials
 		{

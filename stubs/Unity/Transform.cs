@@ -32,25 +32,23 @@ namespace UnityEngine
 			Vector3 wp = position;
 			Quaternion wr = rotation;
 			Vector3 ws = lossyScale;
-			List<GameObject> all = new List<GameObject>();
-			mGameObject.Collect(all, true);
-			bool[] before = new bool[all.Count];
-			for (int i = 0; i < all.Count; ++i) before[i] = all[i].activeInHierarchy;
-			if (mParent != null) mParent.mChildren.Remove(this);
-			mParent = p;
-			if (p != null)
+			EngineHost.ChangeActivity(mGameObject, all =>
 			{
-				p.mChildren.Add(this);
-				if (p.mGameObject.mIsAsset) foreach (GameObject g in all) g.mIsAsset = true;
-			}
-			if (worldPositionStays)
-			{
-				position = wp;
-				rotation = wr;
-				Vector3 ps = p != null ? p.lossyScale : Vector3.one;
-				localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
-			}
-			EngineHost.ActivityChanged(all, before);
+				if (mParent != null) mParent.mChildren.Remove(this);
+				mParent = p;
+				if (p != null)
+				{
+					p.mChildren.Add(this);
+					if (p.mGameObject.mIsAsset) foreach (GameObject g in all) g.mIsAsset = true;
+				}
+				if (worldPositionStays)
+				{
+					position = wp;
+					rotation = wr;
+					Vector3 ps = p != null ? p.lossyScale : Vector3.one;
+					localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+				}
+			});
 		}
 
 		static float Div(float a, float b) { return b != 0f ? a / b : 0f; }
@@ -89,12 +87,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 lossyScale { get { return mParent == null ? localScale : Vector3.Scale(mParent.lossyScale, localScale); } }
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -77,15 +76,7 @@ namespace UnityEngine
 		public string error { get { return isDone ? mError : null; } }
 		public byte[] bytes { get { return isDone && mBytes != null ? mBytes : new byte[0]; } }
 
-		public string text
-		{
-			get
-			{
-				byte[] b = bytes;
-				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-			}
-		}
+		public string text { get { return TextAsset.Decode(bytes); } }
 
 		public Texture2D texture
 		{
