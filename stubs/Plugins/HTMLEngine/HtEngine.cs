@@ -15,16 +15,15 @@ namespace HTMLEngine
 		public static Action<string> LinkDelegate;
 
 		private static HtLogger mLogger;
-		private static HtDevice mDevice;
 
 		public static void RegisterLogger(HtLogger logger)
 		{
 			mLogger = logger;
 		}
 
+		/// <summary>The stand-in draws nothing, so the device is not kept.</summary>
 		public static void RegisterDevice(HtDevice device)
 		{
-			mDevice = device;
 		}
 
 		/// <summary>Follows a clicked link: hands its address to LinkDelegate.</summary>

@@ -31,12 +31,6 @@ namespace HTMLEngine.NGUI
 			get { return mText; }
 		}
 
-		/// <summary>The links of the markup, in order.</summary>
-		public List<NGUIHTMLLink> links
-		{
-			get { return mLinks; }
-		}
-
 		private void Parse()
 		{
 			foreach (NGUIHTMLLink link in mLinks)
@@ -82,7 +76,6 @@ namespace HTMLEngine.NGUI
 			GameObject go = new GameObject(linkText.Length > 0 ? linkText : (href ?? "link"));
 			go.transform.parent = transform;
 			NGUIHTMLLink link = go.AddComponent<NGUIHTMLLink>();
-			link.text = linkText;
 			link.href = href;
 			mLinks.Add(link);
 		}

@@ -6,7 +6,6 @@ namespace HTMLEngine.NGUI
 {
 	public class NGUIHTMLLink : MonoBehaviour
 	{
-		public string text;
 		public string href;
 
 		void OnClick()

@@ -1,21 +1,15 @@
 // Stand-in for NGUI's ByteReader: reads NGUI localisation text ("key = value" lines, "//" comments,
 // "\n" written as a backslash and n) into a dictionary.
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 
 public class ByteReader
 {
 	string mText;
 
-	public ByteReader(byte[] bytes)
-	{
-		mText = bytes != null ? new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF') : "";
-	}
-
 	public ByteReader(TextAsset asset)
 	{
-		mText = asset != null && asset.text != null ? asset.text.TrimStart('\uFEFF') : "";
+		mText = asset != null ? asset.text.TrimStart('\uFEFF') : "";
 	}
 
 	public Dictionary<string, string> ReadDictionary()

@@ -13,8 +13,6 @@ public class EventDelegate
 	[SerializeField] string mMethodName;
 	Callback mCallback;
 
-	public bool oneShot;
-
 	public EventDelegate(Callback call)
 	{
 		mCallback = call;
@@ -26,45 +24,26 @@ public class EventDelegate
 		mMethodName = methodName;
 	}
 
-	public MonoBehaviour target { get { return mTarget; } }
-
-	public string methodName { get { return mMethodName; } }
-
-	public bool isValid { get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
-
-	public bool Execute()
+	void Execute()
 	{
 		if (mCallback != null)
 		{
 			mCallback();
-			return true;
+			return;
 		}
-		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
+		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return;
 		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		for (System.Type t = mTarget.GetType(); t != null; t = t.BaseType)
 		{
 			MethodInfo mi = t.GetMethod(mMethodName, flags | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
 			if (mi == null) continue;
 			mi.Invoke(mTarget, null);
-			return true;
+			return;
 		}
 		Debug.LogError("EventDelegate: " + mTarget.GetType() + " has no method " + mMethodName + "()");
-		return false;
 	}
 
-	bool Matches(Callback call)
-	{
-		return mCallback != null && mCallback.Equals(call);
-	}
-
-	bool Matches(EventDelegate del)
-	{
-		if (del == null) return false;
-		if (mCallback != null) return mCallback.Equals(del.mCallback);
-		return del.mCallback == null && mTarget == del.mTarget && mMethodName == del.mMethodName;
-	}
-
-	/// <summary>Runs every delegate of the list once, dropping the one-shot ones.</summary>
+	/// <summary>Runs every delegate of the list once, dropping the null entries.</summary>
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
@@ -73,53 +52,27 @@ public class EventDelegate
 			EventDelegate del = list[i];
 			if (del == null) { list.RemoveAt(i); continue; }
 			del.Execute();
-			if (i < list.Count && list[i] == del && del.oneShot) list.RemoveAt(i);
-			else i++;
+			i++;
 		}
 	}
 
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
+	/// <summary>Runs the list with current (the sender type's static field) set to sender, then puts the previous value back.</summary>
+	public static void Execute<T>(List<EventDelegate> list, ref T current, T sender)
 	{
-		return Add(list, callback, false);
+		T prev = current;
+		current = sender;
+		try { Execute(list); }
+		finally { current = prev; }
 	}
 
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	/// <summary>Adds a delegate for the callback unless the list has one already; returns the list's delegate.</summary>
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return null;
 		foreach (EventDelegate d in list)
-			if (d != null && d.Matches(callback)) return d;
+			if (d != null && d.mCallback != null && d.mCallback.Equals(callback)) return d;
 		EventDelegate del = new EventDelegate(callback);
-		del.oneShot = oneShot;
 		list.Add(del);
 		return del;
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev)
-	{
-		if (list == null || ev == null) return;
-		foreach (EventDelegate d in list)
-			if (d != null && d.Matches(ev)) return;
-		list.Add(ev);
-	}
-
-	public static void Set(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return;
-		list.Clear();
-		list.Add(new EventDelegate(callback));
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		for (int i = 0; i < list.Count; i++)
-		{
-			if (list[i] != null && list[i].Matches(callback))
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
 	}
 }

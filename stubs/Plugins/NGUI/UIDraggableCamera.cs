@@ -10,8 +10,6 @@ public class UIDraggableCamera : MonoBehaviour
 
 	protected Camera mCam;
 	protected Transform mTrans;
-	protected Bounds mBounds;
-	protected bool mPressed;
 
 	protected virtual void Awake()
 	{
@@ -23,8 +21,7 @@ public class UIDraggableCamera : MonoBehaviour
 	protected virtual Vector3 CalculateConstrainOffset()
 	{
 		if (rootForBounds == null) return Vector3.zero;
-		mBounds = NGUIMath.CalculateAbsoluteWidgetBounds(rootForBounds);
-		return ConstrainOffset(mBounds);
+		return ConstrainOffset(NGUIMath.CalculateAbsoluteWidgetBounds(rootForBounds));
 	}
 
 	/// <summary>How far the camera must move to show only what lies inside these bounds, centred when the view is the larger.</summary>
@@ -68,7 +65,6 @@ public class UIDraggableCamera : MonoBehaviour
 
 	public virtual void Press(bool isPressed)
 	{
-		mPressed = isPressed;
 		if (isPressed)
 		{
 			SpringPosition sp = GetComponent<SpringPosition>();

@@ -13,21 +13,19 @@ public class UILabel : UIWidget
 		set
 		{
 			if (value == null) value = "";
-			if (mText == value) return;
 			mText = value;
-			MarkAsChanged();
 		}
 	}
 
 	public UIFont bitmapFont
 	{
 		get { return mFont; }
-		set { mFont = value; MarkAsChanged(); }
+		set { mFont = value; }
 	}
 
 	public int fontSize
 	{
 		get { return mFontSize; }
-		set { mFontSize = value; MarkAsChanged(); }
+		set { mFontSize = value; }
 	}
 }

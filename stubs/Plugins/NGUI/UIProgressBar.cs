@@ -22,10 +22,7 @@ public class UIProgressBar : MonoBehaviour
 			if (mValue == v) return;
 			mValue = v;
 			UpdateForeground();
-			UIProgressBar prev = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = prev; }
+			EventDelegate.Execute(onChange, ref current, this);
 		}
 	}
 

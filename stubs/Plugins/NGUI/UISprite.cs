@@ -20,18 +20,13 @@ public class UISprite : UIWidget
 	public UIAtlas atlas
 	{
 		get { return mAtlas; }
-		set { mAtlas = value; MarkAsChanged(); }
+		set { mAtlas = value; }
 	}
 
 	public string spriteName
 	{
 		get { return mSpriteName; }
-		set
-		{
-			if (mSpriteName == value) return;
-			mSpriteName = value;
-			MarkAsChanged();
-		}
+		set { mSpriteName = value; }
 	}
 
 	public Type type

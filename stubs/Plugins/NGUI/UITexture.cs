@@ -8,12 +8,7 @@ public class UITexture : UIWidget
 	public Texture mainTexture
 	{
 		get { return mTexture; }
-		set
-		{
-			if (mTexture == value) return;
-			mTexture = value;
-			MarkAsChanged();
-		}
+		set { mTexture = value; }
 	}
 
 	public override void MakePixelPerfect()

@@ -11,22 +11,17 @@ public class UIToggle : MonoBehaviour
 	static List<UIToggle> mActive = new List<UIToggle>();
 
 	public int group = 0;
-	public UIWidget activeSprite;
-	public bool startsActive = false;
-	public bool optionCanBeNone = false;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	bool mIsActive;
-	bool mStarted;
 
 	public bool value
 	{
-		get { return mStarted ? mIsActive : startsActive; }
+		get { return mIsActive; }
 		set
 		{
-			if (!mStarted) Init();
-			// In a group, one toggle stays on unless the group allows none.
-			if (group == 0 || value || optionCanBeNone) Set(value);
+			// In a group, one toggle stays on.
+			if (group == 0 || value) Set(value);
 		}
 	}
 
@@ -40,21 +35,9 @@ public class UIToggle : MonoBehaviour
 		mActive.Remove(this);
 	}
 
-	void Start()
-	{
-		if (!mStarted) Init();
-	}
-
 	void OnClick()
 	{
 		if (enabled) value = !value;
-	}
-
-	void Init()
-	{
-		mStarted = true;
-		mIsActive = startsActive;
-		if (activeSprite != null) activeSprite.alpha = mIsActive ? 1f : 0f;
 	}
 
 	void Set(bool state)
@@ -66,11 +49,6 @@ public class UIToggle : MonoBehaviour
 				if (t != this && t.group == group && t.value) t.Set(false);
 		}
 		mIsActive = state;
-		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
-
-		UIToggle prev = current;
-		current = this;
-		try { EventDelegate.Execute(onChange); }
-		finally { current = prev; }
+		EventDelegate.Execute(onChange, ref current, this);
 	}
 }

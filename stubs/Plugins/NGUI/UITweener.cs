@@ -82,10 +82,7 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			UITweener prev = current;
-			current = this;
-			try { EventDelegate.Execute(onFinished); }
-			finally { current = prev; }
+			EventDelegate.Execute(onFinished, ref current, this);
 		}
 		else
 		{

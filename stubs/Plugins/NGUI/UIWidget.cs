@@ -28,7 +28,7 @@ public class UIWidget : MonoBehaviour
 	public Color color
 	{
 		get { return mColor; }
-		set { if (mColor != value) { mColor = value; MarkAsChanged(); } }
+		set { mColor = value; }
 	}
 
 	public float alpha
@@ -85,10 +85,8 @@ public class UIWidget : MonoBehaviour
 	{
 		if (w < 0) w = 0;
 		if (h < 0) h = 0;
-		if (mWidth == w && mHeight == h) return;
 		mWidth = w;
 		mHeight = h;
-		MarkAsChanged();
 	}
 
 	/// <summary>Drops the cached panel so the next read finds the new parent's.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the iTween animation library: Hash, EaseType, MoveTo/MoveFrom, ScaleTo/ScaleFrom,
+// Stand-in for the iTween animation library: Hash, EaseType, MoveTo, ScaleTo/ScaleFrom,
 // PunchScale/PunchPosition and Stop, as src/ calls them. Each tween is one iTween component that moves or
 // scales its transform over frames (Time.deltaTime) and at the end sends "oncomplete" to "oncompletetarget"
 // (default: its own object) with "oncompleteparams". Keys read: time, delay, islocal, position, scale,
@@ -46,7 +46,6 @@ public class iTween : MonoBehaviour
 
 	public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
 	public static void MoveTo(GameObject target, Hashtable args) { Launch(target, "move", "to", args); }
-	public static void MoveFrom(GameObject target, Hashtable args) { Launch(target, "move", "from", args); }
 	public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
 	public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, "scale", "to", args); }
 	public static void ScaleFrom(GameObject target, Hashtable args) { Launch(target, "scale", "from", args); }
