@@ -69,6 +69,7 @@ namespace Server
 		private const int publicFriends = 10;
 
 		private static readonly JsonSerializerOptions sOptions = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+		private static readonly JsonSerializerOptions sReplyOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 		private Data mData;
 
@@ -103,13 +104,14 @@ namespace Server
 			{
 				return null;
 			}
-			JsonArray entries = root as JsonArray ?? new JsonArray(root?.DeepClone());
+			JsonArray entries = root as JsonArray ?? new JsonArray(root);
 			JsonArray replies = new JsonArray();
 			foreach(JsonObject entry in entries.OfType<JsonObject>())
 			{
-				JsonObject reply = new JsonObject { ["Type"] = Int(entry, "Type") + 1, ["PacketId"] = Int(entry, "PacketId"), ["Result"] = "OK" };
+				int type = Int(entry, "Type");
+				JsonObject reply = new JsonObject { ["Type"] = type + 1, ["PacketId"] = Int(entry, "PacketId"), ["Result"] = "OK" };
 				string userId = Text(entry, "UserId");
-				string error = userId == "" ? "NoUserId" : Answer(Int(entry, "Type"), UserOf(userId), userId, entry, reply);
+				string error = userId == "" ? "NoUserId" : Answer(type, UserOf(userId), userId, entry, reply);
 				if(error != null)
 				{
 					reply["Result"] = error;
@@ -117,7 +119,7 @@ namespace Server
 				replies.Add(reply);
 			}
 			Save();
-			return replies.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+			return replies.ToJsonString(sReplyOptions);
 		}
 
 		// Fills the reply to one entry; the error text, or null when it succeeded.
