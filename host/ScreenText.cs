@@ -52,7 +52,7 @@ namespace Host
 		}
 
 		// The board in play as rows of star colours (0 empty; a letter cell adds its letter, a weather cell R or S,
-		// a selected cell *), with the stage, the score, the target and the selection "n / score".
+		// a selected cell *), with the stage, the score and the target.
 		private static void Board(StringBuilder text)
 		{
 			PopStarArcade.PSALogic logic = PopStarArcade.PSALogic.instance;
@@ -60,10 +60,8 @@ namespace Host
 			{
 				return;
 			}
-			int selected = logic.gameGrid.selectedCells.Count;
 			text.Append("board stage ").Append(PopStarArcade.StageLogic.instance.stage).Append(", score ").Append(logic.gameFactors.finalScore)
-				.Append(", target ").Append(logic.gameFactors.targetScore).Append(", ").Append(logic.status);
-			text.Append(selected > 0 ? ", selection " + selected + " / " + PopStarArcade.PSALogic.CalculateScore(selected) : "").Append('\n');
+				.Append(", target ").Append(logic.gameFactors.targetScore).Append(", ").Append(logic.status).Append('\n');
 			for(int row = 0; row < logic.gameGrid.rows; row++)
 			{
 				for(int column = 0; column < logic.gameGrid.columns; column++)

@@ -189,7 +189,6 @@ public class AlvaraHelper : MonoBehaviour
         else if (productID == "1")
         {
             //商品购买失败
-            UIManager.instance.OpenErrorDialog().text = "Message/PurchaseFailed";
         }
         else
         {

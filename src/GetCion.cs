@@ -22,7 +22,7 @@ public class GetCion : MonoBehaviour {
     /// </summary>
     void OnClick()
     {
-        ItemTemplate item_temp =   ItemManager.instance.coinItem.itemTemplate;
+        ItemTemplate item_temp =   ItemManager.instance.GetRandomItemTemplate(ItemType.Coin);
         int count   =   ItemManager.instance.CountItem(item_temp);
         // int.Parse throws on an empty or non-numeric coinstring.
         ItemManager.instance.SetItemCount(item_temp, int.Parse(FileData.coinstring) + count);

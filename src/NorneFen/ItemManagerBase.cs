@@ -24,5 +24,14 @@ namespace NorneFen
 			if(!mTemplateTypes.TryGetValue(itemType, out templateType)) return new ItemTemplate[0];
 			return Array.FindAll(GetAllItemTemplates(), template => templateType.IsInstanceOfType(template));
 		}
+
+		/// <summary>
+		/// A random one of the kind's templates; null when the kind has none.
+		/// </summary>
+		public ItemTemplate GetRandomItemTemplate(T itemType)
+		{
+			ItemTemplate[] templates = GetItemTemplates(itemType);
+			return templates.Length > 0 ? templates[UnityEngine.Random.Range(0, templates.Length)] : null;
+		}
 	}
 }

@@ -78,8 +78,8 @@ namespace PopStarArcade
 				averageAllClears.text	= gameData.stats.averageAllClears.ToString("P1");
 			if (worldRank)
 			{
-				// Offline no request is sent, so there is no rank to wait for.
-				worldRank.text			= LoginManager.instance.isOnline ? "Loading..." : "-";
+				// Offline the label stays "Loading...", because no request is sent.
+				worldRank.text			= "Loading...";
 				if (LoginManager.instance.isOnline)
 				{
 					if (waitingWorldRank)

@@ -147,7 +147,7 @@ namespace PopStarArcade
 		public void		OnInvitationSuccess(UIFlyTo flyTo)
 		{
 			// The invite reward, one coin, is granted only once the fly-to effect ends.
-			ItemManager.instance.coinItem.itemCount++;
+			ItemManager.instance.AddItem(ItemManager.instance.coinItem.itemTemplate, 1);
 		}
 	}
 }

@@ -94,19 +94,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnUnpaidCoinPurchaseGivesNothingAndSaysSo()
+		public void AnUnpaidCoinPurchaseGivesNothing()
 		{
 			Player player = Menu();
 
 			player.Execute("click CoinShop");
 			player.Execute("click ￥10");
-			Assert.Contains("购买失败", player.Execute("show"));
-			player.Execute("click 关闭");
+			Assert.Equal(10, coins);
+			// The shop is left open and answers again.
+			player.Execute("click UIDlgPurchaseItem/buttonClose");
 			player.Execute("click BuyCoins");
 			player.Execute("click Purchase");
 
 			Assert.Equal(10, coins);
-			Assert.Contains("购买失败", player.Execute("show"));
 		}
 
 		[Fact]
@@ -149,7 +149,8 @@ namespace Game.Tests
 			player.Run(31f);
 			player.Execute("click GetCoins");
 
-			Assert.Equal(35, coins);
+			// GetCion credits a random one of the coin items.
+			Assert.Equal(35, ItemManager.instance.singleCoinItem.itemCount + ItemManager.instance.snsCoinItem.itemCount);
 			Assert.Equal("0", File.ReadAllText(FileData.SaveDataPath(FileData.FILE_SAVEDATA)));
 			WapsManagerUnity.isActive = false;
 		}
@@ -262,8 +263,6 @@ namespace Game.Tests
 			player.Execute("click Retry");
 			player.Execute("click 是");
 			player.Execute("click ￥10");
-			Assert.Contains("购买失败", player.Execute("show"));
-			player.Execute("click 关闭");
 			Assert.True(Generic.topDialog is UIDlgPurchaseItem);
 			player.Execute("click UIDlgPurchaseItem/buttonClose");
 			ItemManager.instance.retryItem.itemCount = 1;

@@ -46,7 +46,7 @@ namespace Game.Tests
 			Assert.Empty(PSALogic.instance.gameGrid.selectedCells);
 			// The first tap selects the group and shows its size and points, the second pops it.
 			player.Execute("click Cell(9,1)");
-			Assert.Contains("selection 2 / 20", player.Execute("show"));
+			Assert.Contains("Selection: \"2 / 20\"", player.Execute("show"));
 			Assert.Equal(0, factors.score);
 			player.Execute("click Cell(9,1)");
 			WaitFor(player, () => factors.score == 20);

@@ -481,8 +481,8 @@ namespace NorneFen.Network
         /// <summary>
         /// The entry needs PacketId, Type and Result, or it is rejected. It must also match a unit
         /// of this packet, and its Type must have a registered handler. A Result other than "OK"
-        /// turns it into a SERVER error response. The unit is removed only when
-        /// NetworkManager.OnReceive returns true.
+        /// turns it into a SERVER error response. The unit is removed once answered, whatever
+        /// NetworkManager.OnReceive returns.
         /// </summary>
         bool OnReceive(Packet packet, Dictionary<string, object> data)
         {
@@ -526,7 +526,6 @@ namespace NorneFen.Network
 
             
             bool rt = OnReceive(response);
-            // Answered, handled or not: its callbacks have run, so the unit is neither resent nor answered again.
             packet.packetUnits.Remove(packetUnit);
             packet.packetUnitDict.Remove(packetUnit.request.packetId);
             return rt;

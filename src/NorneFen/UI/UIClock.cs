@@ -10,7 +10,7 @@ namespace NorneFen.UI {
 		protected virtual void Awake() {
 			if (!labelClock) { labelClock = GetComponent<UILabel>(); }
 			// The label is hidden in release builds when it is marked for development only.
-			if (onlyDevelopment && !Debug.isDebugBuild) {
+			if (onlyDevelopment && !Application.isDebugBuild) {
 				gameObject.SetActive(false);
 			}
 		}
