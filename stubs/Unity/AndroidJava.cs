@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		internal string mClassName;
 		internal object mTarget;
@@ -23,11 +23,8 @@ namespace UnityEngine
 			mClassName = target.GetType().FullName;
 		}
 
-		public void Call(string methodName, params object[] args) { Invoke(methodName, args); }
-		public T Call<T>(string methodName, params object[] args) { return Convert<T>(Invoke(methodName, args)); }
 		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return Convert<T>(Invoke(methodName, args)); }
-		public T Get<T>(string fieldName) { return Convert<T>(GetMember(fieldName)); }
 		public T GetStatic<T>(string fieldName) { return Convert<T>(GetMember(fieldName)); }
 
 		object Invoke(string methodName, object[] args)
@@ -67,8 +64,6 @@ namespace UnityEngine
 			if (typeof(T) == typeof(string)) return (T)(object)r.ToString();
 			return (T)System.Convert.ChangeType(r, typeof(T));
 		}
-
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
@@ -24,7 +23,6 @@ namespace UnityEngine
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
 		}
 
-		public int length { get { return keys.Length; } }
 
 		public float Evaluate(float t)
 		{

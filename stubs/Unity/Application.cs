@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application: levels through EngineHost's scene builders, paths, platform, quit, log callback.
+// Stand-in for Unity's UnityEngine.Application: levels through EngineHost's scene builders, paths, quit, log callback.
 namespace UnityEngine
 {
 	public static class Application
@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public static bool isPlaying { get { return true; } }
 		public static bool isDebugBuild { get { return EngineHost.debugBuild; } }
-		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string persistentDataPath { get { return EngineHost.persistentDataPath; } }
 		public static string loadedLevelName { get { return mLoadedLevelName; } }
 

@@ -33,6 +33,5 @@ namespace UnityEngine
 	public sealed class MultilineAttribute : PropertyAttribute
 	{
 		public MultilineAttribute() { }
-		public MultilineAttribute(int lines) { }
 	}
 }

@@ -4,11 +4,9 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 1f;
-		public bool orthographic = true;
 		public float depth;
 		public int cullingMask = -1;
 		public int eventMask = -1;
-		public Color backgroundColor = Color.black;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		float mAspect = -1f;
 

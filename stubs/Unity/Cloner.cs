@@ -17,7 +17,7 @@ namespace UnityEngine
 			public int GetHashCode(object o) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(o); }
 		}
 
-		internal static Object Clone(Object original, Transform parent, bool setPose, Vector3 pos, Quaternion rot)
+		internal static Object Clone(Object original)
 		{
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject root = original as GameObject;
@@ -28,8 +28,8 @@ namespace UnityEngine
 			List<Component[]> pairs = new List<Component[]>();
 			GameObject copy = CopyTree(root, null, map, pairs);
 			copy.name = root.name + "(Clone)";
-			copy.transform.localPosition = setPose ? pos : root.transform.position;
-			copy.transform.localRotation = setPose ? rot : root.transform.rotation;
+			copy.transform.localPosition = root.transform.position;
+			copy.transform.localRotation = root.transform.rotation;
 			foreach (Component[] p in pairs) CopyFields(p[0], p[1], p[0].GetType(), map, 0);
 
 			List<GameObject> all = new List<GameObject>();

@@ -18,7 +18,6 @@ namespace UnityEngine
 	{
 		internal bool mDone;
 		public bool isDone { get { return mDone; } }
-		public float progress { get { return mDone ? 1f : 0f; } }
 	}
 
 	// A running coroutine: a stack of nested enumerators and what the top one waits for.

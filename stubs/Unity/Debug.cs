@@ -8,17 +8,13 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return EngineHost.debugBuild; } }
 
 		public static void Log(object message) { Write(LogType.Log, message, ""); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message, ""); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, ""); }
 		public static void LogError(object message) { Write(LogType.Error, message, ""); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message, ""); }
 		public static void LogException(Exception exception)
 		{
 			while (exception is System.Reflection.TargetInvocationException && exception.InnerException != null) exception = exception.InnerException;
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 		}
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
 		static void Write(LogType type, object message, string stackTrace)
 		{

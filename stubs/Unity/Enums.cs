@@ -1,35 +1,19 @@
-// Stand-in for Unity's small enums (SendMessageOptions, Space, LogType, SystemLanguage, RuntimePlatform, NetworkReachability, KeyCode, TextureFormat, FontStyle).
+// Stand-in for Unity's small enums (SendMessageOptions, Space, LogType, SystemLanguage, NetworkReachability, KeyCode, TextureFormat, FontStyle).
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
-	public enum Space { World = 0, Self = 1 }
+	public enum Space { Self = 1 }
 
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum TextureFormat { RGBA32 = 4 }
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum FontStyle { Bold = 1 }
 
-	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+	public enum SystemLanguage { Chinese = 6, English = 10, Unknown = 42 }
 
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-		Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-		Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
-		Hungarian = 18
-	}
-
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
-	}
+	public enum KeyCode { Escape = 27 }
 }

@@ -7,14 +7,12 @@ namespace UnityEngine
 	{
 		public string text;
 
-		public GUIContent() { text = ""; }
 		public GUIContent(string text) { this.text = text ?? ""; }
 	}
 
 	public class GUIStyleState
 	{
 		public Texture2D background;
-		public Color textColor = Color.black;
 	}
 
 	public class RectOffset
@@ -50,7 +48,6 @@ namespace UnityEngine
 		public GUIStyle label = new GUIStyle();
 		// The built-in skin's box has a background, as Unity's has.
 		public GUIStyle box = new GUIStyle { normal = { background = new Texture2D(1, 1) } };
-		public GUIStyle button = new GUIStyle();
 	}
 
 	public sealed class GUILayoutOption { }
@@ -79,7 +76,6 @@ namespace UnityEngine
 		internal static void Record(string text, GUIStyle style) { Record(style.normal.background != null && !string.IsNullOrEmpty(text) ? "[" + text + "]" : text); }
 
 		public static void Label(Rect position, string text) { Record(text, skin.label); }
-		public static void Label(Rect position, string text, GUIStyle style) { Record(text, style); }
 		public static void Box(Rect position, string text) { Record(text); }
 		public static bool Button(Rect position, string text) { Record(text); return EngineHost.TakeClick(text); }
 	}

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool GetKeyDown(KeyCode key) { return EngineHost.IsKeyDown(key); }
-		public static bool GetKey(KeyCode key) { return EngineHost.IsKeyDown(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && EngineHost.touching; }
 	}
 }

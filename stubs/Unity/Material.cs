@@ -10,21 +10,11 @@ namespace UnityEngine
 
 		public int renderQueue = 2000;
 
-		public Material(Material source)
-		{
-			name = source.name;
-			renderQueue = source.renderQueue;
-			mColors = new Dictionary<string, Color>(source.mColors);
-			mTextures = new Dictionary<string, Texture>(source.mTextures);
-			mainTextureOffset = source.mainTextureOffset;
-		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset;
 
 		public void SetColor(string propertyName, Color c) { mColors[propertyName] = c; }
-		public Color GetColor(string propertyName) { Color c; return mColors.TryGetValue(propertyName, out c) ? c : Color.white; }
 		public void SetTexture(string propertyName, Texture t) { mTextures[propertyName] = t; }
 		public Texture GetTexture(string propertyName) { Texture t; return mTextures.TryGetValue(propertyName, out t) ? t : null; }
 	}

@@ -43,11 +43,7 @@ namespace UnityEngine
 		public override int GetHashCode() { return mId; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, true, position, rotation); }
-
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 

@@ -4,8 +4,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public Vector3 normal;
-		public float distance;
 		public Collider collider;
 	}
 
@@ -13,7 +11,6 @@ namespace UnityEngine
 	{
 		public int value;
 
-		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 	}
 }

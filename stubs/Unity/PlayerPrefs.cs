@@ -30,7 +30,6 @@ namespace UnityEngine
 						if (p.Length < 3) continue;
 						string key = Unescape(p[0]), value = Unescape(p[2]);
 						if (p[1] == "i") sValues[key] = int.Parse(value, CultureInfo.InvariantCulture);
-						else if (p[1] == "f") sValues[key] = float.Parse(value, CultureInfo.InvariantCulture);
 						else sValues[key] = value;
 					}
 				}
@@ -61,8 +60,8 @@ namespace UnityEngine
 			StringBuilder b = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Values)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string value = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				string type = kv.Value is int ? "i" : "s";
+				string value = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				b.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(value)).Append('\n');
 			}
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -76,13 +75,10 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 
@@ -93,10 +89,5 @@ namespace UnityEngine
 			if (Values.Remove(key)) Save();
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
 			set { sRandom = new System.Random(value); }
 		}
 
-		public static float value { get { return (float)sRandom.NextDouble(); } }
 
 		public static int Range(int min, int max) { return max <= min ? min : sRandom.Next(min, max); }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
 		// Every text file in the folder and its subfolders as a TextAsset, then the prefabs registered under the folder.
 		public static Object[] LoadAll(string path)

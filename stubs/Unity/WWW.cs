@@ -12,7 +12,6 @@ namespace UnityEngine
 		static readonly HttpClient sClient = new HttpClient();
 		static readonly List<Task> sPending = new List<Task>();
 
-		readonly string mUrl;
 		Task mTask;
 		byte[] mBytes;
 		string mError;
@@ -24,7 +23,6 @@ namespace UnityEngine
 
 		public WWW(string url, byte[] postData)
 		{
-			mUrl = url;
 			mTask = Task.Run(() => Fetch(url, postData));
 			lock (sPending) sPending.Add(mTask);
 		}
@@ -70,7 +68,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get { return mUrl; } }
 		public bool isDone { get { return mTask.IsCompleted; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? mError : null; } }

@@ -14,7 +14,6 @@ namespace UnityEngine
 			mBody.Append(Escape(fieldName)).Append('=').Append(Escape(value ?? ""));
 		}
 
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		public byte[] data { get { return Encoding.UTF8.GetBytes(mBody.ToString()); } }
 

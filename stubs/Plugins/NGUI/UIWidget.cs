@@ -55,11 +55,6 @@ public class UIWidget : MonoBehaviour
 		set { mDepth = value; }
 	}
 
-	public Pivot pivot
-	{
-		get { return mPivot; }
-		set { mPivot = value; }
-	}
 
 	/// <summary>The panel this widget belongs to: the nearest UIPanel among the parents.</summary>
 	public UIPanel panel
