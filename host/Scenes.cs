@@ -136,6 +136,8 @@ namespace Host
 		private static UIDialogBase Dialog(Type component)
 		{
 			GameObject root = Build.Root(component.Name);
+			// The collider over the screen an NGUI dialog has, so that a touch outside its buttons stops at it.
+			root.AddComponent<BoxCollider>();
 			UIDialogBase dialog = (UIDialogBase)Build.Widgets(root.AddComponent(component));
 			Build.Prefab("Dialogs/" + component.Name, root);
 			return dialog;

@@ -132,6 +132,7 @@ namespace Host
 		private static void Achievements()
 		{
 			GameObject root = Build.Root("UIDlgAchievements");
+			root.AddComponent<BoxCollider>();
 			UIDialogBase dialog = Build.Widgets(root.AddComponent<UIDialogBase>());
 			Heading(dialog, "Dialog/Achievements/Title");
 			UIAchievements list = root.AddComponent<UIAchievements>();
