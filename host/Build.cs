@@ -27,7 +27,8 @@ namespace Host
 		public static GameObject Child(GameObject parent, string name)
 		{
 			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
+			// As a prefab's children are: local position 0 and local scale 1, whatever the parent's scale.
+			go.transform.SetParent(parent.transform, false);
 			return go;
 		}
 

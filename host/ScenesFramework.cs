@@ -85,7 +85,9 @@ namespace Host
 			UISprite selection = Build.Child<UISprite>(item.gameObject, "Selection");
 			selection.spriteName = "Selected";
 			item.objectSelection = selection.gameObject;
+			item.textureFile = Build.Child<UITexture>(item.gameObject, "Preview");
 			UIDlgFile dialog = Build.Widgets(root.AddComponent<UIDlgFile>());
+			dialog.buttonClose.closeDialog = true;
 			dialog.fileList = ListGrid<UIFileList>(root, item);
 			dialog.fileList.labelPath = Build.Child<UILabel>(root, "Path");
 			root.SetActive(true);

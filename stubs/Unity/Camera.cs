@@ -36,12 +36,13 @@ namespace UnityEngine
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{
 			float h = orthographicSize * 2f, w = h * aspect;
-			return transform.TransformPoint(new Vector3((v.x - 0.5f) * w, (v.y - 0.5f) * h, v.z));
+			// As Unity's, the view follows the camera's position and rotation, not its scale (an NGUI root's camera).
+			return transform.position + transform.rotation * new Vector3((v.x - 0.5f) * w, (v.y - 0.5f) * h, v.z);
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
-			Vector3 l = transform.InverseTransformPoint(p);
+			Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
 			float h = orthographicSize * 2f, w = h * aspect;
 			return new Vector3(l.x / w + 0.5f, l.y / h + 0.5f, l.z);
 		}
