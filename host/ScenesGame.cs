@@ -110,10 +110,13 @@ namespace Host
 		// for each status, type and colour of cell, and the letter and weather marks it puts on cells.
 		private static PSAGrid Grid(GameObject board, PSALogic logic, Camera camera)
 		{
-			PSACell cell = Build.Child<PSACell>(board, "Cell");
+			// The cells sit under "Cells", where the tutorial puts back those it lifted, tagged as it finds them.
+			PSACell cell = Build.Child<PSACell>(Build.Child(board, "Cells"), "Cell");
 			cell.gameObject.SetActive(false);
 			cell.gameObject.AddComponent<BoxCollider>();
 			CellParts(cell);
+			cell.gameObject.tag = "gamecell";
+			cell.selectionSprite.gameObject.tag = "Selection";
 			PSAGrid grid = board.AddComponent<PSAGrid>();
 			((GameGridBase<GameCellStatus, GameCellType>)grid).gameLogic = logic;
 			grid.itemTemplate = cell;
@@ -166,7 +169,7 @@ namespace Host
 		{
 			GameFXManager fx = Build.Child<GameFXManager>(root, "FX");
 			fx.fxPanelTopmost = Build.Child<UIPanel>(fx.gameObject, "Topmost");
-			fx.fxPanelCell = Build.Child<UIPanel>(fx.gameObject, "Cells");
+			fx.fxPanelCell = Build.Child<UIPanel>(fx.gameObject, "CellEffects");
 			fx.fxPanelBG = Build.Child<UIPanel>(fx.gameObject, "Back");
 			logic.popScoreFX = Score(fx.gameObject, "PopScore", PSAScoreType.Pop);
 			fx.missionScoreFX = Score(fx.gameObject, "MissionScore", PSAScoreType.Mission);

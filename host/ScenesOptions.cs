@@ -198,7 +198,7 @@ namespace Host
 			return particles;
 		}
 
-		// The tutorial: its dialog (a backdrop over the board with the text, the cells it lifts into its panel, and a
+		// The tutorial: its dialog (a backdrop over the board with the text, the cells it lifts into its panels, and a
 		// prompt while it waits for a touch), the tap catcher put over a lifted cell and the finger guide beside it.
 		private static void Tutorial(PSALogic logic)
 		{
@@ -213,6 +213,13 @@ namespace Host
 			dialog.cellPanel = Build.Child<UIPanel>(root, "CellPanel");
 			dialog.labelTexts = new[] { Build.Child<UILabel>(root, "Text") };
 			dialog.touchGuide = Build.Label(root, "Touch", "Tutorial/Touch").gameObject;
+			// The panel drawn above the board into which the tutorial lifts the mission and the selected cells, with the
+			// mission tip's icon (hidden until the tutorial shows it); the tutorial finds both by tag.
+			UIPanel prompt = Build.Child<UIPanel>(root, "Prompt");
+			prompt.gameObject.tag = "Prompt";
+			UISprite icon = Sprite(prompt.gameObject, "TipIcon", "Tutorial_Tip");
+			icon.gameObject.tag = "TipIcon";
+			icon.enabled = false;
 			tutorial.tutorialDialog = Build.Prefab("Tutorial/Dialog", root).GetComponent<UITutorialDialog>();
 			root = Build.Root("Tap");
 			root.AddComponent<BoxCollider>();

@@ -15,6 +15,24 @@ namespace Game.Tests
 {
 	public class SceneTests
 	{
+		// The first stage in play from the menu, the tutorial seen unless asked for.
+		static Player Play(bool tutorial)
+		{
+			UnityEngine.Random.seed = 5;
+			Player player = Session.Start();
+			player.Execute("click LoginSingle");
+			if(!tutorial)
+			{
+				DataStorageManager.instance.SaveString(TutorialLogic.KEY_TutorialSkip, new NorneFen.Util.AESCipher().Encrypt("Level_1"));
+			}
+			player.Execute("click Play");
+			for(int i = 0; i < 120 && !(PSALogic.instance && PSALogic.instance.status == GameLogicStatus.Playing && !PSALogic.instance.gameGrid.isBusy); i++)
+			{
+				player.Run(0.25f);
+			}
+			return player;
+		}
+
 		[Fact]
 		public void AClickOnWhatAnOpenDialogCoversChangesNothing()
 		{
@@ -25,6 +43,21 @@ namespace Game.Tests
 
 			player.Execute("click LoginWeChat");
 			Assert.Equal(shown, player.Execute("show"));
+		}
+
+		[Fact]
+		public void AfterTheTutorialTheMissionAndTheCellsAreBackUnderTheBoardsCells()
+		{
+			Player player = Play(true);
+			for(int step = 0; step < 80 && NorneFen.Util.Generic.topDialog is UITutorialDialog; step++)
+			{
+				player.Execute("wait 1");
+				TutorialInputProxy proxy = Object.FindObjectsOfType<TutorialInputProxy>().FirstOrDefault();
+				player.Execute(proxy ? "click " + proxy.transform.parent.name : "click 点击屏幕继续");
+			}
+			Assert.False(NorneFen.Util.Generic.topDialog is UITutorialDialog);
+			Assert.Contains("GamePlay/Board/Cells/Mission/labelScore", player.Execute("show"));
+			Assert.All(Object.FindObjectsOfType<PSACell>(), cell => Assert.Equal("GamePlay/Board/Cells", NGUITools.GetHierarchy(cell.transform.parent.gameObject)));
 		}
 
 		[Fact]
