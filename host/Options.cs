@@ -17,6 +17,10 @@ namespace Host
 		public string user = "10001";
 		public string friends = "";
 		public string uninstalled = "";
+		// The offer walls the Java side reports at its start, as AlvaraOffterWallManager reads them ("1-youmi,wanpu"); empty: none.
+		public string offerWalls = "";
+		// A development build (Debug.isDebugBuild), which draws the debug panels such as the performance timer.
+		public bool debug;
 
 		public static Options Parse(string[] args)
 		{
@@ -33,8 +37,10 @@ namespace Host
 				case "--user": options.user = value; break;
 				case "--friends": options.friends = value; break;
 				case "--uninstalled": options.uninstalled = value; break;
+				case "--offerwalls": options.offerWalls = value; break;
+				case "--debug": options.debug = true; continue;
 				case "--step": options.step = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
-				default: throw new ArgumentException("unknown option " + args[i] + "\nusage: host [--userdata DIR] [--step SECONDS] [--server URL] [--scene NAME] [--folder DIR] [--user ID] [--friends ID,ID] [--uninstalled QQ,WeChat]");
+				default: throw new ArgumentException("unknown option " + args[i] + "\nusage: host [--userdata DIR] [--step SECONDS] [--debug] [--server URL] [--scene NAME] [--folder DIR] [--user ID] [--friends ID,ID] [--uninstalled QQ,WeChat] [--offerwalls 1-WALL,WALL]");
 				}
 				if(value == null)
 				{

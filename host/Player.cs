@@ -26,6 +26,7 @@ namespace Host
 		public void Start()
 		{
 			EngineHost.persistentDataPath = mOptions.userData;
+			EngineHost.debugBuild = mOptions.debug;
 			EngineHost.resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 			// Before the scenes are built: ClientNVP takes the address when it is created.
 			GameConfig.gameUrl = mOptions.server;
@@ -39,8 +40,11 @@ namespace Host
 			}
 			plugin.qqInstalled = !mOptions.uninstalled.Contains("QQ");
 			plugin.weChatInstalled = !mOptions.uninstalled.Contains("WeChat");
+			plugin.offerWalls = mOptions.offerWalls;
 			Application.LoadLevel(mOptions.scene);
 			Run(3f);
+			// The Java side's start, once the first scenes and the managers are up: its offer-wall status reaches them.
+			plugin.Start();
 		}
 
 		public void Run(float seconds)

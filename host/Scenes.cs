@@ -77,6 +77,8 @@ namespace Host
 			{
 				Build.Child<ErrorManager>(root, "ErrorManager").serverURL = GameConfig.gameUrl + "/report";
 			}
+			// The offer-wall manager, which the Java side's status reaches by name whatever the scene.
+			Build.Child<AlvaraOffterWallManager>(root, "AlvaraOffterWallManager");
 			OptionManagers(root);
 			return root;
 		}

@@ -68,7 +68,6 @@ namespace Host
 			Build.Button(root, "CoinShop", "Button/CoinShop", () => PopStarArcade.ItemManager.instance.OpenPurchaseItem(PopStarArcade.ItemManager.instance.coinItem.itemInstance));
 			Build.Button(root, "HeartShop", "Button/HeartShop", () => PopStarArcade.ItemManager.instance.OpenPurchaseItem(PopStarArcade.ItemManager.instance.heartItem.itemInstance));
 			Build.Button(root, "BuyCoins", "Button/BuyCoins", () => PopStarArcade.UIManager.instance.OpenDialog(DialogType.PurchaseCoin));
-			Build.Child<AlvaraOffterWallManager>(root, "AlvaraOffterWallManager");
 			AlvaraFreeCoin free = Build.Child<AlvaraFreeCoin>(root, "OfferWalls");
 			free.freeButton = Build.Button(free.gameObject, "FreeCoins", "Button/FreeCoins", null).gameObject;
 			free.freeButton.AddComponent<ControlOffterWall>();

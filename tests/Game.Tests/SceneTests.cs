@@ -33,6 +33,19 @@ namespace Game.Tests
 			return player;
 		}
 
+		// What the commands log as errors or exceptions.
+		static List<string> Errors(Player player, params string[] commands)
+		{
+			List<string> errors = new List<string>();
+			Application.RegisterLogCallback((text, stackTrace, type) => { if(type == LogType.Exception || type == LogType.Error) errors.Add(text); });
+			foreach(string command in commands)
+			{
+				player.Execute(command);
+			}
+			Application.RegisterLogCallback(null);
+			return errors;
+		}
+
 		[Fact]
 		public void AClickOnWhatAnOpenDialogCoversChangesNothing()
 		{
@@ -84,6 +97,24 @@ namespace Game.Tests
 
 			player.Execute("click buttonClose");
 			Assert.DoesNotContain("UIDlgFile/Path", player.Execute("show"));
+		}
+
+		[Fact]
+		public void WithTheOfferWallsSettingTheMenuShowsFreeCoinsWhoseClickOpensTheWall()
+		{
+			Player player = Session.Start(null, new[] { "--offerwalls", "1-wanpu" });
+			player.Execute("click LoginSingle");
+			Assert.Contains("MainMenu/OfferWalls/FreeCoins: button", player.Execute("show"));
+
+			Assert.Empty(Errors(player, "click FreeCoins"));
+			Assert.True(WapsManagerUnity.isActive);
+			WapsManagerUnity.isActive = false;
+		}
+
+		[Fact]
+		public void TheDebugOptionDrawsThePerformanceTimer()
+		{
+			Assert.Contains("gui \"Performance Timer\n\"", Session.Start(null, new[] { "--scene", "UIGridTest", "--debug" }).Execute("show"));
 		}
 	}
 }

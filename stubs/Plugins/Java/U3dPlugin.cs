@@ -1,5 +1,6 @@
 // Stand-in for the game's Android Java plugin com.tencent.tmgp.popstart2.QQ.U3dPlugin (QQ and WeChat
-// sign-in, carrier billing, exchange codes, sharing), which the game reaches through AndroidJavaClass.
+// sign-in, carrier billing, exchange codes, sharing, the offer walls' status), which the game reaches
+// through AndroidJavaClass.
 // Register() registers a new one with the engine. It answers as the Java side does, with UnitySendMessage
 // to the object named receiverName (the AlvaraHelper object), on the next frame. Sign-in answers with the
 // user set in its fields; nothing is paid and no exchange code is valid unless a test sets so.
@@ -24,6 +25,8 @@ public class U3dPlugin
 	public List<JavaUser> friends = new List<JavaUser>();
 	public bool qqInstalled = true;
 	public bool weChatInstalled = true;
+	/// <summary>The offer walls' status Start sends, "1-youmi,wanpu" (walls on) or "0"; empty: none sent.</summary>
+	public string offerWalls = string.Empty;
 
 	// Test hooks, set only by tests.
 	/// <summary>When true, HandlePurchase pays (answers the product id); otherwise it fails ("1").</summary>
@@ -46,6 +49,13 @@ public class U3dPlugin
 	public string signedIn
 	{
 		get { return mSignedIn; }
+	}
+
+	/// <summary>The Java side's start: it tells the offer-wall manager which walls run, when set.</summary>
+	public void Start()
+	{
+		if (offerWalls != string.Empty)
+			UnitySendMessageQueue.Post("AlvaraOffterWallManager", "getOffterWallStatus", offerWalls);
 	}
 
 	//----------------------------------------------------------------------------------------------------------
