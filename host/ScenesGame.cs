@@ -13,6 +13,10 @@ namespace Host
 {
 	public static partial class Scenes
 	{
+		// The layer of the weather's particles and of the finger, the one layer their collision module collides with (a
+		// user layer above those the dialogs take from 8).
+		const int weatherLayer = 31;
+
 		static void RegisterGame()
 		{
 			EngineHost.RegisterScene("GamePlay", GamePlay);
@@ -60,7 +64,11 @@ namespace Host
 			((GameLogic)logic).gameGrid = Grid(board, logic, camera);
 			logic.cellIntroSetting.fxRatio = 0f;
 			logic.audioStageFailed = new AudioClip[0];
-			Build.Child<PSABackground>(root, "Background").gameObject.AddComponent<BoxCollider>();
+			PSABackground background = Build.Child<PSABackground>(root, "Background");
+			background.gameObject.AddComponent<BoxCollider>();
+			// The finger shown while the background is held, which the weather's particles hit.
+			background.colliderFinger = Build.Child<BoxCollider>(background.gameObject, "Finger").transform;
+			background.colliderFinger.gameObject.layer = weatherLayer;
 			logic.objectScore = Label(root, "Score", logic.gameFactors, "finalScore").gameObject;
 			Label(root, "Target", logic.gameFactors, "targetScore");
 			Label(root, "Stage", stage, "stage").gameObject.tag = "levelNum";
@@ -174,7 +182,7 @@ namespace Host
 			logic.popScoreFX = Score(fx.gameObject, "PopScore", PSAScoreType.Pop);
 			fx.missionScoreFX = Score(fx.gameObject, "MissionScore", PSAScoreType.Mission);
 			fx.weatherScoreFX = Score(fx.gameObject, "WeatherScore", PSAScoreType.Weather);
-			fx.weatherFXs = new[] { new WeatherFX { weather = WeatherEffect.Rain }, new WeatherFX { weather = WeatherEffect.Snow } };
+			fx.weatherFXs = new[] { Weather(fx, WeatherEffect.Rain), Weather(fx, WeatherEffect.Snow) };
 			fx.weatherScoreObject = Build.Child(fx.gameObject, "Weather");
 			fx.spriteWeather = Build.Child<UISprite>(fx.weatherScoreObject, "Icon");
 			fx.labelWeather = Build.Child<UILabel>(fx.weatherScoreObject, "Score");
@@ -189,6 +197,14 @@ namespace Host
 			fx.flyTo.sprite = fx.flyTo.gameObject.AddComponent<UISprite>();
 			fx.flyTo.source = letters;
 			fx.flyTo.target = fx.transform;
+		}
+
+		// A weather's particles, whose hits on the finger score (PSAParticleCollision).
+		private static WeatherFX Weather(GameFXManager fx, WeatherEffect weather)
+		{
+			ParticleSystem particles = Effect(fx, weather.ToString(), true);
+			particles.gameObject.layer = weatherLayer;
+			return new WeatherFX { weather = weather, particleSystem = particles, collision = particles.gameObject.AddComponent<PSAParticleCollision>() };
 		}
 
 		// A floating score: a label that flies off its cell and adds its points to the score when it lands.

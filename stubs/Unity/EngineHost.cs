@@ -140,6 +140,7 @@ namespace UnityEngine
 					if (r is IEnumerator && !mb.mDestroyed && mb.mGameObject.activeInHierarchy) StartRoutine(mb, (IEnumerator)r, "Start");
 				}
 				foreach (MonoBehaviour mb in Behaviours()) if (mb.mStarted && Runs(mb)) CallMessage(mb, "Update");
+				foreach (Object ps in FindAll(typeof(ParticleSystem), false)) ((ParticleSystem)ps).Collide();
 				RunInvokes();
 				RunRoutines(false);
 				foreach (MonoBehaviour mb in Behaviours()) if (mb.mStarted && Runs(mb)) CallMessage(mb, "LateUpdate");

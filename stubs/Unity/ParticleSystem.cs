@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.ParticleSystem: holds state; "plays" for its duration, counts only the particles the game sets.
+// Stand-in for Unity's UnityEngine.ParticleSystem: holds state; "plays" for its duration, counts only the particles the game sets;
+// while it plays, hits the active colliders on its layer by a plain rule (no physics).
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
@@ -32,12 +33,13 @@ namespace UnityEngine
 		public float gravityModifier;
 		public float emissionRate = 10f;
 		Particle[] mParticles = new Particle[0];
+		CollisionEvent[] mEvents = new CollisionEvent[0];
 		float mStart = -1f;
 		bool mPlaying;
 
 		public bool isPlaying { get { return mPlaying && (loop || Time.time < mStart + duration); } }
 		public int particleCount { get { return mParticles.Length; } }
-		public int safeCollisionEventSize { get { return 0; } }
+		public int safeCollisionEventSize { get { return mEvents.Length; } }
 
 		public void Play() { Play(true); }
 
@@ -86,7 +88,29 @@ namespace UnityEngine
 			System.Array.Copy(particles, mParticles, mParticles.Length);
 		}
 
-		public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents) { return 0; }
+		public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents)
+		{
+			int n = System.Math.Min(collisionEvents.Length, mEvents.Length);
+			System.Array.Copy(mEvents, collisionEvents, n);
+			return n;
+		}
+
+		// A frame's collisions (the engine calls it after Update): each active collider on the system's layer (the
+		// layers its collision module collides with) takes as many hits at its position as the frame emits, and the
+		// system's object gets OnParticleCollision with the collider's.
+		internal void Collide()
+		{
+			int count = Mathf.CeilToInt(emissionRate * Time.deltaTime);
+			if (!isPlaying || count == 0) return;
+			foreach (Object o in EngineHost.FindAll(typeof(Collider), false))
+			{
+				Collider c = (Collider)o;
+				if (!c.enabled || c.gameObject.layer != gameObject.layer) continue;
+				mEvents = new CollisionEvent[count];
+				for (int i = 0; i < count; ++i) mEvents[i] = new CollisionEvent { intersection = c.transform.position, collider = c };
+				gameObject.SendMessage("OnParticleCollision", c.gameObject, SendMessageOptions.DontRequireReceiver);
+			}
+		}
 
 		ParticleSystem[] Children()
 		{

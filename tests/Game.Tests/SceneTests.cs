@@ -116,5 +116,18 @@ namespace Game.Tests
 		{
 			Assert.Contains("gui \"Performance Timer\n\"", Session.Start(null, new[] { "--scene", "UIGridTest", "--debug" }).Execute("show"));
 		}
+
+		[Fact]
+		public void AFingerHeldOnTheBackgroundInTheRainScoresOnlyWhileHeld()
+		{
+			Player player = Play(false);
+			GameFXManager.instance.PlayWeather(WeatherEffect.Rain, 30f, false);
+			player.Execute("wait 2");
+			Assert.Equal(0, GameFXManager.instance.weatherScore);
+
+			player.Execute("press Background");
+			player.Execute("wait 2");
+			Assert.True(GameFXManager.instance.weatherScore > 0);
+		}
 	}
 }
