@@ -229,8 +229,8 @@ namespace Host
 			tutorial.touchObject = Build.Prefab("Tutorial/Finger", root);
 		}
 
-		// The admin tool behind its button: a coin count and a stage to set, the selected stars made letters, the
-		// weathers swapped and the rank's climb played.
+		// The admin tool behind its button: a coin count and a stage to set (an empty or non-numeric field sets nothing),
+		// the selected stars made letters, the weathers swapped and the rank's climb played.
 		private static void Admin(GameObject game)
 		{
 			GameObject panel = Build.Child(game, "AdminTool");
@@ -239,9 +239,9 @@ namespace Host
 			panel.SetActive(false);
 			Build.Button(game, "Admin", "Button/Admin", () => panel.SetActive(!panel.activeSelf));
 			UIInput coins = Build.Child<UIInput>(panel, "CoinCount");
-			Build.Button(panel, "SetCoins", "Admin/Coins", () => admin.coin = int.Parse(coins.value));
+			Build.Button(panel, "SetCoins", "Admin/Coins", () => { if(int.TryParse(coins.value, out int count)) admin.coin = count; });
 			UIInput stage = Build.Child<UIInput>(panel, "StageNumber");
-			Build.Button(panel, "SetStage", "Admin/Stage", () => admin.ChangeStage(int.Parse(stage.value)));
+			Build.Button(panel, "SetStage", "Admin/Stage", () => { if(int.TryParse(stage.value, out int number)) admin.ChangeStage(number); });
 			Build.Button(panel, "ToLetter", "Admin/Letter", admin.SelectedToLetter);
 			Build.Button(panel, "Weather", "Admin/Weather", admin.ChangeWeather);
 			Build.Button(panel, "Rank", "Admin/Rank", admin.ChangeRank);

@@ -51,8 +51,8 @@ namespace Host
 			}
 		}
 
-		// The board in play as rows of star colours (0 empty; a letter cell adds its letter, a weather cell R or S,
-		// a selected cell *), with the stage, the score, the target and the selection "n / score".
+		// The board in play as rows of star colours (0 empty; a letter cell adds its capital letter, a weather cell r
+		// (rain) or s (snow), a selected cell *), with the stage, the score, the target and the selection "n / score".
 		private static void Board(StringBuilder text)
 		{
 			PopStarArcade.PSALogic logic = PopStarArcade.PSALogic.instance;
@@ -70,7 +70,7 @@ namespace Host
 				{
 					PopStarArcade.PSACellInfo cell = logic.GetCellInfo(row, column);
 					string mark = cell.isEmpty || !cell.isStar ? "0" : Math.Max(cell.starType, 0).ToString();
-					mark += cell.letterIndex >= 0 ? cell.letter.ToString() : cell.weather != PopStarArcade.WeatherEffect.None ? cell.weather.ToString().Substring(0, 1) : "";
+					mark += cell.letterIndex >= 0 ? cell.letter.ToString() : cell.weather != PopStarArcade.WeatherEffect.None ? cell.weather.ToString().Substring(0, 1).ToLowerInvariant() : "";
 					text.Append(' ', 4 - mark.Length).Append(mark).Append(cell.isSelected ? "*" : " ");
 				}
 				text.Append('\n');

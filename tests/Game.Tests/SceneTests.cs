@@ -129,5 +129,24 @@ namespace Game.Tests
 			player.Execute("wait 2");
 			Assert.True(GameFXManager.instance.weatherScore > 0);
 		}
+
+		[Fact]
+		public void TheAdminToolsEmptyOrNonNumericFieldsChangeNothing()
+		{
+			Player player = Play(false);
+			player.Execute("click Admin");
+			player.Execute("type CoinCount x");
+			Assert.Empty(Errors(player, "click SetCoins", "click SetStage"));
+			Assert.Equal(1, StageLogic.instance.stage);
+		}
+
+		[Fact]
+		public void ShowMarksWeatherCellsApartFromLetters()
+		{
+			Player player = Play(false);
+			PSACellInfo weather = PSALogic.instance.gameGrid.dataArray.Cast<PSACellInfo>().First(cell => cell.weather != WeatherEffect.None);
+			string row = player.Execute("show").Split('\n').SkipWhile(line => !line.StartsWith("board ")).ElementAt(1 + weather.row);
+			Assert.EndsWith(weather.weather == WeatherEffect.Rain ? "r" : "s", row.Substring(weather.column * 5, 4));
+		}
 	}
 }
