@@ -77,6 +77,8 @@ namespace Host
 			{
 				Build.Child<ErrorManager>(root, "ErrorManager").serverURL = GameConfig.gameUrl + "/report";
 			}
+			// The offer-wall manager, which the Java side's status reaches by name whatever the scene.
+			Build.Child<AlvaraOffterWallManager>(root, "AlvaraOffterWallManager");
 			OptionManagers(root);
 			return root;
 		}
@@ -136,6 +138,8 @@ namespace Host
 		private static UIDialogBase Dialog(Type component)
 		{
 			GameObject root = Build.Root(component.Name);
+			// The collider over the screen an NGUI dialog has, so that a touch outside its buttons stops at it.
+			root.AddComponent<BoxCollider>();
 			UIDialogBase dialog = (UIDialogBase)Build.Widgets(root.AddComponent(component));
 			Build.Prefab("Dialogs/" + component.Name, root);
 			return dialog;

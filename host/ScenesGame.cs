@@ -13,6 +13,10 @@ namespace Host
 {
 	public static partial class Scenes
 	{
+		// The layer of the weather's particles and of the finger, the one layer their collision module collides with (a
+		// user layer above those the dialogs take from 8).
+		const int weatherLayer = 31;
+
 		static void RegisterGame()
 		{
 			EngineHost.RegisterScene("GamePlay", GamePlay);
@@ -60,7 +64,11 @@ namespace Host
 			((GameLogic)logic).gameGrid = Grid(board, logic, camera);
 			logic.cellIntroSetting.fxRatio = 0f;
 			logic.audioStageFailed = new AudioClip[0];
-			Build.Child<PSABackground>(root, "Background").gameObject.AddComponent<BoxCollider>();
+			PSABackground background = Build.Child<PSABackground>(root, "Background");
+			background.gameObject.AddComponent<BoxCollider>();
+			// The finger shown while the background is held, which the weather's particles hit.
+			background.colliderFinger = Build.Child<BoxCollider>(background.gameObject, "Finger").transform;
+			background.colliderFinger.gameObject.layer = weatherLayer;
 			logic.objectScore = Label(root, "Score", logic.gameFactors, "finalScore").gameObject;
 			Label(root, "Target", logic.gameFactors, "targetScore");
 			Label(root, "Stage", stage, "stage").gameObject.tag = "levelNum";
@@ -110,10 +118,13 @@ namespace Host
 		// for each status, type and colour of cell, and the letter and weather marks it puts on cells.
 		private static PSAGrid Grid(GameObject board, PSALogic logic, Camera camera)
 		{
-			PSACell cell = Build.Child<PSACell>(board, "Cell");
+			// The cells sit under "Cells", where the tutorial puts back those it lifted, tagged as it finds them.
+			PSACell cell = Build.Child<PSACell>(Build.Child(board, "Cells"), "Cell");
 			cell.gameObject.SetActive(false);
 			cell.gameObject.AddComponent<BoxCollider>();
 			CellParts(cell);
+			cell.gameObject.tag = "gamecell";
+			cell.selectionSprite.gameObject.tag = "Selection";
 			PSAGrid grid = board.AddComponent<PSAGrid>();
 			((GameGridBase<GameCellStatus, GameCellType>)grid).gameLogic = logic;
 			grid.itemTemplate = cell;
@@ -166,12 +177,12 @@ namespace Host
 		{
 			GameFXManager fx = Build.Child<GameFXManager>(root, "FX");
 			fx.fxPanelTopmost = Build.Child<UIPanel>(fx.gameObject, "Topmost");
-			fx.fxPanelCell = Build.Child<UIPanel>(fx.gameObject, "Cells");
+			fx.fxPanelCell = Build.Child<UIPanel>(fx.gameObject, "CellEffects");
 			fx.fxPanelBG = Build.Child<UIPanel>(fx.gameObject, "Back");
 			logic.popScoreFX = Score(fx.gameObject, "PopScore", PSAScoreType.Pop);
 			fx.missionScoreFX = Score(fx.gameObject, "MissionScore", PSAScoreType.Mission);
 			fx.weatherScoreFX = Score(fx.gameObject, "WeatherScore", PSAScoreType.Weather);
-			fx.weatherFXs = new[] { new WeatherFX { weather = WeatherEffect.Rain }, new WeatherFX { weather = WeatherEffect.Snow } };
+			fx.weatherFXs = new[] { Weather(fx, WeatherEffect.Rain), Weather(fx, WeatherEffect.Snow) };
 			fx.weatherScoreObject = Build.Child(fx.gameObject, "Weather");
 			fx.spriteWeather = Build.Child<UISprite>(fx.weatherScoreObject, "Icon");
 			fx.labelWeather = Build.Child<UILabel>(fx.weatherScoreObject, "Score");
@@ -186,6 +197,14 @@ namespace Host
 			fx.flyTo.sprite = fx.flyTo.gameObject.AddComponent<UISprite>();
 			fx.flyTo.source = letters;
 			fx.flyTo.target = fx.transform;
+		}
+
+		// A weather's particles, whose hits on the finger score (PSAParticleCollision).
+		private static WeatherFX Weather(GameFXManager fx, WeatherEffect weather)
+		{
+			ParticleSystem particles = Effect(fx, weather.ToString(), true);
+			particles.gameObject.layer = weatherLayer;
+			return new WeatherFX { weather = weather, particleSystem = particles, collision = particles.gameObject.AddComponent<PSAParticleCollision>() };
 		}
 
 		// A floating score: a label that flies off its cell and adds its points to the score when it lands.

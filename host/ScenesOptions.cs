@@ -132,6 +132,7 @@ namespace Host
 		private static void Achievements()
 		{
 			GameObject root = Build.Root("UIDlgAchievements");
+			root.AddComponent<BoxCollider>();
 			UIDialogBase dialog = Build.Widgets(root.AddComponent<UIDialogBase>());
 			Heading(dialog, "Dialog/Achievements/Title");
 			UIAchievements list = root.AddComponent<UIAchievements>();
@@ -197,7 +198,7 @@ namespace Host
 			return particles;
 		}
 
-		// The tutorial: its dialog (a backdrop over the board with the text, the cells it lifts into its panel, and a
+		// The tutorial: its dialog (a backdrop over the board with the text, the cells it lifts into its panels, and a
 		// prompt while it waits for a touch), the tap catcher put over a lifted cell and the finger guide beside it.
 		private static void Tutorial(PSALogic logic)
 		{
@@ -212,6 +213,13 @@ namespace Host
 			dialog.cellPanel = Build.Child<UIPanel>(root, "CellPanel");
 			dialog.labelTexts = new[] { Build.Child<UILabel>(root, "Text") };
 			dialog.touchGuide = Build.Label(root, "Touch", "Tutorial/Touch").gameObject;
+			// The panel drawn above the board into which the tutorial lifts the mission and the selected cells, with the
+			// mission tip's icon (hidden until the tutorial shows it); the tutorial finds both by tag.
+			UIPanel prompt = Build.Child<UIPanel>(root, "Prompt");
+			prompt.gameObject.tag = "Prompt";
+			UISprite icon = Sprite(prompt.gameObject, "TipIcon", "Tutorial_Tip");
+			icon.gameObject.tag = "TipIcon";
+			icon.enabled = false;
 			tutorial.tutorialDialog = Build.Prefab("Tutorial/Dialog", root).GetComponent<UITutorialDialog>();
 			root = Build.Root("Tap");
 			root.AddComponent<BoxCollider>();
@@ -221,8 +229,8 @@ namespace Host
 			tutorial.touchObject = Build.Prefab("Tutorial/Finger", root);
 		}
 
-		// The admin tool behind its button: a coin count and a stage to set, the selected stars made letters, the
-		// weathers swapped and the rank's climb played.
+		// The admin tool behind its button: a coin count and a stage to set (an empty or non-numeric field sets nothing),
+		// the selected stars made letters, the weathers swapped and the rank's climb played.
 		private static void Admin(GameObject game)
 		{
 			GameObject panel = Build.Child(game, "AdminTool");
@@ -231,9 +239,9 @@ namespace Host
 			panel.SetActive(false);
 			Build.Button(game, "Admin", "Button/Admin", () => panel.SetActive(!panel.activeSelf));
 			UIInput coins = Build.Child<UIInput>(panel, "CoinCount");
-			Build.Button(panel, "SetCoins", "Admin/Coins", () => admin.coin = int.Parse(coins.value));
+			Build.Button(panel, "SetCoins", "Admin/Coins", () => { if(int.TryParse(coins.value, out int count)) admin.coin = count; });
 			UIInput stage = Build.Child<UIInput>(panel, "StageNumber");
-			Build.Button(panel, "SetStage", "Admin/Stage", () => admin.ChangeStage(int.Parse(stage.value)));
+			Build.Button(panel, "SetStage", "Admin/Stage", () => { if(int.TryParse(stage.value, out int number)) admin.ChangeStage(number); });
 			Build.Button(panel, "ToLetter", "Admin/Letter", admin.SelectedToLetter);
 			Build.Button(panel, "Weather", "Admin/Weather", admin.ChangeWeather);
 			Build.Button(panel, "Rank", "Admin/Rank", admin.ChangeRank);
