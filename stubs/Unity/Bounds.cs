@@ -22,13 +22,7 @@ namespace UnityEngine
 				new Vector3(Mathf.Max(mx.x, p.x), Mathf.Max(mx.y, p.y), Mathf.Max(mx.z, p.z)));
 		}
 
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 
-		public bool Contains(Vector3 p)
-		{
-			Vector3 mn = min, mx = max;
-			return p.x >= mn.x && p.x <= mx.x && p.y >= mn.y && p.y <= mx.y && p.z >= mn.z && p.z <= mx.z;
-		}
 
 		public override string ToString() { return string.Format("Center: {0}, Extents: {1}", mCenter, mExtents); }
 	}

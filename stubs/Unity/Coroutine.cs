@@ -25,7 +25,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour mOwner;
 		internal string mMethodName;
-		internal IEnumerator mRoutine;
 		internal Stack<IEnumerator> mStack = new Stack<IEnumerator>();
 		internal object mWait;
 		internal float mResumeTime;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop: the host's entry points (scenes, prefabs, frames, input, GUI clicks, Java classes)
-// and the bookkeeping behind objects, messages, coroutines, Invoke and Destroy.
+// and the bookkeeping behind objects, messages, coroutines and Destroy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,14 +9,6 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		class InvokeEntry
-		{
-			public MonoBehaviour owner;
-			public string method;
-			public float time;
-			public float rate;
-		}
-
 		class TimedDestroy
 		{
 			public Object target;
@@ -25,7 +17,6 @@ namespace UnityEngine
 
 		static List<GameObject> sObjects = new List<GameObject>();
 		static List<Coroutine> sRoutines = new List<Coroutine>();
-		static List<InvokeEntry> sInvokes = new List<InvokeEntry>();
 		static List<Object> sPendingDestroy = new List<Object>();
 		static List<TimedDestroy> sTimedDestroy = new List<TimedDestroy>();
 		static List<string> sSceneNames = new List<string>();
@@ -98,13 +89,12 @@ namespace UnityEngine
 
 		public static IEnumerable<GameObject> allObjects { get { return SceneObjects(); } }
 
-		// Destroys every object and forgets time, invokes and coroutines (scenes, prefabs and Java classes stay registered).
+		// Destroys every object and forgets time and coroutines (scenes, prefabs and Java classes stay registered).
 		public static void Reset()
 		{
 			foreach (GameObject g in SceneObjects()) if (g.transform.parent == null) DestroyNow(g);
 			sObjects.RemoveAll(g => !g.mIsAsset);
 			sRoutines.Clear();
-			sInvokes.Clear();
 			sPendingDestroy.Clear();
 			sTimedDestroy.Clear();
 			sPendingLevel = null;
@@ -141,7 +131,6 @@ namespace UnityEngine
 				}
 				foreach (MonoBehaviour mb in Behaviours()) if (mb.mStarted && Runs(mb)) CallMessage(mb, "Update");
 				foreach (Object ps in FindAll(typeof(ParticleSystem), false)) ((ParticleSystem)ps).Collide();
-				RunInvokes();
 				RunRoutines(false);
 				foreach (MonoBehaviour mb in Behaviours()) if (mb.mStarted && Runs(mb)) CallMessage(mb, "LateUpdate");
 
@@ -186,18 +175,6 @@ namespace UnityEngine
 			foreach (Object o in list) DestroyNow(o);
 		}
 
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry e in sInvokes.ToArray())
-			{
-				if (!sInvokes.Contains(e)) continue;
-				if (e.owner.mDestroyed) { sInvokes.Remove(e); continue; }
-				if (e.time > Time.time || !e.owner.mGameObject.activeInHierarchy) continue;
-				if (e.rate > 0f) e.time += e.rate;
-				else sInvokes.Remove(e);
-				CallMethod(e.owner, e.method, null, 0);
-			}
-		}
 
 		static void RunRoutines(bool endOfFrame)
 		{
@@ -320,8 +297,7 @@ namespace UnityEngine
 		static void Forget(Component c)
 		{
 			c.mDestroyed = true;
-			StopRoutines(c, null, null);
-			CancelInvokes(c, null);
+			StopRoutines(c, null);
 		}
 
 		// Makes a change that can alter activeInHierarchy in root's hierarchy (passed to the change), then ActivityChanged.
@@ -360,7 +336,7 @@ namespace UnityEngine
 					}
 					else
 					{
-						StopRoutines(mb, null, null);
+						StopRoutines(mb, null);
 						if (mb.mAwoken && mb.mEnabled) CallMessage(mb, "OnDisable");
 					}
 				}
@@ -477,40 +453,24 @@ namespace UnityEngine
 		}
 		#endregion
 
-		#region Coroutines and Invoke
+		#region Coroutines
 		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
-			Coroutine c = new Coroutine { mOwner = owner, mMethodName = methodName, mRoutine = routine, mStartFrame = Time.frameCount };
+			Coroutine c = new Coroutine { mOwner = owner, mMethodName = methodName, mStartFrame = Time.frameCount };
 			c.mStack.Push(routine);
 			sRoutines.Add(c);
 			c.Advance();
 			return c;
 		}
 
-		internal static void StopRoutines(Component owner, string methodName, IEnumerator routine)
+		internal static void StopRoutines(Component owner, string methodName)
 		{
 			foreach (Coroutine c in sRoutines)
 			{
 				if (c.mOwner != (object)owner) continue;
 				if (methodName != null && c.mMethodName != methodName) continue;
-				if (routine != null && c.mRoutine != routine) continue;
 				c.Stop();
 			}
-		}
-
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
-		{
-			sInvokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, rate = rate });
-		}
-
-		internal static void CancelInvokes(Component owner, string method)
-		{
-			sInvokes.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return sInvokes.Exists(e => e.owner == (object)owner && (method == null || e.method == method));
 		}
 
 		internal static void SendToAll(string method)

@@ -45,12 +45,6 @@ namespace UnityEngine
 			get { return mActiveSelf && (mTransform.mParent == null || mTransform.mParent.mGameObject.activeInHierarchy); }
 		}
 
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (mActiveSelf == value) return;
@@ -72,9 +66,7 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		#region Components
 		public Component AddComponent(Type type)
@@ -123,8 +115,6 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			List<GameObject> all = new List<GameObject>();
@@ -160,7 +150,6 @@ namespace UnityEngine
 		#endregion
 
 		#region Messages
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
@@ -169,17 +158,6 @@ namespace UnityEngine
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			List<GameObject> all = new List<GameObject>();
-			Collect(all, false);
-			bool any = false;
-			foreach (GameObject g in all) any |= g.Deliver(methodName, parameter);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		// Calls methodName on every script of this object; true when one had it.
 		bool Deliver(string methodName, object value)

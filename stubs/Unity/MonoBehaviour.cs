@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.MonoBehaviour: script components with coroutines and Invoke, driven by EngineHost.Step.
+// Stand-in for Unity's UnityEngine.MonoBehaviour: script components with coroutines, driven by EngineHost.Step.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -35,16 +35,8 @@ namespace UnityEngine
 			return EngineHost.StartRoutine(this, e, methodName);
 		}
 
-		public void StopCoroutine(string methodName) { EngineHost.StopRoutines(this, methodName, null); }
-		public void StopCoroutine(IEnumerator routine) { EngineHost.StopRoutines(this, null, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-		public void StopAllCoroutines() { EngineHost.StopRoutines(this, null, null); }
+		public void StopCoroutine(string methodName) { EngineHost.StopRoutines(this, methodName); }
+		public void StopAllCoroutines() { EngineHost.StopRoutines(this, null); }
 
-		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineHost.CancelInvokes(this, null); }
-		public void CancelInvoke(string methodName) { EngineHost.CancelInvokes(this, methodName); }
-		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
 	}
 }

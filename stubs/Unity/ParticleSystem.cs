@@ -10,16 +10,12 @@ namespace UnityEngine
 			public Vector3 velocity;
 			public float lifetime;
 			public float startLifetime;
-			public float size;
-			public Color32 color;
 			public uint randomSeed;
 		}
 
 		public struct CollisionEvent
 		{
 			public Vector3 intersection;
-			public Vector3 normal;
-			public Vector3 velocity;
 			public Collider collider;
 		}
 
@@ -29,7 +25,6 @@ namespace UnityEngine
 		public float startSpeed = 5f;
 		public float startSize = 1f;
 		public float startLifetime = 1f;
-		public Color startColor = Color.white;
 		public float gravityModifier;
 		public float emissionRate = 10f;
 		Particle[] mParticles = new Particle[0];
@@ -41,16 +36,12 @@ namespace UnityEngine
 		public int particleCount { get { return mParticles.Length; } }
 		public int safeCollisionEventSize { get { return mEvents.Length; } }
 
-		public void Play() { Play(true); }
-
 		public void Play(bool withChildren)
 		{
 			mPlaying = true;
 			mStart = Time.time;
 			if (withChildren) foreach (ParticleSystem c in Children()) c.Play(false);
 		}
-
-		public void Stop() { Stop(true); }
 
 		public void Stop(bool withChildren)
 		{
@@ -65,8 +56,6 @@ namespace UnityEngine
 			mParticles = new Particle[0];
 			if (withChildren) foreach (ParticleSystem c in Children()) c.Clear(false);
 		}
-
-		public bool IsAlive() { return IsAlive(true); }
 
 		public bool IsAlive(bool withChildren)
 		{
