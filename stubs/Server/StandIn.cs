@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
@@ -22,13 +23,34 @@ namespace Server
 			mStore = new Store(dataPath);
 		}
 
+		// Listens at the port, or at a free one when it is 0: a free port that another program takes before the
+		// listener binds it is passed over for the next.
 		public void Start(int port)
 		{
-			url = "http://127.0.0.1:" + port;
-			mListener = new HttpListener();
-			mListener.Prefixes.Add(url + "/");
-			mListener.Start();
+			for(int attempt = 1; ; attempt++)
+			{
+				url = "http://127.0.0.1:" + (port != 0 ? port : FreePort());
+				mListener = new HttpListener();
+				mListener.Prefixes.Add(url + "/");
+				try
+				{
+					mListener.Start();
+					break;
+				}
+				catch(HttpListenerException) when(port == 0 && attempt < 10)
+				{
+				}
+			}
 			new Thread(Serve) { IsBackground = true }.Start();
+		}
+
+		private static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
 		}
 
 		public void Stop()

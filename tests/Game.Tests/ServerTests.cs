@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Host;
 using NorneFen;
 using NorneFen.Network;
@@ -35,17 +33,8 @@ namespace Game.Tests
 				File.WriteAllText(path, data);
 			}
 			StandIn server = new StandIn(path);
-			server.Start(FreePort());
+			server.Start(0);
 			return server;
-		}
-
-		private static int FreePort()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
 		}
 
 		// A QQ login from the title, as the player with that id and friends, to the given server.
@@ -95,7 +84,8 @@ namespace Game.Tests
 		[Fact]
 		public void LoginToAServerThatDoesNotAnswerEndsInTheErrorDialog()
 		{
-			Player player = LogIn("http://127.0.0.1:" + FreePort(), "10001");
+			// Port 0, where no server can listen.
+			Player player = LogIn("http://127.0.0.1:0", "10001");
 			player.Run(12f);
 
 			Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
