@@ -152,7 +152,6 @@ namespace Game.Tests
 			// GetCion credits a random one of the coin items.
 			Assert.Equal(35, ItemManager.instance.singleCoinItem.itemCount + ItemManager.instance.snsCoinItem.itemCount);
 			Assert.Equal("0", File.ReadAllText(FileData.SaveDataPath(FileData.FILE_SAVEDATA)));
-			WapsManagerUnity.isActive = false;
 		}
 
 		[Fact]

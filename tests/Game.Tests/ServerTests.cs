@@ -212,7 +212,6 @@ namespace Game.Tests
 		[Fact]
 		public void TheServersTimeSetsTheClock()
 		{
-			Clock.Init(new DateTime(2000, 1, 1));
 			LogIn(mServer.url, "10001");
 
 			Assert.False(Clock.isSystemTime);

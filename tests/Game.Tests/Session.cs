@@ -26,10 +26,20 @@ namespace Game.Tests
 		}
 
 		// What the game keeps once a process (the packet handlers made by the managers' Awake, the launcher's quitting
-		// mark); each test starts a new game.
+		// mark, the server's time on the clock, the weather scores in flight, the offer walls' coins, and the walls
+		// active with their points unclaimed); each test starts a new game.
 		private static void ForgetProcessState()
 		{
 			typeof(NorneFen.ManagerLauncher).GetField("mQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			typeof(NorneFen.Clock).GetField("mInit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			PopStarArcade.UIWeatherScore.playingInstances = 0;
+			FileData.coinstring = "0";
+			foreach(Type wall in typeof(WapsManagerUnity).Assembly.GetTypes().Where(t => t.BaseType != null && t.BaseType.IsGenericType
+				&& t.BaseType.GetGenericTypeDefinition() == typeof(OfferWallManager<>)))
+			{
+				wall.BaseType.GetField("isActive").SetValue(null, false);
+				wall.BaseType.GetField("mPoints", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
+			}
 			foreach(Type type in typeof(NorneFen.Network.PacketHandlerBase).Assembly.GetTypes())
 			{
 				for(Type handler = type; handler != null && !type.IsAbstract; handler = handler.BaseType)
