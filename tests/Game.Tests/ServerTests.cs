@@ -37,7 +37,8 @@ namespace Game.Tests
 			return server;
 		}
 
-		// A QQ login from the title, as the player with that id and friends, to the given server.
+		// A QQ login from the title, as the player with that id and friends, to the given server, until the SNS menu
+		// is up or the login has failed.
 		internal static Player LogIn(string url, string userId, string userData = null, params string[] friendIds)
 		{
 			Player player = Session.Start(userData, new[] { "--server", url });
@@ -47,8 +48,7 @@ namespace Game.Tests
 				U3dPlugin.instance.friends.Add(new JavaUser(friendId, "Friend " + friendId, ""));
 			}
 			player.Execute("click LoginQQ");
-			// The SNS game type (diamonds held by the server), as the SNS menu's GameTypeSelector sets it.
-			GameManager.instance.gameType = GameType.SNS;
+			PlayTests.WaitFor(player, () => Application.loadedLevelName == "MainGate" || LoginManager.instance.status == LoginStatus.Failed);
 			return player;
 		}
 
@@ -86,7 +86,6 @@ namespace Game.Tests
 		{
 			// Port 0, where no server can listen.
 			Player player = LogIn("http://127.0.0.1:0", "10001");
-			player.Run(12f);
 
 			Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
 			Assert.Contains("登录失败：", player.Execute("show"));

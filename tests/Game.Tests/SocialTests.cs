@@ -66,9 +66,8 @@ namespace Game.Tests
 			player.Execute("click LoginWeChat");
 			Assert.Contains("将使用微信登录，是否继续？", player.Execute("show"));
 			player.Execute("click 继续");
-			player.Run(1f);
+			PlayTests.WaitFor(player, () => Application.loadedLevelName == "MainGate");
 
-			Assert.Equal("MainGate", Application.loadedLevelName);
 			Assert.Equal(LoginStatus.Done, LoginManager.instance.status);
 			Assert.Equal("WeChat", SNSManager.instance.snsType);
 			Assert.Equal("30003", SNSManager.instance.selfId);
