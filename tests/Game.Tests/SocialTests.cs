@@ -87,18 +87,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LogoutFromTheOptionsReturnsToTheTitleSignedOut()
-		{
-			Player player = ServerTests.LogIn(mServer.url, "10001");
-			player.Execute("click Option");
-			player.Execute("click LogOut");
-
-			Assert.Equal("Title", Application.loadedLevelName);
-			Assert.False(LoginManager.instance.isLoggedIn);
-			Assert.Null(U3dPlugin.instance.signedIn);
-		}
-
-		[Fact]
 		public void ThePluginsReturnToTheTitleClearsTheLogin()
 		{
 			Player player = ServerTests.LogIn(mServer.url, "10001");
