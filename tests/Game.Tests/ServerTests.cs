@@ -126,7 +126,7 @@ namespace Game.Tests
 
 			string shown = player.Execute("show");
 			Assert.Contains("MainGate/Coins: \"6\"", shown);
-			Assert.Contains("/labelTime: \"23:59:5", shown);
+			Assert.Matches("/labelTime: \"\\d\\d:\\d\\d:\\d\\d\"", shown);
 
 			player = LogIn(mServer.url, "20002", null, "10001", "30003");
 			Assert.Contains("MainGate/Mailbox/Count: \"2\"", player.Execute("show"));

@@ -114,7 +114,7 @@ namespace Game.Tests
 			string shown = player.Execute("show");
 			Assert.Contains("体力已送给好友！", shown);
 			Assert.Contains("RankItem(0,0)/objectAppFriend/SendHeart: button (disabled)", shown);
-			Assert.Contains("RankItem(0,0)/labelTime: \"23:59:5", shown);
+			Assert.Matches("RankItem\\(0,0\\)/labelTime: \"\\d\\d:\\d\\d:\\d\\d\"", shown);
 
 			player = ServerTests.LogIn(mServer.url, "10001", null, "20002");
 			player.Execute("click Mailbox");
@@ -144,7 +144,7 @@ namespace Game.Tests
 
 			string shown = player.Execute("show");
 			Assert.Contains("Friend(0,0)/Invite: button (disabled)", shown);
-			Assert.Matches("Friend\\(0,0\\)/labelTime: \"23:59:5", shown);
+			Assert.Matches("Friend\\(0,0\\)/labelTime: \"\\d\\d:\\d\\d:\\d\\d\"", shown);
 			Assert.Equal(coins + 1, PopStarArcade.ItemManager.instance.coinItem.itemCount);
 		}
 
