@@ -29,7 +29,7 @@ namespace Game.Tests
 		static PSAFactors factors { get { return PSALogic.instance.gameFactors; } }
 
 		// Taps the cell twice, as a player pops its group, and waits for the board to settle and the points to land.
-		static void Pop(Player player, int row, int column)
+		internal static void Pop(Player player, int row, int column)
 		{
 			player.Execute("click Cell(" + row + "," + column + ")");
 			player.Execute("click Cell(" + row + "," + column + ")");
