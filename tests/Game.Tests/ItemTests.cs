@@ -23,7 +23,7 @@ namespace Game.Tests
 			return player;
 		}
 
-		// Plays from the menu's play button, past the tutorial, on a preset board: rows from the top, '.' empty, 1-5 a colour.
+		// Plays from the menu's play button, past the tutorial, on a preset board (see Preset).
 		internal static Player Stage(Player player, params string[] rows)
 		{
 			DataStorageManager.instance.SaveString(TutorialLogic.KEY_TutorialSkip, new AESCipher().Encrypt("Level_1"));
@@ -34,10 +34,17 @@ namespace Game.Tests
 			return player;
 		}
 
-		// The board the next stage starts with, as the game lays out a preset one.
+		// The board the next stage starts with, as the game lays out a preset one: rows from the top, '.' empty, 1-5 a
+		// star of that colour, 'W' a rain cell and a letter of PSALogic.letters a cell of that letter, both of colour 1.
 		static void Preset(params string[] rows)
 		{
-			PSALogic.instance.cellInfoValues = string.Concat(string.Concat(Enumerable.Repeat("", 10 - rows.Length).Concat(rows).Select(row => row.PadRight(10, '.'))).Select(c => c == '.' ? "0:-1/2:-1|" : "0:-1/5:" + c + "|"));
+			PSALogic.instance.cellInfoValues = string.Concat(string.Concat(Enumerable.Repeat("", 10 - rows.Length).Concat(rows).Select(row => row.PadRight(10, '.'))).Select(Cell));
+		}
+
+		static string Cell(char c)
+		{
+			int letter = PSALogic.instance.letters.IndexOf(c);
+			return c == '.' ? "0:-1/2:-1|" : c == 'W' ? "0:-1/6:1/1|" : letter >= 0 ? "0:-1/7:1/" + letter + "|" : "0:-1/5:" + c + "|";
 		}
 
 		static void Settle(Player player)

@@ -94,5 +94,40 @@ namespace Game.Tests
 			player.Execute("click Close");
 			WaitFor(player, () => Application.loadedLevelName == "MainMenu");
 		}
+
+		[Fact]
+		public void PoppingTheLettersOfTheWordGivesACoin()
+		{
+			// A star and the letters of PSALogic.letters, one group of colour 1.
+			Player player = ItemTests.Stage(ItemTests.Menu(), "1POPSTAR");
+
+			Pop(player, 9, 0);
+			WaitFor(player, () => PopStarArcade.ItemManager.instance.coinItem.itemCount == 10 + 1);
+		}
+
+		[Fact]
+		public void ARainCellsGroupScoresTheRainsTimeLeftWhenTheStageEnds()
+		{
+			// Two cells give two seconds of rain at 100 points a second; the all clear ends it.
+			Player player = ItemTests.Stage(ItemTests.Menu(), "1W");
+
+			Pop(player, 9, 0);
+			WaitFor(player, () => Generic.topDialog is UIDlgStageResult);
+			int rain = factors.typedScores[(int)PSAScoreType.Weather];
+			Assert.InRange(rain, 1, 2 * 100);
+			Assert.Equal(20 + rain + 2500, factors.score);
+		}
+
+		[Fact]
+		public void OneGroupOfTheMissionsColourAndCountAddsTheMissionsPoints()
+		{
+			// Ten of each colour in a row: a group as large as a mission asks, whichever colour it draws.
+			Player player = ItemTests.Stage(ItemTests.Menu(), "1111111111", "2222222222", "3333333333", "4444444444", "5555555555");
+			MissionData mission = MissionManager.instance.stageMission;
+
+			Pop(player, 4 + mission.cellSubType, 0);
+			// Both the score shown and the stage's predicted one.
+			Assert.Equal(new[] { 5 * 10 * 10 + mission.score, 5 * 10 * 10 + mission.score }, new[] { factors.score, factors.finalScore });
+		}
 	}
 }
