@@ -165,15 +165,12 @@ namespace Game.Tests
 		{
 			Score("20002", 5);
 			Score("30003", 10);
-			Player player = ServerTests.LogIn(mServer.url, "10001", null, "20002", "30003");
-			OptionTests.Play(player);
+			// A pop of 20 points, and groups left to play on.
+			Player player = ItemTests.Stage(ServerTests.LogIn(mServer.url, "10001", null, "20002", "30003"), "11", "2233");
 			RankInGame rank = UnityEngine.Object.FindObjectOfType<RankInGame>();
 			Assert.Equal(2, rank.selfIndex);
 
-			PSACellInfo cell = PSALogic.instance.gameGrid.dataArray.Cast<PSACellInfo>().First(c => c.isStar && c.column < 9
-				&& PSALogic.instance.GetCellInfo(c.row, c.column + 1) is PSACellInfo right && right.isStar && right.starType == c.starType);
-			player.Execute("click Cell(" + cell.row + "," + cell.column + ")");
-			player.Execute("click Cell(" + cell.row + "," + cell.column + ")");
+			PlayTests.Pop(player, 8, 0);
 			PlayTests.WaitFor(player, () => rank.selfIndex == 0);
 
 			GiveUp(player);
