@@ -27,9 +27,11 @@ namespace Game.Tests
 
 		// What the game keeps once a process (the packet handlers made by the managers' Awake, the launcher's quitting
 		// mark, the server's time on the clock, the weather scores in flight, the offer walls' coins, and the walls
-		// active with their points unclaimed); each test starts a new game.
+		// active with their points unclaimed); each test starts a new game, and its draws are a new process's, not
+		// those a test before it seeded.
 		private static void ForgetProcessState()
 		{
+			UnityEngine.Random.seed = Environment.TickCount;
 			typeof(NorneFen.ManagerLauncher).GetField("mQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			typeof(NorneFen.Clock).GetField("mInit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			PopStarArcade.UIWeatherScore.playingInstances = 0;
