@@ -184,9 +184,11 @@ namespace Game.Tests
 		[Fact]
 		public void TheItemBarUndoesShufflesHammersAndPaints()
 		{
-			Player player = Stage(Menu(), "11.3", "2234", "1143");
+			// Nine of twelve stars of one colour: however the shuffle lays them out, and after the hammer and the paint
+			// take one each, two of them touch, so the stage plays on.
+			Player player = Stage(Menu(), "1111", "1221", "1131");
 			string start = Board();
-			Pop(player, 9, 0);
+			Pop(player, 8, 1);
 			Settle(player);
 
 			player.Execute("click Item(0,0)");
@@ -199,8 +201,6 @@ namespace Game.Tests
 			Assert.Equal(0, score);
 
 			player.Execute("click Item(0,1)");
-			// A shuffle that leaves groups for the items after it, as a random one may not.
-			Random.seed = 1;
 			player.Execute("click Confirm");
 			Settle(player);
 			Assert.Equal(start.OrderBy(c => c), Board().OrderBy(c => c));
