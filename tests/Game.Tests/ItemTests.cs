@@ -23,7 +23,7 @@ namespace Game.Tests
 			return player;
 		}
 
-		// Plays from the menu's play button, past the tutorial, on a preset board: rows from the top, '.' empty, 1-5 a colour.
+		// Plays from the menu's play button, past the tutorial, on a preset board (see Preset).
 		internal static Player Stage(Player player, params string[] rows)
 		{
 			DataStorageManager.instance.SaveString(TutorialLogic.KEY_TutorialSkip, new AESCipher().Encrypt("Level_1"));
@@ -34,10 +34,17 @@ namespace Game.Tests
 			return player;
 		}
 
-		// The board the next stage starts with, as the game lays out a preset one.
+		// The board the next stage starts with, as the game lays out a preset one: rows from the top, '.' empty, 1-5 a
+		// star of that colour, 'W' a rain cell and a letter of PSALogic.letters a cell of that letter, both of colour 1.
 		static void Preset(params string[] rows)
 		{
-			PSALogic.instance.cellInfoValues = string.Concat(string.Concat(Enumerable.Repeat("", 10 - rows.Length).Concat(rows).Select(row => row.PadRight(10, '.'))).Select(c => c == '.' ? "0:-1/2:-1|" : "0:-1/5:" + c + "|"));
+			PSALogic.instance.cellInfoValues = string.Concat(string.Concat(Enumerable.Repeat("", 10 - rows.Length).Concat(rows).Select(row => row.PadRight(10, '.'))).Select(Cell));
+		}
+
+		static string Cell(char c)
+		{
+			int letter = PSALogic.instance.letters.IndexOf(c);
+			return c == '.' ? "0:-1/2:-1|" : c == 'W' ? "0:-1/6:1/1|" : letter >= 0 ? "0:-1/7:1/" + letter + "|" : "0:-1/5:" + c + "|";
 		}
 
 		static void Settle(Player player)
@@ -152,7 +159,6 @@ namespace Game.Tests
 			// GetCion credits a random one of the coin items.
 			Assert.Equal(35, ItemManager.instance.singleCoinItem.itemCount + ItemManager.instance.snsCoinItem.itemCount);
 			Assert.Equal("0", File.ReadAllText(FileData.SaveDataPath(FileData.FILE_SAVEDATA)));
-			WapsManagerUnity.isActive = false;
 		}
 
 		[Fact]
@@ -178,9 +184,11 @@ namespace Game.Tests
 		[Fact]
 		public void TheItemBarUndoesShufflesHammersAndPaints()
 		{
-			Player player = Stage(Menu(), "11.3", "2234", "1143");
+			// Nine of twelve stars of one colour: however the shuffle lays them out, and after the hammer and the paint
+			// take one each, two of them touch, so the stage plays on.
+			Player player = Stage(Menu(), "1111", "1221", "1131");
 			string start = Board();
-			Pop(player, 9, 0);
+			Pop(player, 8, 1);
 			Settle(player);
 
 			player.Execute("click Item(0,0)");
@@ -193,8 +201,6 @@ namespace Game.Tests
 			Assert.Equal(0, score);
 
 			player.Execute("click Item(0,1)");
-			// A shuffle that leaves groups for the items after it, as a random one may not.
-			Random.seed = 1;
 			player.Execute("click Confirm");
 			Settle(player);
 			Assert.Equal(start.OrderBy(c => c), Board().OrderBy(c => c));

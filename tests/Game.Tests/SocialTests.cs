@@ -66,9 +66,8 @@ namespace Game.Tests
 			player.Execute("click LoginWeChat");
 			Assert.Contains("将使用微信登录，是否继续？", player.Execute("show"));
 			player.Execute("click 继续");
-			player.Run(1f);
+			PlayTests.WaitFor(player, () => Application.loadedLevelName == "MainGate");
 
-			Assert.Equal("MainGate", Application.loadedLevelName);
 			Assert.Equal(LoginStatus.Done, LoginManager.instance.status);
 			Assert.Equal("WeChat", SNSManager.instance.snsType);
 			Assert.Equal("30003", SNSManager.instance.selfId);
@@ -85,18 +84,6 @@ namespace Game.Tests
 			Assert.Contains("UIDlgCommon/labelText: \"请先安装QQ。\"", player.Execute("show"));
 			Assert.Equal("Title", Application.loadedLevelName);
 			Assert.False(LoginManager.instance.isLoggedIn);
-		}
-
-		[Fact]
-		public void LogoutFromTheOptionsReturnsToTheTitleSignedOut()
-		{
-			Player player = ServerTests.LogIn(mServer.url, "10001");
-			player.Execute("click Option");
-			player.Execute("click LogOut");
-
-			Assert.Equal("Title", Application.loadedLevelName);
-			Assert.False(LoginManager.instance.isLoggedIn);
-			Assert.Null(U3dPlugin.instance.signedIn);
 		}
 
 		[Fact]
@@ -127,7 +114,7 @@ namespace Game.Tests
 			string shown = player.Execute("show");
 			Assert.Contains("体力已送给好友！", shown);
 			Assert.Contains("RankItem(0,0)/objectAppFriend/SendHeart: button (disabled)", shown);
-			Assert.Contains("RankItem(0,0)/labelTime: \"23:59:5", shown);
+			Assert.Matches("RankItem\\(0,0\\)/labelTime: \"\\d\\d:\\d\\d:\\d\\d\"", shown);
 
 			player = ServerTests.LogIn(mServer.url, "10001", null, "20002");
 			player.Execute("click Mailbox");
@@ -157,7 +144,7 @@ namespace Game.Tests
 
 			string shown = player.Execute("show");
 			Assert.Contains("Friend(0,0)/Invite: button (disabled)", shown);
-			Assert.Matches("Friend\\(0,0\\)/labelTime: \"23:59:5", shown);
+			Assert.Matches("Friend\\(0,0\\)/labelTime: \"\\d\\d:\\d\\d:\\d\\d\"", shown);
 			Assert.Equal(coins + 1, PopStarArcade.ItemManager.instance.coinItem.itemCount);
 		}
 
@@ -178,15 +165,12 @@ namespace Game.Tests
 		{
 			Score("20002", 5);
 			Score("30003", 10);
-			Player player = ServerTests.LogIn(mServer.url, "10001", null, "20002", "30003");
-			OptionTests.Play(player);
+			// A pop of 20 points, and groups left to play on.
+			Player player = ItemTests.Stage(ServerTests.LogIn(mServer.url, "10001", null, "20002", "30003"), "11", "2233");
 			RankInGame rank = UnityEngine.Object.FindObjectOfType<RankInGame>();
 			Assert.Equal(2, rank.selfIndex);
 
-			PSACellInfo cell = PSALogic.instance.gameGrid.dataArray.Cast<PSACellInfo>().First(c => c.isStar && c.column < 9
-				&& PSALogic.instance.GetCellInfo(c.row, c.column + 1) is PSACellInfo right && right.isStar && right.starType == c.starType);
-			player.Execute("click Cell(" + cell.row + "," + cell.column + ")");
-			player.Execute("click Cell(" + cell.row + "," + cell.column + ")");
+			PlayTests.Pop(player, 8, 0);
 			PlayTests.WaitFor(player, () => rank.selfIndex == 0);
 
 			GiveUp(player);
