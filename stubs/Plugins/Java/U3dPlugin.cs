@@ -45,12 +45,6 @@ public class U3dPlugin
 		return instance;
 	}
 
-	/// <summary>"QQ" or "WeChat" while signed in, else null.</summary>
-	public string signedIn
-	{
-		get { return mSignedIn; }
-	}
-
 	/// <summary>The Java side's start: it tells the offer-wall manager which walls run, when set.</summary>
 	public void Start()
 	{
