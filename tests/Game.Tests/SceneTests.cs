@@ -18,7 +18,6 @@ namespace Game.Tests
 		// The first stage in play from the menu, the tutorial seen unless asked for.
 		static Player Play(bool tutorial)
 		{
-			UnityEngine.Random.seed = 5;
 			Player player = Session.Start();
 			player.Execute("click LoginSingle");
 			if(!tutorial)
@@ -108,7 +107,6 @@ namespace Game.Tests
 
 			Assert.Empty(Errors(player, "click FreeCoins"));
 			Assert.True(WapsManagerUnity.isActive);
-			WapsManagerUnity.isActive = false;
 		}
 
 		[Fact]
