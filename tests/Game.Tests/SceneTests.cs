@@ -18,17 +18,8 @@ namespace Game.Tests
 		// The first stage in play from the menu, the tutorial seen unless asked for.
 		static Player Play(bool tutorial)
 		{
-			Player player = Session.Start();
-			player.Execute("click LoginSingle");
-			if(!tutorial)
-			{
-				DataStorageManager.instance.SaveString(TutorialLogic.KEY_TutorialSkip, new NorneFen.Util.AESCipher().Encrypt("Level_1"));
-			}
-			player.Execute("click Play");
-			for(int i = 0; i < 120 && !(PSALogic.instance && PSALogic.instance.status == GameLogicStatus.Playing && !PSALogic.instance.gameGrid.isBusy); i++)
-			{
-				player.Run(0.25f);
-			}
+			Player player = ItemTests.Menu();
+			OptionTests.Play(player, tutorial);
 			return player;
 		}
 
