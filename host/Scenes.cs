@@ -96,7 +96,10 @@ namespace Host
 			{
 				coin.saleData[i] = new ItemSaleData { itemTemplate = coin, count = packs[i], price = yuan[i], storeId = "com.popstar2.psaitem.coin." + (i + 1) };
 			}
-			Item<CoinItem>(manager, "coin.sns", 0, 0).coinType = CoinItem.CoinType.SNS;
+			CoinItem sns = Item<CoinItem>(manager, "coin.sns", 0, 0);
+			sns.coinType = CoinItem.CoinType.SNS;
+			// The one SNS coin pack the code names (UIDlgPurchaseCoin), at coin.4's price and count.
+			sns.saleData = new[] { new ItemSaleData { itemTemplate = sns, count = packs[3], price = yuan[3], storeId = "com.popstar2.psaitem.diamond.4" } };
 			Item<HeartItem>(manager, "heart", 5, 10);
 			Item<RetryItem>(manager, "retry", 0, 20);
 			Item<SaveItem>(manager, "save", 0, 20);

@@ -79,11 +79,11 @@ namespace Host
 		{
 			if(component is UILabel label)
 			{
-				return label.enabled && !string.IsNullOrEmpty(label.text) ? "\"" + label.text + "\"" : null;
+				return label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text) ? "\"" + label.text + "\"" : null;
 			}
 			if(component is UISprite sprite)
 			{
-				return sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName) ? "sprite " + sprite.spriteName : null;
+				return sprite.enabled && sprite.alpha > 0f && !string.IsNullOrEmpty(sprite.spriteName) ? "sprite " + sprite.spriteName : null;
 			}
 			if(component is UIToggle toggle)
 			{

@@ -63,6 +63,8 @@ namespace Game.Tests
 			WaitFor(player, () => Generic.topDialog is UIDlgStageResult);
 			Assert.Equal(40 + 1200, factors.score);
 			player.Execute("wait 10");
+			// The selection's label has faded out.
+			Assert.DoesNotContain("Selection:", player.Execute("show"));
 			player.Execute("click Next");
 			WaitFor(player, () => PSALogic.instance.status == GameLogicStatus.Playing);
 			Assert.Equal(2, StageLogic.instance.stage);

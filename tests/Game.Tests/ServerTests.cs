@@ -82,6 +82,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSnsCoinShopSellsItsPackForMoney()
+		{
+			Player player = LogIn(mServer.url, "10001");
+			player.Execute("click CoinShop");
+
+			string shown = player.Execute("show");
+			Assert.Contains("Purchase/Price: \"￥10\"", shown);
+			Assert.Contains("Purchase/labelCount: \"195\"", shown);
+		}
+
+		[Fact]
 		public void LoginToAServerThatDoesNotAnswerEndsInTheErrorDialog()
 		{
 			// Port 0, where no server can listen.
