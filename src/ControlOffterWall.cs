@@ -10,6 +10,10 @@ public class ControlOffterWall : MonoBehaviour {
     void OnClick(){
         string[] offterwalls = AlvaraOffterWallManager.instance.offterwalls ;
         Logger.Log("offterwalls : " + offterwalls);
+        if (offterwalls == null)
+        {
+            return;
+        }
         if (offterwalls[index] == "duomeng")
         {
             DMOfferWallManagerUnity.instance.DisplayDMOfferWall();

@@ -98,6 +98,11 @@ namespace Game.Tests
 
 			Assert.Empty(Errors(player, "click FreeCoins"));
 			Assert.True(WapsManagerUnity.isActive);
+
+			// A status that turns the walls on but names none still shows the button, whose click does nothing.
+			player = Session.Start(null, new[] { "--offerwalls", "1" });
+			player.Execute("click LoginSingle");
+			Assert.Empty(Errors(player, "click FreeCoins"));
 		}
 
 		[Fact]
