@@ -324,13 +324,13 @@ namespace NorneFen {
                 // two-element list adds four elements. Arrays have a fixed size, so growing one
                 // throws.
                 while (list.Count <= index) {
-                    // Activator.CreateInstance on a type with no parameterless constructor, such
-                    // as string, throws here.
-                    list.Add(Activator.CreateInstance(genericType));
+                    // Strings start as null; Activator.CreateInstance on any other type with no
+                    // parameterless constructor throws here.
+                    list.Add(genericType == typeof(string) ? null : Activator.CreateInstance(genericType));
                 }
                 // Strings and value types are converted and stored directly; any other element
                 // gets a fresh instance if null and is filled recursively.
-                if (list[index] is string || !genericType.IsClass) {
+                if (list[index] is string || genericType == typeof(string) || !genericType.IsClass) {
                     list[index] = Convert.ChangeType(configValue, genericType);
                     return true;
                 }
@@ -506,8 +506,8 @@ namespace NorneFen {
 
             MonoBehaviour serializeable;
             if (!components.TryGetValue(componentName, out serializeable)) {
-                Logger.LogError("NorneFen.DataSerializer.ParseConfigurations() error : component name '" + componentName + "' not exist !!!");
-                return false;
+                Logger.LogWarning("NorneFen.DataSerializer.ParseConfigurations() warning : component name '" + componentName + "' not exist !!!");
+                return true;
             }
             configName = configName.Substring(idx + 1);
             
