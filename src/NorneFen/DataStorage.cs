@@ -343,9 +343,10 @@ namespace NorneFen {
             request.timeoutCallback = timeoutCallback;
             mRequests.Add(request);
 
-            // The foreach casts each storage to DataStorageNetwork, so a storage of any other type
-            // in the list throws.
-            foreach (DataStorageNetwork network in dataStorages) {
+            // Only storages that are DataStorageNetwork are asked; storages of any other type in
+            // the list are skipped.
+            foreach (DataStorage storage in dataStorages) {
+                DataStorageNetwork network = storage as DataStorageNetwork;
                 if (!network) {
                     continue;
                 }
@@ -366,9 +367,11 @@ namespace NorneFen {
                     break;
                 }
                 // Each response matches only the first pending request with that key. Identical
-                // data returns without counting down storageCount, so such a request ends by
-                // timeout.
+                // data only counts down storageCount.
                 if (request.storageValue.parsed == storageValue.parsed) {
+                    if (--request.storageCount == 0) {
+                        mRequests.RemoveAt(idx);
+                    }
                     break;
                 }
                 
