@@ -37,7 +37,7 @@ namespace NorneFen.FX
 
         public static void SetUIParticleSystem(GameObject gameObject, UIPanel panel, int offset)
         {
-            Generic.SetUIMaterial(gameObject, panel, 0);
+            Generic.SetUIMaterial(gameObject, panel, offset);
         }
 
         /// <summary>
