@@ -58,7 +58,7 @@ public class ParticleSystemAttractor : MonoBehaviour
         if( !attractionPoint ) 
             return;
 
-        if( mParticleSystem.particleCount > mParticleCount )
+        while( mParticleSystem.particleCount > mParticleCount )
         {
             mParticleCount *= 2;
             mParticles = new ParticleSystem.Particle[mParticleCount];
