@@ -37,7 +37,12 @@ namespace NorneFen.FX
 			// The object is destroyed right after requesting playback; the sound lives on the
 			// manager's object, so it keeps playing.
 			if (destroyOnEnd == true)
+			{
+				AudioSource source = mAudioSource;
+				mAudioSource = null;
 				GameObject.Destroy(gameObject);
+				return source;
+			}
 
 			return mAudioSource;
 		}
