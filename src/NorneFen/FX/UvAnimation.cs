@@ -147,6 +147,11 @@ namespace NorneFen.FX
 				else
 				{
 					mDelayLeftTime = loopDelay;
+					if (loopDelay <= 0)
+					{
+						offset.x = scrollSpeedX >= 0 ? scrollRangeX.x : scrollRangeX.y;
+						offset.y = scrollSpeedY >= 0 ? scrollRangeY.x : scrollRangeY.y;
+					}
 				}
 			}
 			
