@@ -53,9 +53,8 @@ namespace NorneFen.GDK
 				if(mItemCount == Mathf.Max(0, value)) return;
 				mItemCount = Mathf.Max(0, value);
 
-				// Observers get the raw value, not the clamped one: setting -3 stores 0 but
-				// reports -3.
-				UpdateData("itemCount", value);
+				// Observers get the clamped value: setting -3 stores 0 and reports 0.
+				UpdateData("itemCount", mItemCount);
 				OnChangeItemCount();
 			}
 		}
