@@ -70,10 +70,12 @@ namespace NorneFen.GDK
 		{
 			if (typeIntialized == false)
 				InitType();
-			// Only an empty array triggers Init, so an existing array whose size no longer matches
-			// the enum is kept.
+			// Only an empty array triggers Init; an array whose size no longer matches the enum is
+			// resized.
 			if (itemInstances.Length == 0)
 				Init();
+			else if (itemInstances.Length != enumValues.Length)
+				Array.Resize(ref itemInstances, enumValues.Length);
 		}
 
 		public Dictionary<string, object> ToJSON()

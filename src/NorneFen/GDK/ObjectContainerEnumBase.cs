@@ -64,6 +64,7 @@ namespace NorneFen.GDK
 		{
 			if(!typeIntialized) InitType();
 			if(values.Length == 0) Init();
+			else if(values.Length != enumValues.Length) Array.Resize(ref values, enumValues.Length);
 		}
 	}
 }

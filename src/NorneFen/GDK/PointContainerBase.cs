@@ -50,6 +50,7 @@ namespace NorneFen.GDK
 		public void SetMaxValue(T valueType, float value, string updateData)
 		{
 			CheckInit();
+			if(maxValues.Length != values.Length) Array.Resize(ref maxValues, values.Length);
 
 			maxValues[enumValueIndexes[valueType]] = value;
 

@@ -68,8 +68,11 @@ namespace NorneFen.GDK
 		public void CheckInit()
 		{
 			if(!typeIntialized) InitType();
-			// An empty minValues array counts as not yet initialized.
+			// An empty minValues array counts as not yet initialized; arrays of another size are
+			// resized to the enum.
 			if(minValues.Length == 0) Init();
+			else if(minValues.Length != enumValues.Length) Array.Resize(ref minValues, enumValues.Length);
+			if(maxValues.Length != enumValues.Length) Array.Resize(ref maxValues, enumValues.Length);
 		}
 	}
 }
