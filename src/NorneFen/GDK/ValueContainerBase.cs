@@ -28,9 +28,9 @@ namespace NorneFen.GDK
 			set
 			{
 				mDirty = value;
-				// Dirtiness spreads down the affectee list, so a cycle between containers would
+				// Dirtiness spreads down the affectees, so a cycle between containers would
 				// recurse without end.
-				if(mDirty) foreach(var affectee in affectees) affectee.dirty = true;
+				if(mDirty) foreach(var affectee in Application.isPlaying ? (IEnumerable<ValueContainerBase>)mAffectees : affectees) affectee.dirty = true;
 			}
 		}
 
