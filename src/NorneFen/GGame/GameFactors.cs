@@ -206,9 +206,8 @@ namespace NorneFen.GGame
 				if(!factor.useFactor)
 					continue;
 
-				// Collects used factors whose goal outcome counts as failure; successOnGoal
-				// already means goaledIndex != -1.
-				if(factor.successOnGoal == (factor.goaledIndex == -1))
+				// Collects used factors that have reached no goal yet.
+				if(!factor.successOnGoal)
 					_List.Add(factor);
 			}
 
