@@ -370,14 +370,13 @@ namespace NorneFen.GGame
 			{
 				get
 				{
-					// Comma-joined goal list; a comma as decimal separator in the current culture
-					// would break the round trip with the setter.
+					// Comma-joined goal list, written with a dot as decimal separator in any culture.
 					var _String = string.Empty;
 					foreach(var goal in mGoalList)
 					{
 						if(_String != string.Empty)
 							_String += ",";
-						_String += goal;
+						_String += goal.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					}
 					return _String;
 				}
@@ -391,7 +390,8 @@ namespace NorneFen.GGame
 						float _Float;
 						// Unparsable entries are skipped silently; an empty string yields no goals
 						// and goal 0.
-						if(float.TryParse(floatString, out _Float))
+						if(float.TryParse(floatString, System.Globalization.NumberStyles.Float,
+							System.Globalization.CultureInfo.InvariantCulture, out _Float))
 							mGoalList.Add(_Float);
 					}
 

@@ -207,7 +207,11 @@ namespace NorneFen.GGame
 				{
 					// Missing tokens leave remaining cells as created by base.InitData.
 					if(cellInfoTokens != null && cellSN < cellInfoTokens.Length)
-						(GetCellInfo(r, c)).Parse(cellInfoTokens[cellSN]);
+					{
+						GameCellInfoBase<STATUS, TYPE> _SavedCellInfo = GetCellInfo(r, c, true);
+						if(_SavedCellInfo != null)
+							_SavedCellInfo.Parse(cellInfoTokens[cellSN]);
+					}
 					
 					++cellSN;
 				}
@@ -260,7 +264,9 @@ namespace NorneFen.GGame
 				cellInfoValues += "\n";
 				for(int c = 0; c < columns; c++)
 				{
-					cellInfoValues += (GetCellInfo(r, c)).ToSaveString();
+					GameCellInfoBase<STATUS, TYPE> _SaveCellInfo = GetCellInfo(r, c, true);
+					if(_SaveCellInfo != null)
+						cellInfoValues += _SaveCellInfo.ToSaveString();
 					cellInfoValues += " | ";
 				}
 			}
@@ -643,7 +649,8 @@ namespace NorneFen.GGame
 				CellConfig _CellConfig = TryParseCellConfig(configName.Replace("rate", string.Empty));
 				if(_CellConfig != null)
 				{
-					_CellConfig.rate = float.Parse(configValue);
+					_CellConfig.rate = float.Parse(configValue,
+						System.Globalization.CultureInfo.InvariantCulture);
 					cellConfigs.Add(_CellConfig);
 					return true;
 				}
