@@ -36,6 +36,7 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { EngineHost.StopRoutines(this, methodName); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopAllCoroutines() { EngineHost.StopRoutines(this, null); }
 
 	}

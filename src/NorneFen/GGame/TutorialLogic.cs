@@ -631,6 +631,7 @@ namespace NorneFen.GGame
 
         #region callbacks
         protected bool mShowTutorial = false;
+        Coroutine mTutorialCoroutine;
         protected virtual void OnChangeGameStatus(GameLogicStatus prevStatus, GameLogicStatus nextStatus)
         {
             // Each tutorial is marked shown before it runs, so closing the game early still keeps
@@ -648,10 +649,13 @@ namespace NorneFen.GGame
 
                 mShowTutorial = true;
                 SetLevelTutorialSkip(gameLogic.level);
-                StartCoroutine(ProcessShowTutorial(tutorial));
+                mTutorialCoroutine = StartCoroutine(ProcessShowTutorial(tutorial));
             }
             else if(nextStatus != GameLogicStatus.Playing && mShowTutorial)
             {
+                if(mTutorialCoroutine != null)
+                    StopCoroutine(mTutorialCoroutine);
+                mTutorialCoroutine = null;
                 HideTutorials();
             }
         }
