@@ -345,6 +345,9 @@ public abstract class LogicStatusBase<T> : StatusLogic where T : struct, ICompar
 		// ステータスの抜けイベント
 		InvokeMethod(this, "OnLeave" + this.status.ToString(), null);
 
+		// 前のステータスのコルーチンを止めるため、処理中ステータスを None に戻す
+		mProcessingStatus = (T) mStatusArray.GetValue(0);
+
 		// ここで重要なのが、ステータスを現在の処理途中にステータスを変更できちゃうこと。
 		this.status = status;
 
