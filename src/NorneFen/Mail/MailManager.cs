@@ -142,13 +142,13 @@ namespace NorneFen.Mail
 		}
 
 		/// <summary>
-		/// NewMailData can return null for an unknown content type, and AddMailData then throws on
-		/// mailData.guid.
+		/// NewMailData can return null for an unknown content type, in which case nothing is added
+		/// and null is returned.
 		/// </summary>
 		public MailData	AddMailData(string guid, string contentType)
 		{
 			MailData	mailData = NewMailData(guid, contentType);
-			AddMailData(mailData);
+			if(mailData != null) AddMailData(mailData);
 			return mailData;
 		}
 
@@ -318,7 +318,7 @@ namespace NorneFen.Mail
 				return;
 			}
 			
-			if(mailData.content.receivable)
+			if(mailData.content != null && mailData.content.receivable)
 			{
 				// 대기창 열기.
 				if(wait) UIManager.instance.StartWaiting("Mail_" + guid);
