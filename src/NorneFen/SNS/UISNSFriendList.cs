@@ -101,7 +101,7 @@ public class UISNSFriendList : NorneFen.UI.UIGrid
     {
         // Waits one frame so login handlers that run after this one have finished.
         yield return null;
-        if(!ManagerLogic<LoginManager, LoginStatus>.instance.isOnline)
+        if(ManagerLogic<LoginManager, LoginStatus>.instance && !ManagerLogic<LoginManager, LoginStatus>.instance.isOnline)
         {
             yield break;
         }
