@@ -152,18 +152,19 @@ namespace NorneFen {
 		}
 		
 		/// <summary>
-		/// Setup(true) runs before isActive is set, so it only recomputes if the timer was already
-		/// active. A start in the future or a zero or negative duration notifies once and leaves
+		/// Setup runs before isActive is set, so for a valid range it only recomputes if the timer was
+		/// already active. A start in the future or a zero or negative duration notifies once and leaves
 		/// the timer inactive.
 		/// </summary>
 		public void Start(DateTime startTime, TimeSpan duration) {
 			DateTime now = useUtc ? Clock.UtcNow : Clock.Now;
 			mStartTime = startTime;
 			mEndTime = mStartTime.Add(duration);
-			Setup(true);
+			Setup(now >= mStartTime && mEndTime > mStartTime);
 			// Example: a duration of 0 gives endTime equal to startTime, so the timer never
 			// becomes active.
 			if (now < mStartTime || mEndTime <= mStartTime) {
+				isActive = false;
 				Notify();
 				return;
 			}
