@@ -58,10 +58,10 @@ namespace NorneFen {
 		}
 		
 		protected virtual void Update() {
-			// A timer that is unregistered from inside its own notify callback would change the
-			// set while it is being enumerated.
-			foreach (TimerData timer in mTimers) {
-				if (timer != null) {
+			// A timer may be unregistered from inside its own notify callback, so the set is
+			// enumerated through a copy.
+			foreach (TimerData timer in new List<TimerData>(mTimers)) {
+				if (timer != null && mTimers.Contains(timer)) {
 					timer.UpdateTime();
 				}
 			}
