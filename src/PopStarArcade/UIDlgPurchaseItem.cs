@@ -61,6 +61,7 @@ namespace PopStarArcade
 			// Every button is a clone of the hidden template; purchaseButton must be set before
 			// this is called.
 			UIDlgPurchaseButton purchase	= Generic.Instantiate<UIDlgPurchaseButton>(purchaseButton);
+			purchase.gameObject.SetActive(true);
 			purchase.useCoin				= useCoin;
 			purchase.spriteItem.spriteName	= spriteName;
 			purchase.spriteItem.MakePixelPerfect();

@@ -44,9 +44,9 @@ namespace NorneFen.UI {
 		}
 
 		public virtual UIDialogButton AddAction(string spriteName, string labelText, bool closeDialog, System.Action<UIDialogBase, object> onClick, object clickArg) {
-			// This clone is never set active here. It relies on the template's active state after
-			// instantiation.
+			// The clone is set active here, since Start may already have hidden the template.
 			UIDialogButton action = Generic.Instantiate<UIDialogButton>(actionButton);
+			action.gameObject.SetActive(true);
 			if (action.sprite) {
 				// An empty name hides the part. Only string.Empty is treated this way, and a null
 				// name is not.
