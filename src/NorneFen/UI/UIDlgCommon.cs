@@ -143,7 +143,7 @@ namespace NorneFen.UI {
 			for (int i = 0; i < mButtonList.Count; i++) {
 				// An empty criterion matches anything, and a missing widget is not checked. The
 				// first match is returned.
-				if (spriteName != string.Empty && mButtonList[i].sprite && mButtonList[i].sprite.spriteName != spriteName) {
+				if (spriteName != string.Empty && mButtonList[i].sprite && mButtonList[i].sprite.spriteName != ManagerBase<UIManager>.instance.GetSpriteName(spriteName)) {
 					continue;
 				}
 				if (labelText != string.Empty && mButtonList[i].label && mButtonList[i].label.text != labelText) {
