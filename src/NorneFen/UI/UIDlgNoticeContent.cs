@@ -42,6 +42,14 @@ namespace NorneFen.UI
 			NoticeManager.instance.RequestNoticeContent(noticeData.noticeId, true);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+
+			if (NoticeManager.instance != null)
+				NoticeManager.instance.onNoticeContent.Remove(OnResponseNoticeContent);
+		}
+
 		private void OnResponseNoticeContent(NoticeContentRequest request, NoticeContentResponse response)
 		{
 			if (response.errorCode == ErrorCode.OK)
