@@ -190,13 +190,19 @@ namespace NorneFen.UI
 
 				// A file the loader cannot decode stops here, leaving the labels and the texture
 				// as they were.
-				if (!www.texture)
+				Texture2D loaded = www.texture;
+				if (!loaded)
 				{
 					yield break;
 				}
 
-				mTexture = new Texture2D(www.texture.width, www.texture.height, www.texture.format, false);
+				if (mTexture)
+				{
+					Destroy(mTexture);
+				}
+				mTexture = new Texture2D(loaded.width, loaded.height, loaded.format, false);
 				www.LoadImageIntoTexture(mTexture);
+				Destroy(loaded);
 
 				int frameWidth = textureFile.width;
 				int frameHeight = textureFile.height;
