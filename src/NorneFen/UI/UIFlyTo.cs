@@ -57,6 +57,7 @@ namespace NorneFen.UI
 			// Setup fills any missing cameras on the template with Camera.main before they are
 			// copied to the clone.
 			template.Setup();
+			clone.onFinished = new EventDelegates1<UIFlyTo>();
 			clone.onFinished.Add(onFinished);
 			clone.source = template.source;
 			clone.target = template.target;
