@@ -1156,9 +1156,11 @@ namespace NorneFen.UI {
 			return spawn;
 		}
 		public void RemoveMover(UIGridItem mover) {
+			List<UIGridItem> moverList;
+			if (mMoverDict.TryGetValue(MakeULong(mover.row, mover.column), out moverList)) moverList.Remove(mover);
 			mover.itemData._ReleaseItem();
 			mover._ReleaseItem();
-			// The mover is taken out of mMovers here. Its mMoverDict entry is left as it is.
+			// The mover is taken out of mMovers here, and out of its mMoverDict entry above.
 			mMovers.Remove(mover);
 			ManagerBase<ObjectCacheManager>.instance.Return(mover.gameObject);
 		}
