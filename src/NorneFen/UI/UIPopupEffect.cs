@@ -32,6 +32,8 @@ namespace NorneFen.UI
 		}
 
 		protected override void Update() {
+			base.Update();
+
 			// Clamped at 0 so the curve input never goes below 0.
 			mRemain = Mathf.Max(0, mRemain - Time.deltaTime);
 
@@ -45,11 +47,14 @@ namespace NorneFen.UI
 				widget.color = curColor;
 			}
 
-            if (mRemain <= 0)
+            // The tween switches itself off when it ends, which would stop this Update as well.
+            if (mRemain <= 0 || !enabled)
             {
                 // When the time is used up, the object goes back to the cache pool instead of
-                // being destroyed.
+                // being destroyed, and is reset for its next use.
                 ManagerBase<ObjectCacheManager>.instance.Return(this.gameObject);
+                mRemain = duration;
+                Begin(true);
             }
 		}
 
