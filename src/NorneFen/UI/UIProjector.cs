@@ -62,8 +62,9 @@ namespace NorneFen.UI
 				// are flipped.
 				if (projectionPos.z < 0)
                 {
-					projectionPos.x = -projectionPos.x;
-					projectionPos.y = -projectionPos.y;
+					hide = true;
+					projectionPos.x = 1 - projectionPos.x;
+					projectionPos.y = 1 - projectionPos.y;
 				}
                 if (widgets != null)
                 {
