@@ -71,9 +71,13 @@ namespace NorneFen.UI
 
                 TweenColor tc = TweenColor.Begin(tweenTarget, 0.15f, c);
 
-                // Turning the tween off right after Begin is intended to make the change immediate
-                // instead of animated.
-                if (immediate) tc.enabled = false;
+                // Applying the color and turning the tween off right after Begin makes the change
+                // immediate instead of animated.
+                if (immediate)
+                {
+                    tc.value = c;
+                    tc.enabled = false;
+                }
             }
         }
     }
