@@ -79,7 +79,12 @@ public class UISNSUserContainer : UISNSUser
         Vector3 pos = transform.position;
         // This position is worked out but never used later.
         pos.z += 1;
-        foreach(UISNSUser user in mUsers)
+        List<UISNSUser> users = new List<UISNSUser>(mUsers);
+        mUsers.Clear();
+        // Undoes the depth shift made in UnFold; calling Fold twice in a row shifts the stack
+        // twice.
+        transform.localPosition += new Vector3(0, 0, 2);
+        foreach(UISNSUser user in users)
         {
             iTween.MoveTo(user.gameObject, iTween.Hash(
                 "position", Vector3.zero,
@@ -90,18 +95,14 @@ public class UISNSUserContainer : UISNSUser
         // Same length as the move, so avatars are returned to the cache only after they reach the
         // centre.
         yield return new WaitForSeconds(0.3f);
-        foreach(UISNSUser user in mUsers)
+        foreach(UISNSUser user in users)
         {
             ManagerBase<ObjectCacheManager>.instance.Return(user.gameObject);
         }
-        if(labelContainer)
+        if(mFolded && labelContainer)
         {
             labelContainer.SetActive(true);
         }
-        mUsers.Clear();
-        // Undoes the depth shift made in UnFold; calling Fold twice in a row shifts the stack
-        // twice.
-        transform.localPosition += new Vector3(0, 0, 2);
     }
 
     public void UnFold()
