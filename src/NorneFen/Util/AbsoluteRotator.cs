@@ -35,7 +35,7 @@ namespace NorneFen.Util
 			Quaternion parentRotation = mTransform.parent.rotation;
 			// Undoes the parent's rotation change since the last frame, so the world rotation
 			// stays fixed while the parent turns.
-			mTransform.rotation  = mTransform.rotation * (Quaternion.Inverse(parentRotation) * mParentRotation);
+			mTransform.rotation  = (mParentRotation * Quaternion.Inverse(parentRotation)) * mTransform.rotation;
 			mParentRotation = parentRotation;
 			
 		}
