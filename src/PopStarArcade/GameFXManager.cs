@@ -90,6 +90,7 @@ namespace PopStarArcade
 		
 		protected CellEventFX mCurrentFX = null;
 		private int mWeatherScore = 0;
+		private int mPaidWeatherScore = 0;
 		private float mWeatherDuration = 0;
 		private bool mProcessingWeatherScore = false;
 		private WeatherFX mCurrentWeatherFX = null;
@@ -298,20 +299,23 @@ namespace PopStarArcade
 			
 			mCurrentWeatherFX = null;
 			
-			if (weatherScore > 0) {
+			// weatherScore is the stage's total; only the part that no earlier weather paid is added.
+			int unpaidScore = weatherScore - mPaidWeatherScore;
+			mPaidWeatherScore = weatherScore;
+			if (unpaidScore > 0) {
 				if (weatherScoreFX) {
-					PSALogic.instance.gameFactors.AddScore(weatherScore, PSAScoreType.Weather, true);
+					PSALogic.instance.gameFactors.AddScore(unpaidScore, PSAScoreType.Weather, true);
 					ManagerBase<PSADataManager>.instance.playData.SaveData(true);
 					
 					GameCellScore score = ManagerBase<ObjectCacheManager>.instance.Instantiate(weatherScoreFX, weatherScoreObject.transform.parent, false);
 					score.transform.position = labelWeather.transform.position;
-					score.score = weatherScore;
+					score.score = unpaidScore;
 					score.gameObject.SetActive(true);
 					
 					yield return new WaitForSeconds(score.moveTime + 0.1f);
 				}
 				else {
-					PSALogic.instance.gameFactors.AddScore(weatherScore, PSAScoreType.Weather, false);
+					PSALogic.instance.gameFactors.AddScore(unpaidScore, PSAScoreType.Weather, false);
 				}
 			}
 			
@@ -458,6 +462,7 @@ namespace PopStarArcade
 			mMissionCleared = false;
 			
 			weatherScore = 0;
+			mPaidWeatherScore = 0;
 			mWeatherDuration = 0;
 			
 			stageClearFX.Stop();
