@@ -870,9 +870,9 @@ namespace PopStarArcade {
                 mMoveVelocity = 0;
                 movingDir = Direction.None;
 
-                // Settle only on the floor or on a star that is itself at rest; otherwise stay
-                // dirty and try again next frame.
-                if (downCell == null || (downCell.isStar && (downCell.cellStatus != GameCellStatus.Pop && !downCell.dirty))) {
+                // Settle only on the floor, on a cell that never moves, or on a star that is itself
+                // at rest; otherwise stay dirty and try again next frame.
+                if (IsBottom() || (downCell.isStar && (downCell.cellStatus != GameCellStatus.Pop && !downCell.dirty))) {
                     dirty = false;
                 }
             }
@@ -988,13 +988,13 @@ namespace PopStarArcade {
         }
 
         public void Respawn(Direction dir) {
-            // Respawn starts two rows above the top with no speed or acceleration. Here Update
+            // Respawn starts two rows above the top with the normal fall settings. Here Update
             // does the falling, and starType -1 keeps the new star out of starsLeft.
             currentPosition = gameGrid.GetOriginPosition(-2, column);
             cellType = GameCellType.Star;
             starType = -1;
 
-            StartMove(0f, 0f);
+            StartMove(settings.initialVelocity, settings.moveAcceleration);
 
             movingDir = dir;
             mTargetDistance = Mathf.Abs(currentPosition.y - gameGrid.GetOriginPosition(row, column).y);
