@@ -952,7 +952,7 @@ namespace PopStarArcade
 
 		public void UpdateLetters()
 		{
-			Boolean complete = true;
+			Boolean complete = letters.Length > 0 && spriteLettersOpened.Length > 0;
 			// Letters beyond the count of available sprites are not shown or checked.
 			for (Int32 indexI = 0; indexI < letters.Length && indexI < spriteLettersOpened.Length; indexI++)
 			{
@@ -1407,9 +1407,9 @@ namespace PopStarArcade
 				cellInfo.dirty = true;
 			}
 			
-			// Decrements the backing field directly, so this does not trigger the shift-left check
-			// that the popping setter would run.
-			mPopping--;
+			// Decrements through the popping setter, so the shift-left check runs once no pop is
+			// running.
+			popping--;
 
 			ManagerBase<EventManagerBase<EventType>>.instance.ThrowEvent(EventType.Game_PopCells, lastCell);
 
