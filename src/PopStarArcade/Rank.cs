@@ -134,6 +134,10 @@ namespace PopStarArcade
 				ClearList();
 				OnLoggedIn();
 			}
+			else
+			{
+				mIsRefreshing = false;
+			}
 		}
 
 		protected override void OnSortedList()
