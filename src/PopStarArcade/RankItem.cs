@@ -111,7 +111,7 @@ namespace PopStarArcade
 
 		void PrintTimeLeft(TimeSpan timeLeft)
 		{
-			int timeLeftSecond = (int) timeLeft.TotalSeconds;
+			int timeLeftSecond = (int) Math.Ceiling(timeLeft.TotalSeconds);
 
 			// The label is rewritten only when the whole-second value changes, not on every frame.
 			if(timeLeftSecond != mLeftSeconds)

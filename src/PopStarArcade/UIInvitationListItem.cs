@@ -63,7 +63,7 @@ namespace PopStarArcade
 		
 		private void	PrintTimeLeft(System.TimeSpan timeLeft)
 		{
-			int		timeLeftSec = (int)timeLeft.TotalSeconds;
+			int		timeLeftSec = (int)System.Math.Ceiling(timeLeft.TotalSeconds);
 			// Redraws the label only when the whole-second count changes, not every frame.
 			if (timeLeftSec != mLeftSeconds)
 			{

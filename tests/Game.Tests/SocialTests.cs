@@ -115,6 +115,12 @@ namespace Game.Tests
 			Assert.Contains("体力已送给好友！", shown);
 			Assert.Contains("RankItem(0,0)/objectAppFriend/SendHeart: button (disabled)", shown);
 			Assert.Matches("RankItem\\(0,0\\)/labelTime: \"\\d\\d:\\d\\d:\\d\\d\"", shown);
+			// The heart can be sent again once its cooldown has run out, also through its last second.
+			RankItem rankItem = UnityEngine.Object.FindObjectOfType<RankItem>();
+			rankItem.friend.SetMailSentTime("Item", Clock.UtcNow - TimeSpan.FromMinutes(rankItem.itemSendDelayMins) + TimeSpan.FromSeconds(3));
+			rankItem.RefreshItem();
+			player.Run(5f);
+			Assert.Contains("RankItem(0,0)/objectAppFriend/SendHeart: button\n", player.Execute("show"));
 
 			player = ServerTests.LogIn(mServer.url, "10001", null, "20002");
 			player.Execute("click Mailbox");
@@ -146,6 +152,13 @@ namespace Game.Tests
 			Assert.Contains("Friend(0,0)/Invite: button (disabled)", shown);
 			Assert.Matches("Friend\\(0,0\\)/labelTime: \"\\d\\d:\\d\\d:\\d\\d\"", shown);
 			Assert.Equal(coins + 1, PopStarArcade.ItemManager.instance.coinItem.itemCount);
+
+			// The friend can be invited again once the cooldown has run out, also through its last second.
+			UIInvitationListItem item = UnityEngine.Object.FindObjectOfType<UIInvitationListItem>();
+			item.friend.SetMailSentTime("Invitation", Clock.UtcNow - TimeSpan.FromMinutes(item.invitationDelayMins) + TimeSpan.FromSeconds(3));
+			item.RefreshItem();
+			player.Run(5f);
+			Assert.Contains("Friend(0,0)/Invite: button\n", player.Execute("show"));
 		}
 
 		[Fact]
