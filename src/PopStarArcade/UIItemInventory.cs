@@ -419,6 +419,12 @@ namespace PopStarArcade
 				yield break;
 			}
 			
+			if (!needConfirm && !pendingUseItem.gameItem.needCell)
+			{
+				ConfirmUseItem(true);
+				yield break;
+			}
+			
 			PlayPendingFX();
 		}
 		
@@ -574,6 +580,10 @@ namespace PopStarArcade
 			int			row = 9;
 			int			column = 0;
 			GetCurrentBestCell(ref row, ref column);
+			if (!checkCellType(gameGrid.GetCellInfo(row, column)))
+			{
+				GetCursorCell(ref row, ref column);
+			}
 			
 			mCursor = gameGrid.SpawnMover(cursorTemplate, row, column) as PSACellCursor;
 			mCursor.gameObject.SetUIMaterial(GameFXManager.instance.fxPanelCell, 0);
