@@ -608,8 +608,8 @@ namespace NorneFen {
                 if (!serializeable || !serializeable.enabled || !serializeable.gameObject.activeSelf) {
                     continue;
                 }
-                // Two active components with the same GameObject name make Add throw.
-                components.Add(serializeable.name, serializeable);
+                // Of two active components with the same GameObject name, the later one takes the name.
+                components[serializeable.name] = serializeable;
             }
             // Defaults are added after the component list is built, so every key missing from the
             // input is reset to its default value.

@@ -349,14 +349,11 @@ namespace PopStarArcade
 			StartCoroutine(ProcessShare());
 		}
 
-		/// <summary>
-		/// Shows the failure text even though the name suggests success.
-		/// </summary>
 		public void OnPublishOK() {
 			UIDlgCommon dlg = UIManager.instance.OpenDialog<UIDlgCommon>(DialogType.Common);
 			dlg.title = string.Empty;
 			dlg.showCloseButton = false;
-			dlg.text = "Message/ShareFaile";
+			dlg.text = "Message/ShareSucceeded";
 			dlg.AddLabelButton("Button/OK", true, null);
 		}
 

@@ -100,6 +100,18 @@ namespace Game.Tests
 
 			Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
 			Assert.Contains("登录失败：", player.Execute("show"));
+
+			// With no network the QQ sign-in's own info fails at once, and does not stay loading.
+			Application.internetReachability = NetworkReachability.NotReachable;
+			try
+			{
+				Session.Start(null, new[] { "--server", mServer.url }).Execute("click LoginQQ");
+				Assert.Equal(Status.LoadInfoFailed, SNSManager.instance.status);
+			}
+			finally
+			{
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
 		}
 
 		[Fact]
@@ -115,6 +127,19 @@ namespace Game.Tests
 
 			Assert.Equal(3, ItemManager.instance.CountItem("retry"));
 			Assert.Equal(4321, PSADataManager.instance.gameData.stats.maxScore);
+
+			// A save whose first send finds the server down arrives with a retry, packetDelay later.
+			int port = new Uri(mServer.url).Port;
+			mServer.Stop();
+			PSADataManager.instance.gameData.stats.maxScore = 5678;
+			PSADataManager.instance.gameData.SaveStats();
+			player.Run(1f);
+			mServer.Start(port);
+			player.Run(10f);
+
+			LogIn(mServer.url, "30003");
+
+			Assert.Equal(5678, PSADataManager.instance.gameData.stats.maxScore);
 		}
 
 		[Fact]

@@ -193,9 +193,9 @@ namespace NorneFen.Network
 
 		/// <summary>
 		/// A zero sentTime marks a packet that has never been sent since its last change, so it
-		/// goes out at once. Otherwise each unit is counted as one more send, and expired units get
-		/// their delegates invoked and are removed. A packet left empty is dropped. A packet that
-		/// still has units is resent once packetDelay has passed since its last send.
+		/// goes out at once. Otherwise, once packetDelay has passed since its last send, each unit
+		/// is counted as one more send, and expired units get their delegates invoked and are
+		/// removed. A packet left empty is dropped. A packet that still has units is then resent.
 		/// </summary>
 		bool CheckPacket(Packet packet,out bool drop)
 		{
@@ -210,7 +210,7 @@ namespace NorneFen.Network
 
 		   for(int i=0; i < packet.packetUnits.Count; i++)
 		   {
-		   	  if(packet.packetUnits[i].IsExpired(true))
+		   	  if(packet.packetUnits[i].IsExpired(Time.time - packet.sentTime >= packetDelay))
 		   	  {
                 Logger.LogWarning("ClientNVP.Update() warning : packet dropped '" + packet.packetUnits[i].request.packetType.ToString() + "'");
 				
@@ -528,6 +528,7 @@ namespace NorneFen.Network
             bool rt = OnReceive(response);
             packet.packetUnits.Remove(packetUnit);
             packet.packetUnitDict.Remove(packetUnit.request.packetId);
+            packet.SetDirty();
             return rt;
         }
 	}

@@ -301,17 +301,16 @@ namespace NorneFen.SNS
         {
         }
 
+        /// <summary>
+        /// Failure listeners fire on entering InitFailed, LoginFailed and LoadInfoFailed.
+        /// </summary>
         protected virtual void OnEnterInitFailed()
         {
+            onFailedLogin.Invoke(mErrorString);
         }
 
-        /// <summary>
-        /// Failure listeners fire on leaving InitFailed and LoadInfoFailed but on entering
-        /// LoginFailed.
-        /// </summary>
         protected virtual void OnLeaveInitFailed()
         {
-            onFailedLogin.Invoke(mErrorString);
         }
 
         protected virtual void OnEnterLoggingIn()
@@ -387,11 +386,11 @@ namespace NorneFen.SNS
 
         protected virtual void OnEnterLoadInfoFailed()
         {
+            onFailedLogin.Invoke(mErrorString);
         }
 
         protected virtual void OnLeaveLoadInfoFailed()
         {
-            onFailedLogin.Invoke(mErrorString);
         }
 
         public void OnResultInitialize(bool result, string error)

@@ -76,14 +76,16 @@ namespace NorneFen.SNS
 		}
 
 		/// <summary>
-		/// Only starts the external login when a network is available; otherwise OnResultSelfInfo
-		/// never comes and the status stays LoadingInfo.
+		/// Only starts the external login when a network is available; otherwise the self info
+		/// fails at once.
 		/// </summary>
 		public override void InvokeSelfInfo()
 		{
 			Logger.Log("SNSQQ : InvokeSelfInfo()");
 			if(AlvaraHelper.IsNetWork()){
 				AlvaraHelper.QQLogin();
+			}else{
+				OnResultSelfInfo(null, false, "No Network");
 			}
 		}
 

@@ -73,6 +73,8 @@ public class SNSWeChat : SNSApi
         Logger.Log("SNSWeiXIn : InvokeSelfInfo()");
         if(AlvaraHelper.IsNetWork()){
             AlvaraHelper.WeiXiLogin();
+        }else{
+            OnResultSelfInfo(null, false, "No Network");
         }
     }
 

@@ -15,9 +15,11 @@ namespace NorneFen.UI {
 		bool mStarted;
 
 		void Start() {
-			Launch();
+			// The marks are set first, since a launch that returns this launcher to the cache
+			// disables it, and OnDisable clears mLaunched for its next use.
 			mLaunched = true;
 			mStarted = true;
+			Launch();
 		}
 
 		void Launch() {
@@ -36,8 +38,8 @@ namespace NorneFen.UI {
 		void OnEnable() {
 			// Before Start, OnEnable does nothing, so the first launch comes from Start alone.
 			if (mLaunched || !mStarted) { return; }
-			Launch();
 			mLaunched = true;
+			Launch();
 		}
 		
 		void OnDisable() {
