@@ -526,9 +526,7 @@ namespace NorneFen.Network
 
             
             bool rt = OnReceive(response);
-            packet.packetUnits.Remove(packetUnit);
-            packet.packetUnitDict.Remove(packetUnit.request.packetId);
-            packet.SetDirty();
+            RemovePacketUnit(packetUnit);
             return rt;
         }
 	}
